@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using IxdeTia.Shared;
+using IxdeTia.Extensions;
+using IxdeTia.Data.Entities;
+
+namespace IxdeTia.DataViews
+{
+    /// <summary>
+    /// Board location of a hold; Rotation is kept in step with Direction through the setter.
+    /// </summary>
+    public class LocationView : BaseView
+    {
+        public string Holdset { get; set; }
+        public string Description { get; set; }
+        public int Rotation { get; set; }
+        public string HoldNumber { get; set; }
+        Direction direction;
+        public Direction Direction
+        {
+            get
+            {
+                return direction;
+            }
+            set
+            {
+                direction = value;
+                // Setting Direction also overwrites Rotation, so an assigned Rotation survives
+                // only if set afterwards.
+                Rotation = GetRotation(Direction);
+            }
+        }
+        /// <summary>
+        /// Maps a direction to degrees in 45-degree steps: Up is 45, Right 90, up to UpLeft at 315.
+        /// Any other value, including unlisted members, yields 0.
+        /// </summary>
+        public static int GetRotation(Direction direction)
+        {
+            int result = 0;
+            switch (direction)
+            {
+                case Direction.Up:
+                    result = 45;
+                    break;
+                case Direction.Right:
+                    result = 90;
+                    break;
+                case Direction.DownRight:
+                    result = 135;
+                    break;
+                case Direction.Down:
+                    result = 180;
+                    break;
+                case Direction.DownLeft:
+                    result = 225;
+                    break;
+                case Direction.Left:
+                    result = 270;
+                    break;
+                case Direction.UpLeft:
+                    result = 315;
+                    break;
+                default:
+                    break;
+            }
+            return result;
+        }
+        static List<LocationView> all;
+        public static List<LocationView> All
+        {
+            get
+            {
+                if (all.IsNull())
+                {
+                    all = new List<LocationView>();
+                }
+                // The cached list is never cleared, so each read adds every location again.
+                App.Workunit.LocationRepository.GetAll().ForEach(it =>
+                {
+                    var loc = FromEntity(it);
+                    all.Add(loc);
+                });
+                return all;
+            }
+        }
+        /// <summary>
+        /// Only Description, Direction and Rotation are copied; other fields keep their defaults.
+        /// </summary>
+        public static LocationView FromEntity(Location location)
+        {
+            var dir = location.Direction;
+            var locationView = new LocationView
+            {
+                Description = location.Description,
+                Direction = dir,
+                Rotation = GetRotation(dir)
+            };
+            return locationView;
+        }
+        /// <summary>
+        /// Compares against a HoldsetView, by Description only.
+        /// </summary>
+        public int CompareTo(HoldsetView other)
+        {
+            if (this.Description == other.Description)
+                return 0;
+            return this.Description.CompareTo(other.Description);
+        }
+        public bool Equals(HoldsetView other)
+        {
+            if (this.Description.Equals(other.Description))
+                return true;
+            return false;
+        }
+    }
+}

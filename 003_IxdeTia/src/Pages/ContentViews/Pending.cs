@@ -1,0 +1,26 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using IxdeTia.Constants;
+using IxdeTia.Utils;
+
+namespace IxdeTia.Pages.ContentViews
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Pending : ContentView
+    {
+
+        #region Constructors
+
+        /// <summary>
+        /// Layout, bindings and the overlay order of row 1 are all defined in Pending.xaml.
+        /// </summary>
+        public Pending()
+        {
+            // Builds the XAML tree; the view-model must come in through BindingContext.
+            InitializeComponent();
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,8 @@
+using IxdeTia.UI;
+
+namespace IxdeTia.Pages
+{
+    public partial class MyProfile : MoonContentPage
+    {
+    }
+}

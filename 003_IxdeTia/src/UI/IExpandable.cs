@@ -1,0 +1,10 @@
+namespace IxdeTia.UI
+{
+    public interface IExpandable
+    {
+        /// <summary>
+        /// Settable, so a view can toggle expansion from either side of a binding.
+        /// </summary>
+        bool IsExpanded { get; set; }
+    }
+}

@@ -1,0 +1,63 @@
+using FluentValidation;
+using FluentValidation.Results;
+using IxdeTia.Shared.Views.Assessment;
+using System.Collections.Generic;
+using System.Threading;
+using Xamarin.Forms;
+
+namespace IxdeTia.Validation
+{
+    /// <summary>
+    /// Bindable wrapper that delegates validation to the rules class and exposes the failures as a
+    /// bindable Errors list.
+    /// </summary>
+    public class FingerStrengthValidator : BindableObject, IValidator<MoonBoardAssessmentView>
+    {
+        IList<ValidationFailure> errors;
+        public IList<ValidationFailure> Errors
+        {
+            get => errors;
+            set
+            {
+                errors = value;
+                OnPropertyChanged(nameof(Errors));
+            }
+        }
+
+        FingerStrengthValidatorRules validatorRules = new FingerStrengthValidatorRules();
+
+        public CascadeMode CascadeMode { get => validatorRules.CascadeMode; set => validatorRules.CascadeMode = value; }
+        public bool CanValidateInstancesOfType(System.Type type) { return ((IValidator)validatorRules).CanValidateInstancesOfType(type); }
+        public IValidatorDescriptor CreateDescriptor() { return validatorRules.CreateDescriptor(); }
+        public ValidationResult Validate(MoonBoardAssessmentView instance) { return validatorRules.Validate(instance); }
+        public ValidationResult Validate(object instance) { return ((IValidator)validatorRules).Validate(instance); }
+        public ValidationResult Validate(ValidationContext context) { return ((IValidator)validatorRules).Validate(context); }
+        public async System.Threading.Tasks.Task<ValidationResult> ValidateAsync(MoonBoardAssessmentView instance, CancellationToken cancellation = default(CancellationToken))
+        {
+            var result = await validatorRules.ValidateAsync(instance, cancellation);
+            // Clears any earlier failures first; Errors is only replaced when the result is
+            // invalid, so a valid run leaves it empty or null.
+            Errors?.Clear();
+            if (!result.IsValid)
+                Errors = result.Errors;
+
+            return result;
+        }
+        /// <summary>
+        /// The object and context overloads skip the Errors update; only the typed ValidateAsync
+        /// refreshes it.
+        /// </summary>
+        public System.Threading.Tasks.Task<ValidationResult> ValidateAsync(object instance, CancellationToken cancellation = default(CancellationToken)) { return ((IValidator)validatorRules).ValidateAsync(instance, cancellation); }
+        public System.Threading.Tasks.Task<ValidationResult> ValidateAsync(ValidationContext context, CancellationToken cancellation = default(CancellationToken)) { return ((IValidator)validatorRules).ValidateAsync(context, cancellation); }
+    }
+
+    class FingerStrengthValidatorRules : AbstractValidator<MoonBoardAssessmentView>
+    {
+        public FingerStrengthValidatorRules()
+        {
+            // NotEmpty fails on null and on the type's default, so a zero added weight is rejected
+            // as missing.
+            RuleFor(it => it.AddedWeight).NotEmpty().WithMessage("Added Weight is required");
+        }
+    }
+}
