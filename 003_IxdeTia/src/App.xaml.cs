@@ -31,6 +31,7 @@ namespace IxdeTia
 		static DataViews.SettingsView settings;
 		static DataViews.ClimberView climber;
 		static App instance;
+		static readonly object syncRoot = new object();
 
 		bool polling;
 
@@ -132,7 +133,7 @@ namespace IxdeTia
 		}
 
 		/// <summary>
-		/// Lazy singleton; syncRoot must be declared in another part of this partial class.
+		/// Lazy singleton, guarded by syncRoot.
 		/// </summary>
 		public static App Instance
 		{
@@ -418,6 +419,11 @@ namespace IxdeTia
 		}
 
 		public static string MoonboardFolder => FileSystem.AppDataDirectory + "/" + AppSettings.MoonboardFolderName + "/";
+
+		/// <summary>
+		/// Default length in milliseconds of the app's animations (the same as MoonSlidePanel's).
+		/// </summary>
+		public const uint AnimationSpeed = 250;
 
 		public static Data.Workunit Workunit { get; set; }
 

@@ -1236,10 +1236,10 @@ namespace IxdeTia
         #endregion
 
         #region Countries
-        public async Task<List<CountryView>> GetCountriesAsync()
+        public async Task<List<DataViews.CountryView>> GetCountriesAsync()
         {
             // Countries are fetched without authentication, so they are available before sign-in.
-            return await this.ExecuteOpenGetAsync<List<CountryView>>(TextResources.MoonApiHost + TextResources.MoonApiGetCountries);
+            return await this.ExecuteOpenGetAsync<List<DataViews.CountryView>>(TextResources.MoonApiHost + TextResources.MoonApiGetCountries);
         }
         #endregion
 

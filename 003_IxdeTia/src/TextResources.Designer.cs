@@ -814,6 +814,12 @@ namespace IxdeTia {
             }
         }
         
+        public static string MessagePleaseWait {
+            get {
+                return ResourceManager.GetString("MessagePleaseWait", resourceCulture);
+            }
+        }
+        
         public static string MessageProblemExistsInList {
             get {
                 return ResourceManager.GetString("MessageProblemExistsInList", resourceCulture);

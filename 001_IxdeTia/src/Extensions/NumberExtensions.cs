@@ -41,5 +41,16 @@ namespace IxdeTia.Extensions
                 return "rd";
             return "th";
         }
+
+        /// <summary>
+        /// Takes one off the number, giving 0 rather than a negative number, e.g. 5 gives 4 and 0
+        /// gives 0.
+        /// </summary>
+        /// <param name="num"></param>
+        /// <returns></returns>
+        public static int ToZeroIfLess(this int num)
+        {
+            return num - 1 < 0 ? 0 : num - 1;
+        }
     }
 }

@@ -130,6 +130,16 @@ namespace IxdeTia.Extensions
 			// throws.
 			return Convert.ToBoolean(value);
 		}
+
+		/// <summary>
+		/// Check if the bool is false.
+		/// </summary>
+		/// <param name="value"></param>
+		/// <returns></returns>
+		public static bool IsFalse(this bool value)
+		{
+			return !value;
+		}
 		/// <summary>
 		/// Splits into chunks of size characters, the last one shorter; size 0 or less never
 		/// advances and loops forever.

@@ -57,12 +57,12 @@ namespace IxdeTia.Shared
     }
 
     /// <summary>
-    /// Values follow declaration order, not compass order; E comes last at 7, so reordering changes
-    /// stored numbers.
+    /// Values follow declaration order, not compass order; E is 7 and Center (no direction) 8, so
+    /// reordering changes stored numbers.
     /// </summary>
     public enum Direction
     {
-        N, NE, SE, S, SW, W, NW, E
+        N, NE, SE, S, SW, W, NW, E, Center
     }
 
     public enum Filter
@@ -83,7 +83,10 @@ namespace IxdeTia.Shared
         UnRepeated,
         BetaVideo,
         MoreInfo,
-        DeleteAll
+        DeleteAll,
+        Clear,
+        GradeExact,
+        Setters
     }
 
     public enum FilterState
@@ -143,7 +146,8 @@ namespace IxdeTia.Shared
         Added,
         Deleted,
         Updated,
-        Synced
+        Synced,
+        Private
     }
 
     public enum VideoType

@@ -18,7 +18,7 @@ namespace IxdeTia.Authentication
             get { return email; }
             set
             {
-                SetPropertyChanged(ref email, value, raiseProtected: false);
+                SetPropertyChanged(ref email, value, raiseIfTheSame: false);
             }
         }
         public string ProfileName
@@ -26,7 +26,7 @@ namespace IxdeTia.Authentication
             get { return profileName; }
             set
             {
-                SetPropertyChanged(ref profileName, value, raiseProtected: false);
+                SetPropertyChanged(ref profileName, value, raiseIfTheSame: false);
             }
         }
         public string ProfilePictureUrl
@@ -34,7 +34,7 @@ namespace IxdeTia.Authentication
             get { return profilePictureUrl; }
             set
             {
-                // Uses SetPropertyChanged's default raiseProtected argument. The other three
+                // Uses SetPropertyChanged's default raiseIfTheSame argument. The other three
                 // setters pass false explicitly.
                 SetPropertyChanged(ref profilePictureUrl, value);
             }
@@ -44,7 +44,7 @@ namespace IxdeTia.Authentication
             get { return userId; }
             set
             {
-                SetPropertyChanged(ref userId, value, raiseProtected: false);
+                SetPropertyChanged(ref userId, value, raiseIfTheSame: false);
             }
         }
     }

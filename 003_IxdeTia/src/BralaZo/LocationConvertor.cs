@@ -1,5 +1,4 @@
 using IxdeTia.DataViews;
-using IxdeTia.Services.Models;
 using System;
 
 namespace BralaZo

@@ -8,9 +8,7 @@ using IxdeTia.Extensions;
 using IxdeTia.Helpers;
 using IxdeTia.Shared;
 using IxdeTia.ViewSources;
-using IxdeTia.Repositories;
 using AlphaChiTech.Virtualization.Pageing;
-using AlphaChiTech.VirtualizingCollection.Collections;
 
 namespace IxdeTia.DataSources
 {
@@ -81,11 +79,11 @@ namespace IxdeTia.DataSources
             }
             set
             {
-                if(this.CurrentFilterState == Shared.FilterState.MyLists && value.IsNotEmpty())
+                if(this.CurrentFilterState == Shared.FilterState.Bookmarked && value.IsNotEmpty())
                 {
                     selectedList = value;
                 }
-                else if (this.CurrentFilterState != Shared.FilterState.MyLists)
+                else if (this.CurrentFilterState != Shared.FilterState.Bookmarked)
                 {
                     selectedList = value;
                 }
@@ -226,19 +224,19 @@ namespace IxdeTia.DataSources
             string sort;
             switch (this.SortBy)
             {
-                case Sort.Graded:
+                case Sort.Hardest:
                     sort = "p.grade desc, p.apiid desc, name asc";
                     break;
-                case Sort.LowGraded:
+                case Sort.Easiest:
                     sort = " p.grade, p.apiid desc, name";
                     break;
-                case Sort.PopularThenAToZ:
+                case Sort.MostRepeats:
                     sort = "p.repeats desc, name desc";
                     break;
-                case Sort.PopularThenZToA:
+                case Sort.LeastRepeats:
                     sort = "p.repeats, name";
                     break;
-                case Sort.Popular:
+                case Sort.Rating:
                     sort = " userrating desc, p.repeats desc, name asc";
                     break;
                 case Sort.Oldest:
@@ -283,13 +281,13 @@ namespace IxdeTia.DataSources
 
             // Once the filter moves away from Set, oldFilter is cleared so the Set state is not
             // carried forward.
-            if (this.oldFilter == Shared.Filter.Set && this.oldFilter != this.FilterBy)
+            if (this.oldFilter == Shared.Filter.SetbyMe && this.oldFilter != this.FilterBy)
             {
                 this.oldFilter = Shared.Filter.None;
             }
             // Tried ignores the other category filters and the exclude-repeats option, and keeps
             // only problems that have a logbook entry.
-            if (FilterBy != Shared.Filter.Tried)
+            if (FilterBy != Shared.Filter.Logbook)
             {
                 if (FilterBy == Shared.Filter.Benchmark)
                 {
@@ -306,18 +304,18 @@ namespace IxdeTia.DataSources
                     sqlFilters.Add($"hasbetavideo = 1");
                 }
 
-                if (FilterBy == Shared.Filter.ToTry)
+                if (FilterBy == Shared.Filter.Projects)
                 {
                     // Needs the logbook join, which InsertLogbookQuery adds for ToTry.
                     sqlFilters.Add($"le.numberoftries = 'Project'");
                 }
 
-                if (FilterBy == Shared.Filter.Unrepeated)
+                if (FilterBy == Shared.Filter.UnRepeated)
                 {
                     sqlFilters.Add($"repeats = 0");
                 }
 
-                if (FilterBy == Shared.Filter.Set)
+                if (FilterBy == Shared.Filter.SetbyMe)
                 {
                     sqlFilters.Add($"setbyid = '{App.Climber.UserId}'");
                 }
@@ -327,7 +325,7 @@ namespace IxdeTia.DataSources
                 }
                 // Keeps unlogged or still-project problems, and drops the climber's own sets; this
                 // is skipped for ToTry, whose clause already narrows to projects.
-                if (ExcludeMyRepeats &&  FilterBy != Shared.Filter.ToTry) 
+                if (ExcludeMyRepeats &&  FilterBy != Shared.Filter.Projects) 
                 {
                     sqlFilters.Add($"(le.numberoftries is null or le.numberoftries = 'Project')");
                     sqlFilters.Add($"setbyid != '{App.Climber.UserId}'");
@@ -386,7 +384,7 @@ namespace IxdeTia.DataSources
             {
                 // Looks up the list by case-insensitive name, skipping deleted lists and requiring
                 // the current holdsetup and configuration.
-                var list = App.Workunit.MyListRepository.FindBySql($"select * from mylist where lower(name) = ? and ifnull(state, 0) != {(int)Helpers.State.Deleted} and HoldsetupId = {App.MyMoonboard.Holdsetup.ApiId} and configurationid = {App.MyMoonboard.MoonBoardConfigurationId} order by name", SelectedList.ToLower());
+                var list = App.Workunit.MyListRepository.FindBySql($"select * from mylist where lower(name) = ? and ifnull(state, 0) != {(int)Shared.State.Deleted} and HoldsetupId = {App.MyMoonboard.Holdsetup.ApiId} and configurationid = {App.MyMoonboard.MoonBoardConfigurationId} order by name", SelectedList.ToLower());
                 if (list.IsNotNull())
                 {
                     sqlFilters.Add($"ml.mylistid = {list.Id}");
@@ -704,8 +702,8 @@ namespace IxdeTia.DataSources
         {
             // An inner join is used when rows must have a logbook entry (Tried or a logbook
             // value); a left join keeps unlogged problems for ToTry and exclude-repeats.
-            string join = this.FilterBy == Shared.Filter.Tried || LogbookFilter.IsNotEmpty() ? "inner" : "left";
-            if (this.FilterBy == Shared.Filter.ToTry || this.FilterBy == Shared.Filter.Tried || ExcludeMyRepeats || LogbookFilter.IsNotEmpty())
+            string join = this.FilterBy == Shared.Filter.Logbook || LogbookFilter.IsNotEmpty() ? "inner" : "left";
+            if (this.FilterBy == Shared.Filter.Projects || this.FilterBy == Shared.Filter.Logbook || ExcludeMyRepeats || LogbookFilter.IsNotEmpty())
             {
                 sql = sql.InjectAfter("problem p", join + " " + FROMLOGBOOK);
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using IxdeTia.Data.Entities;
 using IxdeTia.DataViews;
 using IxdeTia.Extensions;
-using IxdeTia.Services;
 using IxdeTia.Shared;
 
 namespace IxdeTia.DataSources
@@ -25,12 +24,12 @@ namespace IxdeTia.DataSources
         public int MoonboardConfigurationId { get; set; }
 
         /// <summary>
-        /// Only Sort.Date gives oldest first; every other Sort value gives newest first.
+        /// Only Sort.Oldest gives oldest first; every other Sort value gives newest first.
         /// </summary>
         private string GetSort()
         {
             var sortByColumn = string.Empty;
-            if (SortBy == Sort.Date)
+            if (SortBy == Sort.Oldest)
                 sortByColumn = $"lbe.dateclimbed asc";
             else
             {
@@ -100,7 +99,7 @@ namespace IxdeTia.DataSources
             {
                 switch (FilterBy)
                 {
-                    case Filter.Benchmarks:
+                    case Filter.Benchmark:
                         filters.Add("p.isbenchmark = 1");
                         break;
                 }

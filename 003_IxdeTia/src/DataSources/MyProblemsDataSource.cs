@@ -6,7 +6,6 @@ using IxdeTia.Data.Entities;
 using IxdeTia.DataViews;
 using IxdeTia.Extensions;
 using IxdeTia.Helpers;
-using IxdeTia.Services;
 using IxdeTia.Shared;
 
 namespace IxdeTia.DataSources
@@ -162,7 +161,7 @@ namespace IxdeTia.DataSources
         /// </summary>
         public void ResetDefaultQueries()
         {
-            var holdsSql = DatabaseHelper.GetSetupSql(null);
+            var holdsSql = DatabaseHelper.GetSetupSql(null, forMyProblems: true);
             defaultFromQuery = string.Format(DEFAULTFROM, holdsSql);
 
             defaultQuery = DEFAULTQUERY + defaultFromQuery;

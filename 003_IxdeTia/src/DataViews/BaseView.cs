@@ -1,10 +1,8 @@
 using System;
-using BralaZo.App.Resx;
 using IxdeTia;
 using IxdeTia.Helpers;
 using Newtonsoft.Json;
 using IxdeTia.Shared;
-using static IxdeTia.Shared.Validation.Validator;
 using IxdeTia.JsonConvertors;
 
 namespace IxdeTia.DataViews

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using BralaZo.App.Resx;
 using IxdeTia;
 using IxdeTia.Extensions;
 using Newtonsoft.Json;

@@ -38,25 +38,25 @@ namespace IxdeTia.DataViews
             int result = 0;
             switch (direction)
             {
-                case Direction.Up:
+                case Direction.N:
                     result = 45;
                     break;
-                case Direction.Right:
+                case Direction.E:
                     result = 90;
                     break;
-                case Direction.DownRight:
+                case Direction.SE:
                     result = 135;
                     break;
-                case Direction.Down:
+                case Direction.S:
                     result = 180;
                     break;
-                case Direction.DownLeft:
+                case Direction.SW:
                     result = 225;
                     break;
-                case Direction.Left:
+                case Direction.W:
                     result = 270;
                     break;
-                case Direction.UpLeft:
+                case Direction.NW:
                     result = 315;
                     break;
                 default:

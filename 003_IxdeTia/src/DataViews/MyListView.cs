@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IxdeTia.UI;
 using IxdeTia.Extensions;
+using IxdeTia.Helpers;
 using IxdeTia.Data.Entities;
 using IxdeTia.Shared;
 using Newtonsoft.Json;
@@ -139,7 +140,7 @@ namespace IxdeTia.DataViews
 				App.Workunit.Context.Insert(myListToProblem);
 
                 // A clone is added rather than the given view so its MyList points at this list.
-                var clone = ProblemView.CloneFromView(view, App.MyMoonboard.UseVGrade, isMyAscent: false);
+                var clone = ProblemView.CloneFromView(view, App.MyMoonboard.UseVGrade, excludeId: false);
                 clone.MyList = this;
 
 				this.Add(clone);
@@ -161,7 +162,7 @@ namespace IxdeTia.DataViews
                 };
 
 				App.Workunit.Context.Insert(myListToProblem);
-                var clone = ProblemView.CloneFromView(view, App.MyMoonboard.UseVGrade, isMyAscent: false);
+                var clone = ProblemView.CloneFromView(view, App.MyMoonboard.UseVGrade, excludeId: false);
                 clone.MyList = this;
 
 				// Inserted at index 0 so the new problem shows first.
@@ -199,7 +200,7 @@ namespace IxdeTia.DataViews
 				return Name.IsNotEmpty() 
 					&& Name.Trim().IsNotEmpty() 
 					&& Name.Equals(AppSettings.RecentProblemListName, StringComparison.OrdinalIgnoreCase).IsFalse()
-					&& App.Workunit.MyListRepository.FindBySql("select * from mylist where lower(name) = ? and state != ? and HoldsetupId = ? and configurationid = ?", Name.ToLower(), State.DELETE, App.MyMoonboard.Holdsetup.ApiId, App.MyMoonboard.MoonBoardConfigurationId).IsNull();
+					&& App.Workunit.MyListRepository.FindBySql("select * from mylist where lower(name) = ? and state != ? and HoldsetupId = ? and configurationid = ?", Name.ToLower(), State.Deleted, App.MyMoonboard.Holdsetup.ApiId, App.MyMoonboard.MoonBoardConfigurationId).IsNull();
 			}
 		}
 
@@ -213,7 +214,7 @@ namespace IxdeTia.DataViews
 				if(problem.IsNotNull() && problem.MoonBoardConfigurationId > 0)
 				{
 					list.ConfigurationId = problem.MoonBoardConfigurationId;
-					list.State = State.NEW;
+					list.State = State.Notset;
 					App.Workunit.MyListRepository.Update(list);
 				}
 				else App.Workunit.MyListRepository.Delete(list.Id);

@@ -15,7 +15,7 @@ namespace IxdeTia.Extensions
     {
       if (Source.IsEmpty()) return null;
 
-      return ImageSource.FromResource(Source, null);
+      return ImageSource.FromResource(Source, (Type)null);
     }
   }
 }

@@ -3,21 +3,19 @@ using System.Linq;
 using IxdeTia.Data.Entities;
 using IxdeTia.DataViews;
 using IxdeTia.Extensions;
-using IxdeTia.Interfaces;
 using IxdeTia.Shared.Views;
-using IxdeTia.Validators;
 
 namespace IxdeTia.Helpers
 {
     /// <summary>
     /// Entity Helper
     /// </summary>
-    public class EntityHelper
+    public static class EntityHelper
     {
         /// <summary>
         /// A list built from an API view always starts Private; the local Id is left unset.
         /// </summary>
-        public static MyList APIListViewToMyList(APIListView view)
+        public static MyList APIListViewToMyList(this APIListView view)
         {
             return new MyList()
             {
@@ -50,7 +48,7 @@ namespace IxdeTia.Helpers
         /// Items are read from stored problem ids by the local list Id, so the list must already be
         /// saved.
         /// </summary>
-        public static APIListView MyListToAPIListView(MyList list)
+        public static APIListView MyListToAPIListView(this MyList list)
         {
             return new APIListView()
             {
@@ -68,7 +66,7 @@ namespace IxdeTia.Helpers
         /// The climbed date keeps only its day and is set to 23:59 of it; with no MoonBoard the
         /// directory id is 0.
         /// </summary>
-        public static LogbookEntry LogbookViewToLogbookEntry(LogbookEntryView view)
+        public static LogbookEntry LogbookViewToLogbookEntry(this LogbookEntryView view)
         {
             return new LogbookEntry()
             {
@@ -89,7 +87,7 @@ namespace IxdeTia.Helpers
         /// A missing insert date is set to the current time; the update date is copied as is, null
         /// included.
         /// </summary>
-        public static Problem ProblemViewToProblem(ProblemView view)
+        public static Problem ProblemViewToProblem(this ProblemView view)
         {
             return new Problem()
             {
@@ -135,7 +133,7 @@ namespace IxdeTia.Helpers
         /// <summary>
         /// Links the move to the given problem id rather than one carried on the view.
         /// </summary>
-        public static Move MoveViewToMove(MoveView view, int problemId)
+        public static Move MoveViewToMove(this MoveView view, int problemId)
         {
             return new Move()
             {

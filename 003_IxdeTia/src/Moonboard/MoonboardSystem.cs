@@ -6,7 +6,6 @@ using IxdeTia.DataViews;
 using IxdeTia.Extensions;
 using IxdeTia.Shared;
 using IxdeTia.Shared.Extensions;
-using IxdeTia.Shared.Models;
 using Xamarin.Forms;
 
 namespace IxdeTia.Moonboard

@@ -1,5 +1,4 @@
 using System;
-using IxdeTia.Shared.Models;
 using Xamarin.Forms;
 
 namespace IxdeTia.Moonboard

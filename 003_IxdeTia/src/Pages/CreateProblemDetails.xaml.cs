@@ -1,4 +1,3 @@
-using IxdeTia.Certificates;
 using IxdeTia.UI;
 using Syncfusion.SfChart.XForms;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Ioc;
-using IxdeTia.Shared.Diagnostics;
 using IxdeTia.UI;
 using IxdeTia.ViewModels;
 using System;
@@ -24,6 +23,13 @@ namespace IxdeTia.Pages
         protected override void Initialize()
         {
             InitializeComponent();
+
+            // The day rows and the entry rows are built in code (Logbook.2, Logbook.4).
+            InitalizeTemplate(LstVwLogbook);
+            LstVwLogbookEntries.ItemTemplate = LoadLogbookEntryDataTemplate();
+
+            // Sharing saves the summary chart as an image, so the share item carries that chart.
+            MnuShare.CommandParameter = VwSummary.FindByName<MoonChart>("chtSummary");
         }
 
         protected override void OnAppearing()

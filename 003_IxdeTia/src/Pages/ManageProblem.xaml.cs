@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Ioc;
 using IxdeTia.UI;
-using IxdeTia.Validators;
 using IxdeTia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

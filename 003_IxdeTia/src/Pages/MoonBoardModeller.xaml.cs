@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Ioc;
-using IxdeTia.Services;
 using IxdeTia.UI;
 using IxdeTia.ViewModels;
 using Xamarin.Forms;

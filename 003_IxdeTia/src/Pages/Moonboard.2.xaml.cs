@@ -1,11 +1,7 @@
 using System.Net.NetworkInformation;
-using Moonboard;
-using IxdeTia.Construction;
 using IxdeTia.Shared;
 using IxdeTia.ViewModels;
-using IxdeTia.ViewModels.Base;
 using IxdeTia.UI;
-using IxdeTia.UI.Styles;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using IxdeTia.Extensions;

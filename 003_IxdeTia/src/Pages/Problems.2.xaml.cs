@@ -2,12 +2,8 @@ using IxdeTia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using IxdeTia.UI;
-using IxdeTia.Services;
 using GalaSoft.MvvmLight.Ioc;
-using IxdeTia.Constants;
-using VirtualizingCollection;
 using IxdeTia.Convertors;
-using IxdeTia.Controls;
 
 namespace IxdeTia.Pages
 {

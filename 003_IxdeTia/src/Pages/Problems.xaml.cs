@@ -11,6 +11,12 @@ namespace IxdeTia.Pages
         {
             InitializeComponent();
 
+            // The list rows are built in code (Problems.2).
+            LstVwProblems.ItemTemplate = CreateProblemsTemplate();
+            LstVwRecentProblems.ItemTemplate = CreateRecentProblemsTemplate();
+            LstVwMyProblems.ItemTemplate = CreateMyProblemsTemplate();
+            LstVwSetters.ItemTemplate = CreateSettersTemplate();
+
             // With one holdset or none there is nothing to filter by, so the grid stays hidden.
             if (App.MyMoonboard.Holdsets.IsNotNull() && App.MyMoonboard.Holdsets.Count > 1)
             {

@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Command;
 using IxdeTia.UI;
 using IxdeTia.ViewModels;
-using IxdeTia.ViewService;
-using Moonboard.ViewService;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -14,14 +12,6 @@ namespace IxdeTia.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserProfile : MoonContentPage
     {
-        /// <summary>
-        /// Initialize current instance of the <see cref="UserProfile"/> class.
-        /// </summary>
-        public UserProfile()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Orange colour defined in the resources.
         /// </summary>

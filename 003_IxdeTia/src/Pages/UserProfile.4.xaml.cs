@@ -1,30 +1,14 @@
 using System;
 using GalaSoft.MvvmLight.Command;
 using IxdeTia.Helpers;
-using IxdeTia.Host;
-using IxdeTia.Model;
-using IxdeTia.Model.Entities;
-using IxdeTia.Services;
-using IxdeTia.Services.Users;
 using IxdeTia.UI;
-using VirtualizingCollection.Implementations.CollectionView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace IxdeTia.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserProfile : MoonContentPage
     {
-        #region Constructors
-
-        public UserProfile()
-        {
-            InitializeComponent();
-        }
-
-        #endregion
-
         #region Templates
 
         private DataTemplate CreateSecondTryTemplate()

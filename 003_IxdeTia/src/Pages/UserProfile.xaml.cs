@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -11,20 +10,22 @@ using IxdeTia.ViewModels;
 
 namespace IxdeTia.Pages
 {
-	[XamlFilePath("Pages\\UserProfile.xaml")]
 	public partial class UserProfile : MoonContentPage
 	{
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private MasterLayout msrLayout;
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private MoonChart chtSummary;
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private MoonExpandableListView LstVwLogbook;
-
 		public UserProfile()
 		{
 			BindingContext = App.Locator.UserProfile;
 			InitializeComponent();
+
+			// The chart tooltips and the logbook rows are built in code (UserProfile.3, UserProfile.4);
+			// the tooltips follow the order of the chart's series.
+			chtSummary.Series[0].TooltipTemplate = CreateProblemCountTemplate();
+			chtSummary.Series[1].TooltipTemplate = CreateFlashedTemplate();
+			chtSummary.Series[2].TooltipTemplate = CreateSecondTryTemplate();
+			chtSummary.Series[3].TooltipTemplate = CreateThirdTryTemplate();
+			chtSummary.Series[4].TooltipTemplate = CreateMoreThanThreeTriesTemplate();
+			LstVwLogbook.GroupHeaderTemplate = CreateLogbookHeaderTemplate();
+			LstVwLogbook.ItemTemplate = CreateLogbookEntryTemplate();
 		}
 
 		protected override async void OnAppearing()

@@ -8,11 +8,11 @@ namespace IxdeTia.UI
     /// With no default value, this stays null until the binding supplies an entry.
     /// </summary>
     public static readonly BindableProperty LogbookEntryProperty =
-            BindableProperty.Create(nameof(LogbookEntry), typeof(Moonboard.Models.LogbookEntry), typeof(MoonLogbookEntryViewCell));
+            BindableProperty.Create(nameof(LogbookEntry), typeof(DataViews.LogbookEntryView), typeof(MoonLogbookEntryViewCell));
 
-        public Moonboard.Models.LogbookEntry LogbookEntry
+        public DataViews.LogbookEntryView LogbookEntry
         {
-            get { return (Moonboard.Models.LogbookEntry)GetValue(LogbookEntryProperty); }
+            get { return (DataViews.LogbookEntryView)GetValue(LogbookEntryProperty); }
             set { SetValue(LogbookEntryProperty, value); }
         }
     }

@@ -30,8 +30,8 @@ namespace IxdeTia.Validation
         public bool CanValidateInstancesOfType(System.Type type) { return ((IValidator)validatorRules).CanValidateInstancesOfType(type); }
         public IValidatorDescriptor CreateDescriptor() { return validatorRules.CreateDescriptor(); }
         public ValidationResult Validate(MoonBoardAssessmentView instance) { return validatorRules.Validate(instance); }
-        public ValidationResult Validate(object instance) { return ((IValidator)validatorRules).Validate(instance); }
-        public ValidationResult Validate(ValidationContext context) { return ((IValidator)validatorRules).Validate(context); }
+        public ValidationResult Validate(object instance) { return ((IValidator)validatorRules).Validate(new ValidationContext<object>(instance)); }
+        public ValidationResult Validate(IValidationContext context) { return ((IValidator)validatorRules).Validate(context); }
         public async System.Threading.Tasks.Task<ValidationResult> ValidateAsync(MoonBoardAssessmentView instance, CancellationToken cancellation = default(CancellationToken))
         {
             var result = await validatorRules.ValidateAsync(instance, cancellation);
@@ -47,8 +47,8 @@ namespace IxdeTia.Validation
         /// The object and context overloads skip the Errors update; only the typed ValidateAsync
         /// refreshes it.
         /// </summary>
-        public System.Threading.Tasks.Task<ValidationResult> ValidateAsync(object instance, CancellationToken cancellation = default(CancellationToken)) { return ((IValidator)validatorRules).ValidateAsync(instance, cancellation); }
-        public System.Threading.Tasks.Task<ValidationResult> ValidateAsync(ValidationContext context, CancellationToken cancellation = default(CancellationToken)) { return ((IValidator)validatorRules).ValidateAsync(context, cancellation); }
+        public System.Threading.Tasks.Task<ValidationResult> ValidateAsync(object instance, CancellationToken cancellation = default(CancellationToken)) { return ((IValidator)validatorRules).ValidateAsync(new ValidationContext<object>(instance), cancellation); }
+        public System.Threading.Tasks.Task<ValidationResult> ValidateAsync(IValidationContext context, CancellationToken cancellation = default(CancellationToken)) { return ((IValidator)validatorRules).ValidateAsync(context, cancellation); }
     }
 
     class FingerStrengthValidatorRules : AbstractValidator<MoonBoardAssessmentView>

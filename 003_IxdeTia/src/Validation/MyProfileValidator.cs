@@ -64,7 +64,7 @@ namespace IxdeTia.Validation
         {
             throw new NotImplementedException();
         }
-        public ValidationResult Validate(ValidationContext context)
+        public ValidationResult Validate(IValidationContext context)
         {
             throw new NotImplementedException();
         }
@@ -81,7 +81,7 @@ namespace IxdeTia.Validation
         {
             throw new NotImplementedException();
         }
-        public Task<ValidationResult> ValidateAsync(ValidationContext context, CancellationToken cancellation = new CancellationToken())
+        public Task<ValidationResult> ValidateAsync(IValidationContext context, CancellationToken cancellation = new CancellationToken())
         {
             throw new NotImplementedException();
         }

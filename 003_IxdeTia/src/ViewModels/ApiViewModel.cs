@@ -8,8 +8,6 @@ using IxdeTia.DataSources;
 using IxdeTia.DataViews;
 using IxdeTia.Extensions;
 using IxdeTia.Helpers;
-using IxdeTia.Models;
-using IxdeTia.Resources;
 using IxdeTia.Shared;
 using IxdeTia.Shared.Views;
 using Xamarin.Essentials;
@@ -62,7 +60,7 @@ namespace IxdeTia.ViewModels
         }
 
         /// <summary>
-        /// Sends local list changes to the server. Lists marked None or Edited are added. Activated
+        /// Sends local list changes to the server. Lists marked Notset or Updated are added. Deleted
         /// lists are sent to the remove call. A row changes locally only when the server answers
         /// OK.
         /// </summary>
@@ -71,10 +69,10 @@ namespace IxdeTia.ViewModels
             if (App.IsConnected)
             {
                 // ifnull maps a null state to 0 before the comparison, so rows that never had a
-                // state set can match State.None.
+                // state set can match State.Notset.
                 List<MyList> myLists = App.Workunit.MyListRepository.GetWithRawSql("select * from mylist " +
                                 "where state = ? or state = ? " +
-                                "or ifnull(state, 0) = ?", State.Edited, State.Activated, State.None);
+                                "or ifnull(state, 0) = ?", State.Updated, State.Deleted, State.Notset);
 
                 if (myLists.IsNotNull() && myLists.Count > 0)
                 {
@@ -82,20 +80,20 @@ namespace IxdeTia.ViewModels
                     {
                         switch (myList.State)
                         {
-                            case State.None:
-                            case State.Edited:
+                            case State.Notset:
+                            case State.Updated:
                                 var retAdd = await RestApi.Instance.AddMoonboardListAsync(myList.MyListToAPIListView())
                                                         .ConfigureAwait(false);
 
-                                if (retAdd.IsNotNull() && retAdd.Status == ApiStatus.OK)
+                                if (retAdd.IsNotNull() && retAdd.Status == ApiStatus.Ok)
                                 {
-                                    if (myList.State == State.Edited || myList.State == State.None)
+                                    if (myList.State == State.Updated || myList.State == State.Notset)
                                     {
                                         // The server id returned here links the local list to its
                                         // server copy. After this the state becomes Uploaded, so
                                         // the row is not picked up again.
                                         myList.ApiId = retAdd.ApiId.Value;
-                                        myList.State = State.Uploaded;
+                                        myList.State = State.Synced;
 
                                         App.Workunit.MyListRepository.Update(myList);
                                     }
@@ -103,16 +101,16 @@ namespace IxdeTia.ViewModels
                                 }
                                 
                                 break;
-                            case State.Activated:
+                            case State.Deleted:
                                 var ret = await RestApi.Instance.RemoveFromMoonboardListAsync(myList.MyListToAPIListView())
                                                         .ConfigureAwait(false);
 
-                                if (ret.IsNotNull() && ret.Status == ApiStatus.OK)
+                                if (ret.IsNotNull() && ret.Status == ApiStatus.Ok)
                                 {
-                                    if (myList.State == State.Edited || myList.State == State.None)
+                                    if (myList.State == State.Updated || myList.State == State.Notset)
                                     {
                                         myList.ApiId = ret.ApiId.Value;
-                                        myList.State = State.Uploaded;
+                                        myList.State = State.Synced;
 
                                         App.Workunit.MyListRepository.Update(myList);
                                     }
@@ -727,7 +725,7 @@ namespace IxdeTia.ViewModels
                                     App.Workunit.HoldRepository.Insert(hold);
                                 }
 
-                                var location = new Location()
+                                var location = new Data.Entities.Location()
                                 {
                                     Description = h.Location.Description,
                                     Direction = h.Location.Direction,
@@ -915,7 +913,7 @@ namespace IxdeTia.ViewModels
                                 if (problem.IsNotNull())
                                 {
                                     list.ConfigurationId = problem.MoonBoardConfigurationId;
-                                    list.State = State.Edited;
+                                    list.State = State.Updated;
                                     App.Workunit.MyListRepository.Update(list);
                                 }
                             }

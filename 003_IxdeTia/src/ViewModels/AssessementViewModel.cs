@@ -23,7 +23,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Assessment = IxdeTia.Data.Entities.Assessment;
 using MoonBoardAssessmentView = IxdeTia.Shared.Views.Assessment.MoonBoardAssessmentView;
-using TimerView = IxdeTia.Pages.ContentViews.TimerView;
+using TimerView = IxdeTia.Pages.ContentViews.AssessmentTimer;
 
 namespace IxdeTia.ViewModels
 {
@@ -480,7 +480,7 @@ namespace IxdeTia.ViewModels
             {
                 var list = App.Workunit.MyListRepository.GetWithRawSql(
                     "select * from mylist where lower(name) == ? and ifnull(state, 0) != ? and HoldsetupId = ? and configurationid = ?",
-                    newlist.ToLower(), State.Removed, App.MyMoonboard.Holdsetup.ApiId,
+                    newlist.ToLower(), State.Deleted, App.MyMoonboard.Holdsetup.ApiId,
                     App.MyMoonboard.MoonBoardConfigurationId).FirstOrDefault();
 
                 if (list.IsNull())
@@ -489,7 +489,7 @@ namespace IxdeTia.ViewModels
                     {
                         HoldsetupId = App.MyMoonboard.Holdsetup.ApiId,
                         Name = newlist.ToUpper(),
-                        State = State.New,
+                        State = State.Notset,
                         ConfigurationId = App.MyMoonboard.MoonBoardConfigurationId
                     };
                     App.Workunit.MyListRepository.Insert(list);
@@ -692,10 +692,10 @@ namespace IxdeTia.ViewModels
                      {
                          switch (it.AssessmentProblemType)
                          {
-                             case AssessmentProblemType.MaxmoonboardProblem:
+                             case AssessmentProblemType.MaximumProblem:
                                  view.MaxProblem = AssessmentProblemViewFromEntity(it);
                                  break;
-                             case AssessmentProblemType.RepetitionsMaxmoonboardProblem:
+                             case AssessmentProblemType.RepetitionProblem:
                                  view.RepetitionProblem = AssessmentProblemViewFromEntity(it);
                                  break;
                          }
@@ -837,7 +837,7 @@ namespace IxdeTia.ViewModels
                     {
                         AssessmentProblems = AssessmentProblemsCache;
                     }
-                    ReAssignProblemToCurrent(Assessment.MaxProblem, AssessmentProblemType.MaxmoonboardProblem);
+                    ReAssignProblemToCurrent(Assessment.MaxProblem, AssessmentProblemType.MaximumProblem);
                     AssignMoonBoardAssessmentViewAndContext();
                     UpdateAssessment(AssessmentStage.MaxProblem, update);
 
@@ -849,7 +849,7 @@ namespace IxdeTia.ViewModels
                     SaveCurrentStage(AssessmentStage.MaxProblemResults);
                     // reAssignCurrent is true here so the results screen shows the max problem
                     // itself, even if the current problem was changed while paging.
-                    ReAssignProblemToCurrent(Assessment.MaxProblem, AssessmentProblemType.MaxmoonboardProblem, true);
+                    ReAssignProblemToCurrent(Assessment.MaxProblem, AssessmentProblemType.MaximumProblem, true);
                     DisplayMaxProblemResults();
                     // The max problem is saved again on entering its results. Attempts or comments
                     // edited since the climb screen are stored before the finger strength step.
@@ -972,8 +972,8 @@ namespace IxdeTia.ViewModels
                 MoonBoardConfigurationId = App.MyMoonboard.MoonBoardConfigurationId,
                 HardestMoonBoardProblem = SelectedMaxMoonBoardProblem.IsNull() ? 0 : SelectedMaxMoonBoardProblem.ApiId,
                 HardestMoonBoardProblemDate = SelectedMaxMoonBoardProblem?.LogbookDateClimbed,
-                MaxProblem = new AssessmentProblemView { DateClimbed = DateTime.Now, AssessmentProblemType = AssessmentProblemType.MaxmoonboardProblem },
-                RepetitionProblem = new AssessmentProblemView { DateClimbed = DateTime.Now, AssessmentProblemType = AssessmentProblemType.RepetitionsMaxmoonboardProblem },
+                MaxProblem = new AssessmentProblemView { DateClimbed = DateTime.Now, AssessmentProblemType = AssessmentProblemType.MaximumProblem },
+                RepetitionProblem = new AssessmentProblemView { DateClimbed = DateTime.Now, AssessmentProblemType = AssessmentProblemType.RepetitionProblem },
                 StrengthToWeightRatio = "0%"
             };
         }
@@ -1015,7 +1015,7 @@ namespace IxdeTia.ViewModels
             CanGoback = true;
             CanGoforward = true;
             GetProblemForReps();
-            CurrentStepView = new AssessmentPracticeReps { BindingContext = this };
+            CurrentStepView = new AssessmentProblemReps { BindingContext = this };
             SummaryTitle = "Practice Problem";
         }
 
@@ -1108,7 +1108,7 @@ namespace IxdeTia.ViewModels
                     ProblemId = view.ApiId,
                     ProblemType = view.ProblemType,
                     DateClimbed = DateTime.Now,
-                    AssessmentProblemType = AssessmentProblemType.RepetitionsMaxmoonboardProblem
+                    AssessmentProblemType = AssessmentProblemType.RepetitionProblem
                 };
 
                 SummaryTitle = TextResources.TitleAssessmentReps;
@@ -1137,7 +1137,7 @@ namespace IxdeTia.ViewModels
                     if (AssessmentResult.IsNull())
                     {
                         response = await RestApi.Instance.AddMoonBoardAssessmentAsync(Assessment);
-                        if (response.IsNotNull() && response.Status == ApiStatus.Success)
+                        if (response.IsNotNull() && response.Status == ApiStatus.Ok)
                         {
                             // The result must be stored before the charts are built.
                             // SaveAssessmentResults also copies the server ids onto the local
@@ -1340,12 +1340,12 @@ namespace IxdeTia.ViewModels
                     ProblemId = view.ApiId,
                     ProblemType = view.ProblemType,
                     DateClimbed = DateTime.Now,
-                    AssessmentProblemType = step == AssessmentStage.MaxProblem ? AssessmentProblemType.MaxmoonboardProblem : AssessmentProblemType.FirstAntimoonboardProblem
+                    AssessmentProblemType = step == AssessmentStage.MaxProblem ? AssessmentProblemType.MaximumProblem : AssessmentProblemType.AnitMaximumProblem
                 };
 
                 Assessment.MaxProblem = CurrentAssessmentProblem;
 
-                ReAssignProblemToCurrent(Assessment.MaxProblem, AssessmentProblemType.MaxmoonboardProblem);
+                ReAssignProblemToCurrent(Assessment.MaxProblem, AssessmentProblemType.MaximumProblem);
             }
 
             // The board only draws what is assigned to NewProblem, so this must follow
@@ -1448,14 +1448,14 @@ namespace IxdeTia.ViewModels
 
                     Assessment.MaxProblem = CurrentAssessmentProblem;
 
-                    SaveCurrentAssessmentProblem(AssessmentProblemType.MaxmoonboardProblem);
+                    SaveCurrentAssessmentProblem(AssessmentProblemType.MaximumProblem);
                     break;
 
                 case AssessmentStage.RepsProblem:
 
                     Assessment.RepetitionProblem = CurrentAssessmentProblem;
 
-                    SaveCurrentAssessmentProblem(AssessmentProblemType.RepetitionsMaxmoonboardProblem);
+                    SaveCurrentAssessmentProblem(AssessmentProblemType.RepetitionProblem);
                     break;
             }
         }
@@ -1476,7 +1476,7 @@ namespace IxdeTia.ViewModels
             App.Workunit.BaseRepository<Assessment>().Update(entity);
 
             // update assessmentproblems with ApiIds
-            var assessmentProblem = App.Workunit.BaseRepository<AssessmentProblem>().First(it => it.AssessmentId == Assessment.Id && it.AssessmentProblemType == AssessmentProblemType.MaxmoonboardProblem);
+            var assessmentProblem = App.Workunit.BaseRepository<AssessmentProblem>().First(it => it.AssessmentId == Assessment.Id && it.AssessmentProblemType == AssessmentProblemType.MaximumProblem);
 
             if (assessmentProblem.IsNotNull())
             {
@@ -1484,7 +1484,7 @@ namespace IxdeTia.ViewModels
                 App.Workunit.BaseRepository<AssessmentProblem>().Update(assessmentProblem);
             }
 
-            assessmentProblem = App.Workunit.BaseRepository<AssessmentProblem>().First(it => it.AssessmentId == Assessment.Id && it.AssessmentProblemType == AssessmentProblemType.RepetitionsMaxmoonboardProblem);
+            assessmentProblem = App.Workunit.BaseRepository<AssessmentProblem>().First(it => it.AssessmentId == Assessment.Id && it.AssessmentProblemType == AssessmentProblemType.RepetitionProblem);
 
             if (assessmentProblem.IsNotNull())
             {

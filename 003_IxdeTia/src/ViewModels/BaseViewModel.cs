@@ -9,9 +9,7 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Views;
-using IxdeTia.Interfaces;
 using IxdeTia.Pages.MasterMenus;
-using IxdeTia.ViewModels.Events;
 using GalaSoft.MvvmLight;
 using IxdeTia.DataSources;
 using AlphaChiTech.Virtualization;
@@ -24,7 +22,7 @@ using IxdeTia.Data.Entities;
 using IxdeTia.DataViews;
 using IxdeTia.Shared;
 using IxdeTia.Shared.Views;
-using BluetoothLE;
+using static IxdeTia.BluetoothLE;
 using System.Collections.ObjectModel;
 
 namespace IxdeTia.ViewModels
@@ -271,7 +269,7 @@ namespace IxdeTia.ViewModels
 		{
 			get 
 			{
-				return CountryView.All;
+				return DataViews.CountryView.All;
 			}
 		}
 
@@ -1220,7 +1218,7 @@ namespace IxdeTia.ViewModels
 				                   "Yes", "No", action);
 			});
 		}
-		public void ShowMessage(string message, Action action = null)
+		public void ShowMessage(string message, System.Action action = null)
 		{
 			Device.BeginInvokeOnMainThread(async () =>
 			{
@@ -1237,7 +1235,7 @@ namespace IxdeTia.ViewModels
                                                        view.Name, view.Holdsetup.Description, 
 				                                       App.MyMoonboard.Holdsetup.Description), 
                                          TextResources.AppDialogTitle, 
-				                         "OK");
+				                         "OK", null);
 			});
         }
 
@@ -1247,7 +1245,7 @@ namespace IxdeTia.ViewModels
 			{
 				await dialog.ShowMessage(TextResources.UnknownProblemErrorMessage, 
                                          TextResources.AppDialogTitle, 
-				                         "OK");
+				                         "OK", null);
 			});
 		}
 
@@ -1257,7 +1255,7 @@ namespace IxdeTia.ViewModels
 			{
 				await dialog.ShowMessage(TextResources.MessageNoConnection, 
                                          TextResources.AppDialogTitle, 
-				                         "OK");
+				                         "OK", null);
 			});
 		}
 
@@ -1267,7 +1265,7 @@ namespace IxdeTia.ViewModels
             {
 				await dialog.ShowMessage(TextResources.AlertInvalidOneOrMoreFields,
 				                   TextResources.AppDialogTitle,
-				                   "OK");
+				                   "OK", null);
 			});
 		}
 
@@ -1808,7 +1806,7 @@ namespace IxdeTia.ViewModels
                                              {
                                                  var r = await RestApi.Instance.RemoveMyProblemAsync(view);
 
-                                                 if (r != null && r.Status == ApiStatus.Success)
+                                                 if (r != null && r.Status == ApiStatus.Ok)
                                                  {
                                                      DeleteMyProblem(view);
                                                      ShowMessage(r.Message);

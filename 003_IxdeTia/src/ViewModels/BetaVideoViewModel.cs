@@ -10,14 +10,11 @@ namespace IxdeTia.ViewModels
     using GalaSoft.MvvmLight.Command;
     using GalaSoft.MvvmLight.Views;
     using Helpers;
-    using Services;
     using Shared;
-    using Shared.Enums;
     using Shared.Views;
     using System;
     using System.Text.RegularExpressions;
     using System.Windows.Input;
-    using Views;
     using ViewSources;
     using Xamarin.Forms;
 
@@ -171,7 +168,7 @@ namespace IxdeTia.ViewModels
                                         // its local id.
                                         BetaVideo.ProblemApiId = CurrentProblem.ApiId;
                                         var response = await RestApi.Instance.AddMoonboardBetaVideoAsync(BetaVideo);
-                                        if (response.Status == ApiStatus.Failed)
+                                        if (response.Status == ApiStatus.Error)
                                         {
                                             if (response.Message.IsNotEmpty())
                                                 ShowMessage(response.Message);
@@ -179,7 +176,7 @@ namespace IxdeTia.ViewModels
                                                 ShowMessage(TextResources.MessageAddBetaVideoError);
                                             ShowProgressOnUIThread(false);
                                         }
-                                        else if (response.Status != ApiStatus.Failed)
+                                        else if (response.Status != ApiStatus.Error)
                                         {
                                             var problem = App.Workunit.ProblemRepository.FindBySql("select * from problem where apiid = ?", CurrentProblem.ApiId);
                                             if (problem.IsNotNull())

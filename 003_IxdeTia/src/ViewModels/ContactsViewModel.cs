@@ -6,7 +6,6 @@ using IxdeTia.Data.Entities;
 using IxdeTia.DataViews;
 using IxdeTia.Extensions;
 using IxdeTia.Helpers;
-using IxdeTia.Messages;
 using IxdeTia.Shared;
 using IxdeTia.Shared.Extensions;
 using IxdeTia.Shared.Views;
@@ -365,7 +364,7 @@ namespace IxdeTia.ViewModels
                             {
                                 IsUpdating = true;
                                 ApiResponse response = await RestApi.Instance.BlockContactAsync(new AddContactView { ContactId = view.UserId }).ConfigureAwait(false);
-                                if (response != null && response.Status == ApiStatus.Success)
+                                if (response != null && response.Status == ApiStatus.Ok)
                                 {
                                     switch (GetGroupType(view))
                                     {
@@ -439,7 +438,7 @@ namespace IxdeTia.ViewModels
                             {
                                 IsUpdating = true;
                                 ApiResponse response = await RestApi.Instance.ApproveContactAsync(new AddContactView { ContactId = view.UserId }).ConfigureAwait(false);
-                                if (response != null && response.Status == ApiStatus.Success)
+                                if (response != null && response.Status == ApiStatus.Ok)
                                 {
                                     switch (GetGroupType(view))
                                     {
@@ -532,7 +531,7 @@ namespace IxdeTia.ViewModels
                 IsUpdating = true;
 
                 ApiResponse response = await RestApi.Instance.RemoveContactAsync(new AddContactView { ContactId = view.UserId }).ConfigureAwait(false);
-                if (response != null && response.Status == ApiStatus.Success)
+                if (response != null && response.Status == ApiStatus.Ok)
                 {
                     RemoveContactViewFromGroup(groups, view);
 
@@ -586,13 +585,13 @@ namespace IxdeTia.ViewModels
                             {
                                 IsBusy = true;
                                 ApiResponse response = await RestApi.Instance.SendContactRequestAsync(new AddContactView { ContactId = view.Id }).ConfigureAwait(false);
-                                if (response != null && response.Status == ApiStatus.Success)
+                                if (response != null && response.Status == ApiStatus.Ok)
                                 {
                                     // The new row is stored with Requested status, which the
                                     // pending list's database filter includes, so the sent request
                                     // appears under Pending and the user is removed from the
                                     // search results.
-                                    ContactView temp = ContactView.FromEntity(UpdateMoonBoardUserDB(view, ContactStatus.Requested));
+                                    ContactView temp = ContactView.FromEntity(UpdateMoonBoardUserDB(view, ContactStatus.RequestSent));
                                     AddContactViewToGroup(MoonBoardPendingContactGroups, temp);
                                     RemoveFromExpandableGroup(MoonBoardUserGroups, view);
                                     // The server's timestamp is used as a sync mark only when none
@@ -862,7 +861,7 @@ namespace IxdeTia.ViewModels
             return GroupType.None;
         }
 
-        private MoonBoardUser UpdateMoonBoardUserDB(MoonBoardUserView view, ContactStatus status = ContactStatus.Requested)
+        private MoonBoardUser UpdateMoonBoardUserDB(MoonBoardUserView view, ContactStatus status = ContactStatus.RequestSent)
         {
             var user = App.Workunit.ContactRepository.First(it => it.UserId == view.Id);
             // A Blocked status caused by another user's action, where ActionByMoonId is not the
@@ -948,7 +947,7 @@ namespace IxdeTia.ViewModels
                 if (moonBoardPendingContactGroups.IsNull())
                 {
                     moonBoardPendingContactGroups = new ObservableCollection<MoonBoardContactGroup>();
-                    NoPendingMoonBoardContacts = RefreshMoonBoardContactsFromDb(it => it.Status == ContactStatus.Pending || it.Status == ContactStatus.Requested, MoonBoardPendingContactGroups);
+                    NoPendingMoonBoardContacts = RefreshMoonBoardContactsFromDb(it => it.Status == ContactStatus.Pending || it.Status == ContactStatus.RequestSent, MoonBoardPendingContactGroups);
                 }
 
                 return moonBoardPendingContactGroups;
@@ -994,7 +993,7 @@ namespace IxdeTia.ViewModels
         public bool RefreshMoonBoardContactsFromDb(System.Linq.Expressions.Expression<Func<MoonBoardUser, bool>> filter, ObservableCollection<MoonBoardContactGroup> moonBoardContactGroups)
         {
             moonBoardContactGroups.Clear();
-            var orderedGroup = from it in App.Workunit.ContactRepository.Get(filter)
+            var orderedGroup = from it in App.Workunit.ContactRepository.Get<MoonBoardUser>(filter)
                                orderby it.Lastname, it.Firstname
                                group it by it.Lastname.FirstCharacter() into grp
                                select grp;

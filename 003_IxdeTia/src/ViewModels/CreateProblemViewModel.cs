@@ -112,10 +112,10 @@ namespace IxdeTia.ViewModels {
         private void BeginNewProblem() {
             // reset first start move.
             MoonboardSystem.Locations
-                .Where(l => l.IsStart && l.Type != MoveType.Starting)
+                .Where(l => l.IsStart && l.Type != MoveType.Start)
                 .ForEach(l => {
                     l.Led.Color = MoonboardSystem.StartColor;
-                    l.Type = MoveType.Starting;
+                    l.Type = MoveType.Start;
                 });
 
             StartNewProblem();
@@ -257,9 +257,9 @@ namespace IxdeTia.ViewModels {
 
         private async Task PushProblemAsync(Action<bool> action, string futherActionMessage, bool isUpdate, bool myProblem = false, bool isPublishing=false) {
             // Duplicates are checked before anything is uploaded. Duplicate moves report the other
-            // problem's name, and any other non-Null result reports a duplicate name.
+            // problem's name, and any other non-None result reports a duplicate name.
             ReturnValue<ProblemView, ProblemView.DuplicateType> validate = CurrentProblem.IsDuplicate;
-            if (validate.Value == ProblemView.DuplicateType.Null) {
+            if (validate.Value == ProblemView.DuplicateType.None) {
                 try {
                     ProgressMessage = ((isUpdate) ? "Updating problem" : "Adding problem") + "...";
                     ShowProgress = true;

@@ -358,7 +358,7 @@ namespace IxdeTia.ViewModels
                                     {
                                         App.MoonboardSystem.BeginReloadMoonBoardBackdrop();
                                         //Update the display of the MoonBoard background
-                                        RaisePropertyChanged(nameof(Holdsetup));
+                                        RaisePropertyChanged(nameof(SelectedHoldsetup));
                                     }
                                     NavigateBack();
                                 }
@@ -449,7 +449,7 @@ namespace IxdeTia.ViewModels
                     {
                         App.MoonboardSystem.BeginReloadMoonBoardBackdrop();
                         //Update the display of the MoonBoard background
-                        RaisePropertyChanged(nameof(Holdsetup));
+                        RaisePropertyChanged(nameof(SelectedHoldsetup));
                     }
                 }
                 ShowProgress = false;

@@ -591,7 +591,7 @@ namespace IxdeTia.ViewModels
             {
                 if (logbookDatesClimbed.IsNull())
                 {
-                    logbookDatesClimbed = new VirtualizingObservableCollection<LogbookSummaryView>(new Virtualization.Pageing.PaginationManager<LogbookSummaryView>(new LogbookDateViewSource()));
+                    logbookDatesClimbed = new VirtualizingObservableCollection<LogbookSummaryView>(new AlphaChiTech.Virtualization.Pageing.PaginationManager<LogbookSummaryView>(new LogbookDateViewSource()));
                 }
 
                 return logbookDatesClimbed;
@@ -767,7 +767,7 @@ namespace IxdeTia.ViewModels
                 // is therefore populated as soon as the view binds to this list.
                 if (logbookOverview.IsNull())
                 {
-                    logbookOverview = new VirtualizingObservableCollection<LogbookSummaryView>(new Virtualization.Pageing.PaginationManager<LogbookSummaryView>(new LogbookSummaryViewSource()));
+                    logbookOverview = new VirtualizingObservableCollection<LogbookSummaryView>(new AlphaChiTech.Virtualization.Pageing.PaginationManager<LogbookSummaryView>(new LogbookSummaryViewSource()));
                     CreateLogbookCache();
                 }
 
@@ -827,7 +827,7 @@ namespace IxdeTia.ViewModels
                                 // any other result the local logbook is left as it was.
                                 var result = await RestApi.Instance.RemoveProblemFromLogbookAsync(view);
 
-                                if (result != null && result.Status == ApiStatus.OK)
+                                if (result != null && result.Status == ApiStatus.Ok)
                                 {
                                     App.Workunit.LogbookRepository.DeleteByApiId(view.ApiId);
                                     App.Settings.SetLogbookLastInsertedDate();
@@ -889,7 +889,7 @@ namespace IxdeTia.ViewModels
                             {
                                 var result = await RestApi.Instance.RemoveLogbookEntryAsync(view.DateClimbed);
 
-                                if (result != null && result.Status == ApiStatus.OK)
+                                if (result != null && result.Status == ApiStatus.Ok)
                                 {
                                     // Removes every local entry on that date, matching the server
                                     // call that removes by date.
@@ -1090,7 +1090,7 @@ namespace IxdeTia.ViewModels
 
                         // If the board screen is the page underneath and its view model is not
                         // loaded, the app goes back to it instead of pushing a new page.
-                        if (!App.IsLoaded<MoonboardViewModel>() && PreviousPage.GetType() == typeof(Moonboard))
+                        if (!App.IsLoaded<MoonboardViewModel>() && PreviousPage.GetType() == typeof(Pages.Moonboard))
                         {
                             NavigateBack();
                         }

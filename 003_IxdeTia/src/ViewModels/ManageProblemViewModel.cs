@@ -7,7 +7,6 @@ using IxdeTia.DataViews;
 using Xamarin.Forms;
 using IxdeTia.Shared;
 using IxdeTia.Data.Entities;
-using IxdeTia.Controllers;
 
 namespace IxdeTia.ViewModels
 {
@@ -43,7 +42,7 @@ namespace IxdeTia.ViewModels
                                         // On a failed save the handler returns early. The finally
                                         // block below clears the progress indicator again, so
                                         // clearing it here is repeated work.
-                                        if (response.Status == ApiStatus.Failed)
+                                        if (response.Status == ApiStatus.Error)
                                         {
                                             if (response.Message.IsNotEmpty())
                                                 ShowMessage(response.Message);
@@ -95,7 +94,7 @@ namespace IxdeTia.ViewModels
                                         // from the refreshed data the next time it is used.
                                         App.Locator.Moonboard.CurrentProblemList.Clear();
 
-                                        if (response.Status != ApiStatus.Failed)
+                                        if (response.Status != ApiStatus.Error)
                                             ShowMessage(TextResources.MessageUpdatedProblemSuccess + " " + CurrentProblem.Name);
                                     }
                                     else

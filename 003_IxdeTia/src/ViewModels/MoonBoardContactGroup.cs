@@ -4,7 +4,6 @@ namespace IxdeTia.ViewModels
     using Extensions;
     using Helpers;
     using Shared;
-    using Shared.Enums;
 
     /// <summary>
     /// Expandable group of contacts in the grouped contact list.

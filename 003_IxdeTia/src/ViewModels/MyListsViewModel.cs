@@ -3,9 +3,7 @@ using IxdeTia.DataSources;
 using IxdeTia.DataViews;
 using IxdeTia.Extensions;
 using IxdeTia.Shared;
-using IxdeTia.Shared.Validation;
 using IxdeTia.Shared.Views;
-using IxdeTia.Views.Pages;
 using Xamarin.Forms;
 using GalaSoft.MvvmLight.Command;
 using System;
@@ -717,7 +715,7 @@ namespace IxdeTia.ViewModels
 
                                 Device.BeginInvokeOnMainThread(async () =>
                                 {
-                                    view.State = State.Modified;
+                                    view.State = State.Updated;
                                     view.Update();
 
                                     if (App.IsConnected)
@@ -792,7 +790,7 @@ namespace IxdeTia.ViewModels
                                     // state is saved, so the list row and its problems agree.
                                     App.Workunit.MyListRepository.DeleteProblems(view.Id);
 
-                                    view.State = isBookmarked ? State.Modified : State.Deleted;
+                                    view.State = isBookmarked ? State.Updated : State.Deleted;
                                     view.Clear();
                                     view.Update();
 
@@ -895,7 +893,7 @@ namespace IxdeTia.ViewModels
                     {
                         // The list is marked modified and saved before the problem is removed from
                         // it; the push below relies on that modified state.
-                        pv.MyList.State = State.Modified;
+                        pv.MyList.State = State.Updated;
                         pv.MyList.Update();
                         pv.MyList.RemoveProblem(pv);
 

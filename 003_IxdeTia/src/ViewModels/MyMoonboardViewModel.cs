@@ -9,9 +9,6 @@ using IxdeTia.DataViews;
 using IxdeTia.Extensions;
 using IxdeTia.Shared;
 using IxdeTia.Shared.Extensions;
-using IxdeTia.Shared.Validation;
-using IxdeTia.Views.Pages;
-using IxdeTia.Services;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 

@@ -113,16 +113,16 @@ namespace IxdeTia.ViewModels
                             // no message here.
                             ShowHUD = false;
 
-                            if (response.Status == ApiStatus.ok)
+                            if (response.Status == ApiStatus.Ok)
                             {
                                 if (MyProfileForMoonBoardMasters)
                                 {
                                     // If Moonboard is already in the stack the page goes back to
                                     // it instead of pushing a second copy. In both cases the
                                     // profile page is then removed from the stack.
-                                    if (App.AppNavigationService.PageInStack(typeof(Moonboard)))
+                                    if (App.AppNavigationService.PageInStack(typeof(Pages.Moonboard)))
                                     {
-                                        await NavigateBackTo(typeof(Moonboard), 1);
+                                        await NavigateBackTo(typeof(Pages.Moonboard), 1);
                                     }
                                     else
                                     {
@@ -288,7 +288,7 @@ namespace IxdeTia.ViewModels
                         var myProfile = new MyProfileView { AgreeTerms = true };
                         var response = await RestApi.Instance.UpdateMyProfilePrivacyAsync(myProfile);
 
-                        if (response.Status == ApiStatus.ok)
+                        if (response.Status == ApiStatus.Ok)
                         {
                             // The local setting is saved only after the server accepts, so a
                             // failed call leaves the terms unaccepted on the device.

@@ -432,11 +432,11 @@ namespace IxdeTia.ViewModels
                 {
                     // Excluding repeats is refused while the Ascents filter or a logbook filter is
                     // active. Showing ascents while hiding your repeats gives nothing to list.
-                    if ((FilteredBy == Filter.Ascents || logbookFilter.IsNotEmpty()) && value)
+                    if ((FilteredBy == Filter.Logbook || logbookFilter.IsNotEmpty()) && value)
                     {
                         ShowMessage(TextResources.MessageAddExcludeAscentsError);
                     }
-                    else if (FilteredBy == Filter.SetBy && value)
+                    else if (FilteredBy == Filter.SetbyMe && value)
                     {
                         ShowMessage(string.Format(TextResources.MessageExcludeRepeatsError, "Set by Me",
                                                   "Exclude My Repeats"));
@@ -667,7 +667,7 @@ namespace IxdeTia.ViewModels
                         case Filter.Setters:
                             await ApplyFilterBySetterAsync(SetterView.FromUserId(menuAction.Item.SetbyId));
                             break;
-                        case Filter.User:
+                        case Filter.Profile:
                             UserProfileCommand.Execute(new MoonBoardUserView { Id = menuAction.Item.SetbyId });
                             break;
                         case Filter.GradeExact:
@@ -711,7 +711,7 @@ namespace IxdeTia.ViewModels
                                 App.Workunit.MyListRepository.DeleteProblems(BookmarkedList.Id);
                                 // Marked Pending and saved so the next push to the service sends
                                 // the emptied list.
-                                BookmarkedList.State = State.Pending;
+                                BookmarkedList.State = State.Updated;
                                 BookmarkedList.Update();
                                 CurrentProblemList.Clear();
                                 // If the shown problem was this view, it is dropped so the board
@@ -751,7 +751,7 @@ namespace IxdeTia.ViewModels
                     {
                         // Marked Pending before the problem is removed, so the list is flagged for
                         // sync along with the change.
-                        BookmarkedList.State = State.Pending;
+                        BookmarkedList.State = State.Updated;
                         BookmarkedList.Update();
                         BookmarkedList.RemoveProblem(view);
                         CurrentProblemList.Clear();
@@ -877,7 +877,7 @@ namespace IxdeTia.ViewModels
                     {
                         // While filtering by Set By Me the setter is fixed, so a setter search is
                         // ignored.
-                        if (FilteredBy != Filter.SetBy)
+                        if (FilteredBy != Filter.SetbyMe)
                         {
                             try
                             {
@@ -918,7 +918,7 @@ namespace IxdeTia.ViewModels
                 {
                     // Same Set By Me guard as the query. It also does nothing when there is no
                     // query or setter to reset.
-                    if (FilteredBy != Filter.SetBy)
+                    if (FilteredBy != Filter.SetbyMe)
                     {
                         if (DataSource.LastSetterQuery.IsNotEmpty() || DataSource.Setby.IsNotNull())
                         {
@@ -1322,7 +1322,7 @@ namespace IxdeTia.ViewModels
                     // already in the list.
                     if (!BookmarkedList.AddProblem(CurrentProblem))
                     {
-                        BookmarkedList.State = State.Pending;
+                        BookmarkedList.State = State.Updated;
                         BookmarkedList.Update();
                         if (App.IsLoaded<MyListsViewModel>())
                         {
@@ -1377,8 +1377,8 @@ namespace IxdeTia.ViewModels
                     var shouldNavigate = true;
                     switch (e)
                     {
-                        case ChangeProblemRequest.Back:
-                            // Back moves forward in the list and Next moves back. Both clamp at
+                        case ChangeProblemRequest.Previous:
+                            // Previous moves forward in the list and Next moves back. Both clamp at
                             // the ends and then skip navigating, so a swipe past either end stays
                             // on the end problem.
                             ProblemIndex++;
@@ -1465,11 +1465,11 @@ namespace IxdeTia.ViewModels
                         FilteredBy = filter;
                         // Leaving Set By Me drops the forced setter. Entering it fixes the setter
                         // to the logged-in climber and clears any setter search.
-                        if (originalFilter == Filter.SetBy && originalFilter != FilteredBy)
+                        if (originalFilter == Filter.SetbyMe && originalFilter != FilteredBy)
                         {
                             DataSource.Setby = null;
                         }
-                        else if (filter == Filter.SetBy)
+                        else if (filter == Filter.SetbyMe)
                         {
                             DataSource.Setby = SetterView.FromUserId(App.Climber.UserId);
                             SetterQuery = null;
@@ -1477,12 +1477,12 @@ namespace IxdeTia.ViewModels
 
                         // Ascents and Exclude My Repeats cannot both be on. Choosing Ascents turns
                         // exclusion off on the data source.
-                        if (filter == Filter.Ascents && DataSource.ExcludeMyRepeats)
+                        if (filter == Filter.Logbook && DataSource.ExcludeMyRepeats)
                         {
                             DataSource.ExcludeMyRepeats = false;
                         }
 
-                        if (filter == Filter.Off && originalFilter == Filter.SetBy)
+                        if (filter == Filter.None && originalFilter == Filter.SetbyMe)
                         {
                             SetterQuery = null;
                         }
@@ -1568,8 +1568,8 @@ namespace IxdeTia.ViewModels
         public void ResetFiltersAndSortToDefault()
         {
             DataSource.Setby = null;
-            SortedBy = Sort.DateSet;
-            FilteredBy = Filter.Off;
+            SortedBy = Sort.Newest;
+            FilteredBy = Filter.None;
             DataSource.LowGrade = 0;
             DataSource.HighGrade = GradeView.All.Count - 1;
         }
@@ -1594,8 +1594,8 @@ namespace IxdeTia.ViewModels
             }
             else
             {
-                SortedBy = Sort.DateSet;
-                FilteredBy = Filter.Off;
+                SortedBy = Sort.Newest;
+                FilteredBy = Filter.None;
             }
         }
 

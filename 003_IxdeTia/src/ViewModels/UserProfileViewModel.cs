@@ -10,7 +10,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Microsoft.AppCenter.Analytics;
 using System;
-using IxdeTia.Views.Template;
 using IxdeTia.Pages;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
@@ -154,7 +153,7 @@ namespace IxdeTia.ViewModels
 						{
 							// MissingHoldsets is read after CanDisplayProblem has returned false,
 							// and the message pairs it with the user's own holdsetup.
-							ShowMessage(string.Format(Resources.TextResources.MessageLogbookHoldsetError, string.Join(", ", MissingHoldsets.Select(it => it)), App.MyMoonboard.Holdsetup.Description));
+							ShowMessage(string.Format(TextResources.MessageLogbookHoldsetError, string.Join(", ", MissingHoldsets.Select(it => it)), App.MyMoonboard.Holdsetup.Description));
 						}
 					}
 					else
@@ -205,14 +204,14 @@ namespace IxdeTia.ViewModels
 
                             // When the board page is directly below and its view model is not
                             // loaded, going back reuses that page instead of pushing a new one.
-                            if (!App.IsLoaded<MoonboardViewModel>() && PreviousPage.GetType() == typeof(Moonboard))
+                            if (!App.IsLoaded<MoonboardViewModel>() && PreviousPage.GetType() == typeof(Pages.Moonboard))
                                 NavigateBack();
                             else
                                 await NavigateToAsync(NavigationPages.Moonboard).ConfigureAwait(false);
                         }
                         else
                         {
-                            ShowMessage(string.Format(Resources.TextResources.MessageLogbookHoldsetError, string.Join(", ", MissingHoldsets.Select(it => it)), App.MyMoonboard.Holdsetup.Description));
+                            ShowMessage(string.Format(TextResources.MessageLogbookHoldsetError, string.Join(", ", MissingHoldsets.Select(it => it)), App.MyMoonboard.Holdsetup.Description));
                         }
                     }
                     else
@@ -267,7 +266,7 @@ namespace IxdeTia.ViewModels
                     if (UserProfile.IsNull())
                     {
                         HasError = true;
-                        ErrorMessage = Resources.TextResources.MessageNoUserProfileFound;
+                        ErrorMessage = TextResources.MessageNoUserProfileFound;
                         return;
                     }
 
@@ -282,7 +281,7 @@ namespace IxdeTia.ViewModels
 
                     // The returned image path is relative; the site root is prepended. A second
                     // run on the same object would prefix it twice.
-                    UserProfile.ImageUrl = Resources.TextResources.MoonWebSiteRoot + UserProfile.ImageUrl;
+                    UserProfile.ImageUrl = TextResources.MoonWebSiteRoot + UserProfile.ImageUrl;
 
                     if (UserHasLogbookSummary)
                     {
@@ -297,7 +296,7 @@ namespace IxdeTia.ViewModels
                 else
                 {
                     HasError = true;
-                    ErrorMessage = Resources.TextResources.MessageNoConnection;
+                    ErrorMessage = TextResources.MessageNoConnection;
                 }
             }
             finally

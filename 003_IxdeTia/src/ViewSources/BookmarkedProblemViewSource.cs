@@ -43,7 +43,7 @@ namespace IxdeTia.ViewSources
         /// </summary>
         public BookmarkedProblemViewSource()
         {
-            BookmarkedProblemDataSource.Instance.CurrentFilterState = FilterState.Bookmarks;
+            BookmarkedProblemDataSource.Instance.CurrentFilterState = FilterState.Bookmarked;
         }
 
         public bool Contains(ProblemView item)

@@ -43,7 +43,7 @@ namespace IxdeTia.ViewSources
         /// </summary>
         public ProblemViewSource()
         {
-            ProblemsDataSource.Instance.CurrentFilterState = FilterState.Moonboard;
+            ProblemsDataSource.Instance.CurrentFilterState = FilterState.Problems;
         }
 
         public bool Contains(ProblemView item)

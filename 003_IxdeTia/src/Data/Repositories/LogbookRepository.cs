@@ -62,7 +62,7 @@ namespace IxdeTia.Data.Repositories
             Entities.Problem problem = Context.FindWithQuery<Entities.Problem>($"select p.* from problem p inner join logbookentry le on p.apiid = le.problemid where p.setupid = {App.MyMoonboard.Holdsetup.Id} and p.moonboardconfigurationid = {App.MyMoonboard.MoonBoardConfigurationId} and p.isbenchmark = 1 order by grade desc limit 1");
             if (problem.IsNotNull())
             {
-                ProblemView view = ProblemView.FromEntity(problem, includeMoves: false, includeHolds: true);
+                ProblemView view = ProblemView.FromEntity(problem, convertToVGrade: false, includeLogbook: true);
                 LogbookEntry lgbe = App.Workunit.Context.FindWithQuery<LogbookEntry>("select * from logbookentry where problemid = ? order by dateclimbed asc limit 1", problem.ApiId);
                 // When the first entry is a project, the date shown is that of the first send. If
                 // the problem was never sent, the project date is kept.

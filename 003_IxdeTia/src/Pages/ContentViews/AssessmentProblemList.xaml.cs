@@ -1,4 +1,3 @@
-using IxdeTia.Shared.Models.Problems.Assessment;
 using IxdeTia.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

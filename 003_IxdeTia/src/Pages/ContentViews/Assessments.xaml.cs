@@ -1,8 +1,6 @@
 using IxdeTia.Convertors;
 using IxdeTia.ViewModels;
 using IxdeTia.UI;
-using IxdeTia.Util;
-using IxdeTia.ViewModels.Dialogs;
 using Syncfusion.SfPicker.XForms;
 using IxdeTia.Shared;
 using Xamarin.Forms;

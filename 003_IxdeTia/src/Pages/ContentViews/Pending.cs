@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using IxdeTia.Constants;
-using IxdeTia.Utils;
 
 namespace IxdeTia.Pages.ContentViews
 {

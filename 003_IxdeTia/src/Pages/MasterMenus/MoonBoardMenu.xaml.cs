@@ -25,7 +25,7 @@ namespace IxdeTia.Pages.MasterMenus
         protected override void CreateMenu()
         {
 
-            var group = new ExpandableCollection<MenuItem>
+            var group = new ExpandableCollection<Masters.MenuItem>
             {
                 GroupName = "MOONBOARD"
             };
@@ -43,7 +43,7 @@ namespace IxdeTia.Pages.MasterMenus
 
             MenuGroups.Add(group);
 
-            group = new ExpandableCollection<MenuItem>
+            group = new ExpandableCollection<Masters.MenuItem>
             {
                 GroupName = "LOGBOOK"
             };
@@ -56,7 +56,7 @@ namespace IxdeTia.Pages.MasterMenus
             MenuGroups.Add(group);
 
 
-            group = new ExpandableCollection<MenuItem>
+            group = new ExpandableCollection<Masters.MenuItem>
             {
                 GroupName = "MY LISTS"
             };
@@ -70,7 +70,7 @@ namespace IxdeTia.Pages.MasterMenus
             MenuGroups.Add(group);
 
 
-            group = new ExpandableCollection<MenuItem>
+            group = new ExpandableCollection<Masters.MenuItem>
             {
                 GroupName = "SHARING"
             };
@@ -85,7 +85,7 @@ namespace IxdeTia.Pages.MasterMenus
           
 
 
-            group = new ExpandableCollection<MenuItem>
+            group = new ExpandableCollection<Masters.MenuItem>
             {
                 GroupName = "SETTINGS"
             };
@@ -97,7 +97,7 @@ namespace IxdeTia.Pages.MasterMenus
             MenuGroups.Add(group);
 
 
-            group = new ExpandableCollection<MenuItem>
+            group = new ExpandableCollection<Masters.MenuItem>
             {
                 GroupName = "LINKS"
             };
@@ -110,7 +110,7 @@ namespace IxdeTia.Pages.MasterMenus
             MenuGroups.Add(group);
 
 
-            group = new ExpandableCollection<MenuItem>
+            group = new ExpandableCollection<Masters.MenuItem>
             {
                 GroupName = "ACCOUNT"
             };
