@@ -13,7 +13,7 @@ namespace IxdeTia.Pages
                 MoonLogbookHeaderViewCell cell = new MoonLogbookHeaderViewCell() { StyleId = "logbookDateCell" };
                 // An empty Binding hands the whole list item to the cell rather than one of its
                 // properties.
-                cell.SetBinding(MoonLogbookHeaderViewCell.LogbookProperty, new Binding());
+                cell.SetBinding(MoonLogbookHeaderViewCell.LogbookProperty, new Binding("."));
 
                 var editAction = new MenuItem() { Text = "REMOVE", IsDestructive = true };
                 editAction.SetBinding(MenuItem.CommandProperty, new Binding("DeleteFromLogbookCommand"));
