@@ -17,19 +17,20 @@ namespace IxdeTia.JsonConvertors
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            var type = Nullable.GetUnderlyingType(objectType) ?? objectType;
             switch (reader.TokenType)
             {
                 case JsonToken.Integer:
                 case JsonToken.Float:
-                    return (int)Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
+                    return Convert.ChangeType(Math.Truncate(Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture)), type, CultureInfo.InvariantCulture);
                 case JsonToken.String:
-                    return double.TryParse(((string)reader.Value).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? (int)number : 0;
+                    return Convert.ChangeType(double.TryParse(((string)reader.Value).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? Math.Truncate(number) : 0, type, CultureInfo.InvariantCulture);
                 case JsonToken.Boolean:
-                    return (bool)reader.Value ? 1 : 0;
+                    return Convert.ChangeType((bool)reader.Value ? 1 : 0, type, CultureInfo.InvariantCulture);
                 case JsonToken.Null:
-                    return objectType == typeof(int?) ? (object)null : 0;
+                    return type != objectType ? null : Convert.ChangeType(0, type, CultureInfo.InvariantCulture);
                 default:
-                    throw new JsonSerializationException($"Unexpected token {reader.TokenType} when reading an int.");
+                    throw new JsonSerializationException($"Unexpected token {reader.TokenType} when reading {type.Name}.");
             }
         }
 
@@ -41,7 +42,7 @@ namespace IxdeTia.JsonConvertors
                 return;
             }
 
-            writer.WriteValue((int)value);
+            writer.WriteValue(value);
         }
     }
 }
