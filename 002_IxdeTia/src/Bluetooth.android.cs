@@ -12,9 +12,8 @@ using System.Collections.Generic;
 using Android.Content.Res;
 using Android.Media;
 using System.Linq;
-using IxdeTia.Shared.iBoard;
-using IxdeTia.Utilities;
 
+[assembly: Xamarin.Forms.Dependency(typeof(IxdeTia.Bluetooth))]
 namespace IxdeTia
 {
     [Service(Name = "bluetoothlegatt.BluetoothLeService", Enabled = true)]
@@ -119,7 +118,7 @@ namespace IxdeTia
         public Bluetooth()
         {
             // On devices below API 19 or without BLE, manager and adapter stay null and Services
-            // stays null; Connect reports UnknownBluetooth for that case.
+            // stays null; Connect reports Unsupported for that case.
             if ((int)Build.VERSION.SdkInt >= 19 && MainActivity.AppContext.PackageManager.HasSystemFeature(global::Android.Content.PM.PackageManager.FeatureBluetoothLe))
             {
                 Services = new List<BluetoothService>();
@@ -208,13 +207,13 @@ namespace IxdeTia
             {
                 if (manager.IsNull())
                 {
-                    RaiseStateChanged(BluetoothLE.ConnectionState.UnknownBluetooth);
+                    RaiseStateChanged(BluetoothLE.ConnectionState.Unsupported);
                     return;
                 }
 
                 if (btAdapter.IsNull())
                 {
-                    RaiseStateChanged(BluetoothLE.ConnectionState.UnknownBluetooth);
+                    RaiseStateChanged(BluetoothLE.ConnectionState.Unsupported);
                     return;
                 }
 
@@ -525,7 +524,7 @@ namespace IxdeTia
             // Only InsufficientAuthentication has its own state; every other failure status maps
             // to Unknown.
             if (status == GattStatus.InsufficientAuthentication)
-                state = BluetoothLE.ConnectionState.UnsupportedOsVersion;
+                state = BluetoothLE.ConnectionState.Unsupported;
 
             return state;
         }
@@ -630,9 +629,9 @@ namespace IxdeTia
 
             if (errorCode == ScanFailure.ApplicationRegistrationFailed)
             {
-                // A registration failure is reported as Disconnecting; all other scan errors are
-                // reported as Unknown.
-                state = BluetoothLE.ConnectionState.Disconnecting;
+                // A registration failure is reported as ApplicationRegistrationFailed; all other
+                // scan errors are reported as Unknown.
+                state = BluetoothLE.ConnectionState.ApplicationRegistrationFailed;
             }
             
             blueTooth.RaiseDidFailToConnect(state);

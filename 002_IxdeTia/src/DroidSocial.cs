@@ -6,6 +6,7 @@ using Environment = Android.OS.Environment;
 using Android.OS;
 using Java.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(IxdeTia.DroidSocial))]
 namespace IxdeTia
 {
     /// <summary>

@@ -6,13 +6,10 @@ using Android.Media;
 using Android.OS;
 using Android.Support.V4.App;
 using Android.Widget;
-using IxdeTia.Pages.Menu;
 using IxdeTia.Shared.Views;
-using IxdeTia.Utilities;
-using IxdeTia.Utilities.Model;
-using Org.Json;
 using String = Java.Lang.String;
 
+[assembly: Xamarin.Forms.Dependency(typeof(IxdeTia.Notifications))]
 namespace IxdeTia
 {
     /// <summary>

@@ -5,7 +5,330 @@ namespace IxdeTia {
 	
 	public partial class Resource {
 		
+		public partial class Attribute {
+			
+			public const int colorPrimary = 0x7f03020b;
+			
+			static Attribute() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Attribute() {
+			}
+		}
+		
+		public partial class Drawable {
+			
+			public const int add = 0x7f070000;
+			public const int adddetails = 0x7f070001;
+			public const int addlist = 0x7f070002;
+			public const int addo = 0x7f070003;
+			public const int addtimer = 0x7f070004;
+			public const int addtologbook = 0x7f070005;
+			public const int assessment = 0x7f070006;
+			public const int back = 0x7f070007;
+			public const int benchmark = 0x7f070008;
+			public const int blackStar = 0x7f070009;
+			public const int blocked = 0x7f07000a;
+			public const int bluetooth = 0x7f07000b;
+			public const int bluetoothlarge = 0x7f07000c;
+			public const int buildo = 0x7f07000d;
+			public const int calendar = 0x7f07000e;
+			public const int cancel = 0x7f07000f;
+			public const int cell_item_selected = 0x7f070010;
+			public const int cell_item_unselected = 0x7f070011;
+			public const int circle = 0x7f070012;
+			public const int clearfilter = 0x7f070013;
+			public const int climb = 0x7f070014;
+			public const int climbo = 0x7f070015;
+			public const int close = 0x7f070016;
+			public const int comment = 0x7f070017;
+			public const int complete = 0x7f070018;
+			public const int custom = 0x7f070019;
+			public const int delete = 0x7f07001a;
+			public const int directoryo = 0x7f07001b;
+			public const int downArrow = 0x7f07001c;
+			public const int favourite = 0x7f07001d;
+			public const int filter = 0x7f07001e;
+			public const int first = 0x7f07001f;
+			public const int flash = 0x7f070020;
+			public const int forward = 0x7f070021;
+			public const int goback = 0x7f070022;
+			public const int help = 0x7f070023;
+			public const int holdso = 0x7f070024;
+			public const int homebutton = 0x7f070025;
+			public const int homedeadhang = 0x7f070026;
+			public const int hud_background = 0x7f070027;
+			public const int iBoardBlue = 0x7f070028;
+			public const int itemSelected = 0x7f070029;
+			public const int left = 0x7f07002a;
+			public const int lightson = 0x7f07002b;
+			public const int link = 0x7f07002c;
+			public const int listo = 0x7f07002d;
+			public const int listviewselector = 0x7f07002e;
+			public const int listviewselector_problems = 0x7f07002f;
+			public const int listviewselector_setter = 0x7f070030;
+			public const int listviewselector_settings = 0x7f070031;
+			public const int logbook = 0x7f070032;
+			public const int logbooko = 0x7f070033;
+			public const int logo = 0x7f070034;
+			public const int logouto = 0x7f070035;
+			public const int map = 0x7f070036;
+			public const int masters = 0x7f070037;
+			public const int message = 0x7f070038;
+			public const int minus = 0x7f070039;
+			public const int moon2016 = 0x7f07003a;
+			public const int moonboard = 0x7f07003b;
+			public const int MoonLogo = 0x7f07003c;
+			public const int moonLogo = 0x7f07003d;
+			public const int moonlogoheader = 0x7f07003e;
+			public const int MoonSearchClearSmall = 0x7f07003f;
+			public const int more = 0x7f070040;
+			public const int mylists = 0x7f070041;
+			public const int mymoonboard = 0x7f070042;
+			public const int overflow = 0x7f070043;
+			public const int pending = 0x7f070044;
+			public const int progressimage = 0x7f070045;
+			public const int RangeSliderButton = 0x7f070046;
+			public const int rankingBackground = 0x7f070047;
+			public const int rankingo = 0x7f070048;
+			public const int rating = 0x7f070049;
+			public const int received = 0x7f07004a;
+			public const int refresh = 0x7f07004b;
+			public const int reset = 0x7f07004c;
+			public const int right = 0x7f07004d;
+			public const int round_button_shape = 0x7f07004e;
+			public const int rounded_edittext = 0x7f07004f;
+			public const int search = 0x7f070050;
+			public const int searchproblem = 0x7f070051;
+			public const int setter = 0x7f070052;
+			public const int settingso = 0x7f070053;
+			public const int share = 0x7f070054;
+			public const int sharelink = 0x7f070055;
+			public const int sharelinko = 0x7f070056;
+			public const int sharelist = 0x7f070057;
+			public const int sharelisto = 0x7f070058;
+			public const int sharelogbook = 0x7f070059;
+			public const int shareo = 0x7f07005a;
+			public const int SideDrawer_Menu = 0x7f07005b;
+			public const int slider_menu_container = 0x7f07005c;
+			public const int sort = 0x7f07005d;
+			public const int summary = 0x7f07005e;
+			public const int tick = 0x7f07005f;
+			public const int timer = 0x7f070060;
+			public const int timero = 0x7f070061;
+			public const int toggle = 0x7f070062;
+			public const int transparent = 0x7f070063;
+			public const int transparentStar = 0x7f070064;
+			public const int upArrow = 0x7f070065;
+			public const int usero = 0x7f070066;
+			public const int userso = 0x7f070067;
+			public const int video = 0x7f070068;
+			public const int videoo = 0x7f070069;
+			public const int viewlogbook = 0x7f07006a;
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+		
+		public partial class Id {
+			
+			public const int addButton = 0x7f080000;
+			public const int addGroup = 0x7f080001;
+			public const int addImageButton = 0x7f080002;
+			public const int approvalLayout = 0x7f080003;
+			public const int ascent = 0x7f080004;
+			public const int ascentImage = 0x7f080005;
+			public const int background_shape = 0x7f080006;
+			public const int benchmarkImage = 0x7f080007;
+			public const int cityAndCountry = 0x7f080008;
+			public const int climber = 0x7f080009;
+			public const int comment = 0x7f08000a;
+			public const int configuration = 0x7f08000b;
+			public const int count = 0x7f08000c;
+			public const int date = 0x7f08000d;
+			public const int dateClimbed = 0x7f08000e;
+			public const int deleteButton = 0x7f08000f;
+			public const int deleteImageButton = 0x7f080010;
+			public const int denied = 0x7f080011;
+			public const int description = 0x7f080012;
+			public const int doneView = 0x7f080013;
+			public const int globalRanking = 0x7f080014;
+			public const int grade = 0x7f080015;
+			public const int holdImage = 0x7f080016;
+			public const int holdNumber = 0x7f080017;
+			public const int icon = 0x7f080018;
+			public const int image = 0x7f080019;
+			public const int itemContainer = 0x7f08001a;
+			public const int lblTitleTextView = 0x7f08001b;
+			public const int method = 0x7f08001c;
+			public const int moonBoardImage = 0x7f08001d;
+			public const int moonBoardName = 0x7f08001e;
+			public const int myAddButton = 0x7f08001f;
+			public const int myAddGroup = 0x7f080020;
+			public const int myAscent = 0x7f080021;
+			public const int myRating = 0x7f080022;
+			public const int name = 0x7f080023;
+			public const int nickname = 0x7f080024;
+			public const int numberOfTries = 0x7f080025;
+			public const int pendingDeleteLayout = 0x7f080026;
+			public const int position = 0x7f080027;
+			public const int problemCount = 0x7f080028;
+			public const int problemCountTextView = 0x7f080029;
+			public const int problemWrap = 0x7f08002a;
+			public const int ratingLayout = 0x7f08002b;
+			public const int regradeImage = 0x7f08002c;
+			public const int repeats = 0x7f08002d;
+			public const int rotatedHoldImage = 0x7f08002e;
+			public const int rotateHold = 0x7f08002f;
+			public const int score = 0x7f080030;
+			public const int setby = 0x7f080031;
+			public const int shareImageButton = 0x7f080032;
+			public const int star1 = 0x7f080033;
+			public const int star2 = 0x7f080034;
+			public const int star3 = 0x7f080035;
+			public const int summary = 0x7f080036;
+			public const int text = 0x7f080037;
+			public const int total = 0x7f080038;
+			public const int userStar1 = 0x7f080039;
+			public const int userStar2 = 0x7f08003a;
+			public const int userStar3 = 0x7f08003b;
+			
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			public const int LogbookTableHeader = 0x7f0b0000;
+			public const int LogbookTableItem = 0x7f0b0001;
+			public const int MyListChildViewCell = 0x7f0b0002;
+			public const int MyListHeaderViewCell = 0x7f0b0003;
+			public const int SelectionDialogHeaderViewCell = 0x7f0b0004;
+			public const int SelectionDialogViewCell = 0x7f0b0005;
+			public const int tem_directory = 0x7f0b0006;
+			public const int tem_holdsetup = 0x7f0b0007;
+			public const int tem_logbook = 0x7f0b0008;
+			public const int tem_logbookComment = 0x7f0b0009;
+			public const int tem_logbookDate = 0x7f0b000a;
+			public const int tem_logbookHeader = 0x7f0b000b;
+			public const int tem_menu = 0x7f0b000c;
+			public const int tem_menuHeader = 0x7f0b000d;
+			public const int tem_moonBoardContact = 0x7f0b000e;
+			public const int tem_moonBoardUser = 0x7f0b000f;
+			public const int tem_myproblem = 0x7f0b0010;
+			public const int tem_problem = 0x7f0b0011;
+			public const int tem_ranking = 0x7f0b0012;
+			public const int tem_setter = 0x7f0b0013;
+			
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+		}
+		
+		public partial class Style {
+			
+			public const int MoonTheme = 0x7f0f0000;
+			
+			static Style() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style() {
+			}
+		}
+		
 		public partial class Styleable {
+			
+			public static int[] ActionBar;
+			public static int[] ActionBarLayout;
+			public static int[] ActionMenuItemView;
+			public static int[] ActionMenuView;
+			public static int[] ActionMode;
+			public static int[] ActivityChooserView;
+			public static int[] AlertDialog;
+			public static int[] AnimatedStateListDrawableCompat;
+			public static int[] AnimatedStateListDrawableItem;
+			public static int[] AnimatedStateListDrawableTransition;
+			public static int[] AppBarLayout;
+			public static int[] AppBarLayoutStates;
+			public static int[] AppBarLayout_Layout;
+			public static int[] AppCompatImageView;
+			public static int[] AppCompatSeekBar;
+			public static int[] AppCompatTextHelper;
+			public static int[] AppCompatTextView;
+			public static int[] AppCompatTheme;
+			public static int[] BottomAppBar;
+			public static int[] BottomNavigationView;
+			public static int[] BottomSheetBehavior_Layout;
+			public static int[] ButtonBarLayout;
+			public static int[] CardView;
+			public static int[] Chip;
+			public static int[] ChipGroup;
+			public static int[] CollapsingToolbarLayout;
+			public static int[] CollapsingToolbarLayout_Layout;
+			public static int[] ColorStateListItem;
+			public static int[] CompoundButton;
+			public static int[] CoordinatorLayout;
+			public static int[] CoordinatorLayout_Layout;
+			public static int[] DesignTheme;
+			public static int[] DrawerArrowToggle;
+			public static int[] FloatingActionButton;
+			public static int[] FloatingActionButton_Behavior_Layout;
+			public static int[] FlowLayout;
+			public static int[] FontFamily;
+			public static int[] FontFamilyFont;
+			public static int[] ForegroundLinearLayout;
+			public static int[] FriendViewCell;
+			public static int[] GradientColor;
+			public static int[] GradientColorItem;
+			public static int[] LinearLayoutCompat;
+			public static int[] LinearLayoutCompat_Layout;
+			public static int[] ListPopupWindow;
+			public static int[] LoadingImageView;
+			public static int[] MaterialButton;
+			public static int[] MaterialCardView;
+			public static int[] MaterialComponentsTheme;
+			public static int[] MediaRouteButton;
+			public static int[] MenuGroup;
+			public static int[] MenuItem;
+			public static int[] MenuView;
+			public static int[] NavigationView;
+			public static int[] PopupWindow;
+			public static int[] PopupWindowBackgroundState;
+			public static int[] RecycleListView;
+			public static int[] RecyclerView;
+			public static int[] ScrimInsetsFrameLayout;
+			public static int[] ScrollingViewBehavior_Layout;
+			public static int[] SearchView;
+			public static int[] SfPicker;
+			public static int[] SignInButton;
+			public static int[] Snackbar;
+			public static int[] SnackbarLayout;
+			public static int[] Spinner;
+			public static int[] StateListDrawable;
+			public static int[] StateListDrawableItem;
+			public static int[] SwitchCompat;
+			public static int[] TabItem;
+			public static int[] TabLayout;
+			public static int[] TextAppearance;
+			public static int[] TextInputLayout;
+			public static int[] ThemeEnforcement;
+			public static int[] Toolbar;
+			public static int[] View;
+			public static int[] ViewBackgroundHelper;
+			public static int[] ViewStubCompat;
 			
 			static Styleable() {
 				ActionBar = new int[] {

@@ -53,7 +53,9 @@ namespace IxdeTia.Shared
         Pending,
         Approved,
         Blocked,
-        RequestSent
+        RequestSent,
+        Deletion,
+        Denied
     }
 
     /// <summary>

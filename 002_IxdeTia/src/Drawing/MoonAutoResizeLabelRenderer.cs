@@ -2,8 +2,6 @@ using System.ComponentModel;
 using Android.Content;
 using Android.Graphics;
 using Android.Widget;
-using BralaZo.Forms;
-using BralaZo.Android;
 using Xamarin.Forms.Platform.Android;
 using static IxdeTia.Extensions.ObjectExtensions;
 using IxdeTia.UI;
@@ -11,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using XLabel = Xamarin.Forms.Label;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonAutoResizeLabel), typeof(IxdeTia.Drawing.MoonAutoResizeLabelRenderer))]
 namespace IxdeTia.Drawing
 {
     public class MoonAutoResizeLabelRenderer : ViewRenderer<MoonAutoResizeLabel, DroidLabel>

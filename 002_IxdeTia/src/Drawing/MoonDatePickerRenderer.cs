@@ -1,4 +1,3 @@
-using BralaZo.Droid.Android.Controls;
 using Xamarin.Forms.Platform.Android;
 using Android.Support.V4.Content;
 using IxdeTia.UI;
@@ -6,6 +5,7 @@ using Android.Graphics.Drawables;
 using IxdeTia.Extensions;
 using Android.Content;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonDatePicker), typeof(IxdeTia.Drawing.MoonDatePickerRenderer))]
 namespace IxdeTia.Drawing
 {
     /// <summary>

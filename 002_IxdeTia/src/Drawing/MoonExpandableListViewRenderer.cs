@@ -4,19 +4,18 @@ using System.ComponentModel;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using BralaZo.Droid.Android.Controls;
 using Xamarin.Forms.Platform.Android;
 using IxdeTia.UI;
 using IxdeTia.Renderers.Controls;
 using Android.Graphics.Drawables;
 using IxdeTia.DataViews;
 using IxdeTia.Renderers.Controls.DataAdapters;
-using BralaZo.ViewModels;
 using IxdeTia.Helpers;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using IxdeTia.Extensions;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonExpandableListView), typeof(IxdeTia.Drawing.MoonExpandableListViewRenderer))]
 namespace  IxdeTia.Drawing
 {
     /// <summary>
@@ -146,15 +145,13 @@ namespace  IxdeTia.Drawing
         }
 
         /// <summary>
-        /// The menu is offered only when deleting is allowed and the view type is MyListView or
-        /// Tags.
+        /// The menu is offered only when deleting is allowed and the view type is MyListView.
         /// </summary>
         protected override void OnCreateContextMenu(IContextMenu menu)
         {
             if (moonListView.CanDeleteFromGroup)
             {
-                if (moonListView.ViewType == MoonListView.ViewTypes.MyListView ||
-                    moonListView.ViewType == MoonListView.ViewTypes.Tags)
+                if (moonListView.ViewType == MoonListView.ViewTypes.MyListView)
                 {
                     base.OnCreateContextMenu(menu);
                     menu.SetHeaderTitle("Actions");

@@ -4,8 +4,6 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Support.V4.Content;
 using Android.Views;
-using BralaZo.Forms;
-using BralaZo.Android;
 using Xamarin.Forms.Platform.Android;
 using static IxdeTia.Extensions.ObjectExtensions;
 using XLabel = Xamarin.Forms.Label;
@@ -15,6 +13,7 @@ using Xamarin.Forms;
 using Color = Android.Graphics.Color;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonLabel), typeof(IxdeTia.Drawing.MoonLabelRenderer))]
 namespace IxdeTia.Drawing
 {
     public class MoonLabelRenderer : LabelRenderer

@@ -61,10 +61,10 @@ namespace IxdeTia.Drawing
                             Control.ContextMenuCreated += Control_ContextMenuCreated;
                         }
                         break;
-                    case UI.MoonListView.ViewTypes.DirectoryView:
+                    case UI.MoonListView.ViewTypes.MoonBoardDirectory:
                         Control.SetSelector(Resource.Drawable.listviewselector_problems);
                         break;
-                    case UI.MoonListView.ViewTypes.MoonTimerView:
+                    case UI.MoonListView.ViewTypes.TimerView:
                         Control.SetSelector(Resource.Drawable.listviewselector_problems);
                         break;
                     case UI.MoonListView.ViewTypes.MyListView:
@@ -72,21 +72,20 @@ namespace IxdeTia.Drawing
                         Control.SetSelector(Resource.Drawable.listviewselector_problems);
                         Control.ContextMenuCreated += Control_ContextMenuCreated;
                         break;
-                    case UI.MoonListView.ViewTypes.AssessmentView:
+                    case UI.MoonListView.ViewTypes.Assessment:
                         Control.SetSelector(Resource.Drawable.listviewselector_setter);
                         break;
                     case UI.MoonListView.ViewTypes.HoldsetupView:
                     case UI.MoonListView.ViewTypes.LogbookView:
                         Control.SetSelector(Resource.Drawable.listviewselector_setter);
                         break;
-                    case UI.MoonListView.ViewTypes.SettingsView:
+                    case UI.MoonListView.ViewTypes.Menu:
                         Control.SetSelector(Resource.Drawable.listviewselector_settings);
                         break;
                     case UI.MoonListView.ViewTypes.LocationView:
-                    case UI.MoonListView.ViewTypes.LogbookCommentView:
+                    case UI.MoonListView.ViewTypes.CommentView:
                     case UI.MoonListView.ViewTypes.RankingView:
                     case UI.MoonListView.ViewTypes.LogbookSummaryView:
-                    case UI.MoonListView.ViewTypes.ActivityFeedView:
                     default:
                         Control.SetSelector(Resource.Drawable.listviewselector);
                         break;
@@ -173,7 +172,7 @@ namespace IxdeTia.Drawing
             }
             switch (moonListView.ViewType)
             {
-                case UI.MoonListView.ViewTypes.LogbookCommentView:
+                case UI.MoonListView.ViewTypes.CommentView:
                     var comment = obj.Cast<LogbookCommentView>();
                     moonListView.InvokeItemSelectedEvent<LogbookCommentView>(comment);
                     break;
@@ -190,7 +189,7 @@ namespace IxdeTia.Drawing
                     var directoryuser = obj.Cast<MoonBoardUserView>();
                     moonListView.InvokeItemSelectedEvent<MoonBoardUserView>(directoryuser);
                     break;
-                case UI.MoonListView.ViewTypes.MoonTimerView: // timers
+                case UI.MoonListView.ViewTypes.TimerView: // timers
                     var timer = obj.Cast<MoonTimerView>();
                     moonListView.InvokeItemSelectedEvent<MoonTimerView>(timer);
                     break;
@@ -198,7 +197,7 @@ namespace IxdeTia.Drawing
                     var ranking = obj.Cast<RankingView>();
                     moonListView.InvokeItemSelectedEvent<RankingView>(ranking);
                     break;
-                case UI.MoonListView.ViewTypes.ContactView: // contacts
+                case UI.MoonListView.ViewTypes.MoonBoardContactView: // contacts
                     // Contact taps are dropped completely while selection is disabled on the
                     // element.
                     if (!moonListView.AllowsSelection)
@@ -206,8 +205,8 @@ namespace IxdeTia.Drawing
                         return;
                     }
                     var contact = obj.Cast<ContactView>();
-                    var contactCell = ((LinearLayout)e.View).GetChild<MoonBoardContactViewCell>();
-                    ViewCellSelected<MoonBoardContactViewCell, ContactView>(contactCell, contact);
+                    var contactCell = ((LinearLayout)e.View).GetChild<Renderers.Controls.MoonBoardContactViewCell>();
+                    ViewCellSelected<Renderers.Controls.MoonBoardContactViewCell, ContactView>(contactCell, contact);
                     break;
                 case UI.MoonListView.ViewTypes.MyProblemView: // my problems
                     var myproblem = obj.Cast<ProblemView>();
@@ -221,7 +220,6 @@ namespace IxdeTia.Drawing
                     }
                     break;
                 case UI.MoonListView.ViewTypes.ProblemView: // problems (library problems, moonrun problems and custom list problems)
-                case UI.MoonListView.ViewTypes.MoonRunView:
                 case UI.MoonListView.ViewTypes.MyListView:
                     var problem = obj.Cast<ProblemView>();
                     var problemCell = ((LinearLayout)e.View).GetChild<ProblemViewCell>();
@@ -230,7 +228,7 @@ namespace IxdeTia.Drawing
                         ProcessProblemViewCell(problemCell, problem);
                     }
                     break;
-                case UI.MoonListView.ViewTypes.SetterListView: // setters
+                case UI.MoonListView.ViewTypes.SetterView: // setters
                     var setter = obj.Cast<SetterView>();
                     var setterCell = ((LinearLayout)e.View).GetChild<SetterViewCell>();
                     ViewCellSelected<SetterViewCell, SetterView>(setterCell, setter);
@@ -243,15 +241,15 @@ namespace IxdeTia.Drawing
                     var location = obj.Cast<LocationView>();
                     moonListView.InvokeItemSelectedEvent<LocationView>(location);
                     break;
-                case UI.MoonListView.ViewTypes.SettingsView: // menus
+                case UI.MoonListView.ViewTypes.Menu: // menus
                     var menuitem = obj.Cast<Masters.MenuItem>();
                     moonListView.InvokeItemSelectedEvent<Masters.MenuItem>(menuitem);
                     break;
-                case UI.MoonListView.ViewTypes.AssessmentView:
+                case UI.MoonListView.ViewTypes.Assessment:
                     var assessment = obj.Cast<MoonBoardAssessmentView>();
                     moonListView.InvokeItemSelectedEvent<MoonBoardAssessmentView>(assessment);
                     break;
-                case UI.MoonListView.ViewTypes.DirectoryView: // Directory dashboard
+                case UI.MoonListView.ViewTypes.MoonBoardDirectory: // Directory dashboard
                     var dashboard = obj.Cast<MoonBoardDirectoryView>();
                     moonListView.InvokeItemSelectedEvent<MoonBoardDirectoryView>(dashboard);
                     break;
@@ -365,11 +363,11 @@ namespace IxdeTia.Drawing
                     // Filter items use the Filter enum value as the menu item id, and
                     // OnMenuItemClick casts that id back to pick the filter.
                     e.Menu.SetHeaderTitle("Show problems that are...");
-                    e.Menu.Add(0, IxdeTia.Shared.Filter.Setter.ToInt32(), 0, "Set by " + mi.Setby).SetOnMenuItemClickListener(this);
-                    e.Menu.Add(0, IxdeTia.Shared.Filter.Graded.ToInt32(), 0, "Graded " + mi.Grade).SetOnMenuItemClickListener(this);
-                    e.Menu.Add(0, IxdeTia.Shared.Filter.Benchmarks.ToInt32(), 0, mi.Grade + " benchmarks").SetOnMenuItemClickListener(this);
-                    e.Menu.Add(0, IxdeTia.Shared.Filter.SetByUser.ToInt32(), 0, "View " + mi.Setby + "'s profile").SetOnMenuItemClickListener(this);
-                    e.Menu.Add(0, IxdeTia.Shared.Filter.Details.ToInt32(), 1, "More info...").SetOnMenuItemClickListener(this);
+                    e.Menu.Add(0, IxdeTia.Shared.Filter.Setters.ToInt32(), 0, "Set by " + mi.Setby).SetOnMenuItemClickListener(this);
+                    e.Menu.Add(0, IxdeTia.Shared.Filter.Grade.ToInt32(), 0, "Graded " + mi.Grade).SetOnMenuItemClickListener(this);
+                    e.Menu.Add(0, IxdeTia.Shared.Filter.Benchmark.ToInt32(), 0, mi.Grade + " benchmarks").SetOnMenuItemClickListener(this);
+                    e.Menu.Add(0, IxdeTia.Shared.Filter.Profile.ToInt32(), 0, "View " + mi.Setby + "'s profile").SetOnMenuItemClickListener(this);
+                    e.Menu.Add(0, IxdeTia.Shared.Filter.Logbook.ToInt32(), 1, "More info...").SetOnMenuItemClickListener(this);
                 }
             }
         }

@@ -1,11 +1,11 @@
 using Xamarin.Forms.Platform.Android;
-using BralaZo.Droid.Android.Controls;
 using Android.Support.V4.Content;
 using IxdeTia.UI;
 using Android.Graphics.Drawables;
 using IxdeTia.Extensions;
 using Android.Content;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonPicker), typeof(IxdeTia.Drawing.MoonPickerRenderer))]
 namespace IxdeTia.Drawing
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using BralaZo.Droid.Android.Controls;
 using Xamarin.Forms.Platform.Android;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -8,6 +7,7 @@ using IxdeTia.Widgets;
 using IxdeTia.UI;
 using IxdeTia.Extensions;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonRangeSlider), typeof(IxdeTia.Drawing.MoonRangeSliderRenderer))]
 namespace IxdeTia.Drawing
 {
     /// <summary>

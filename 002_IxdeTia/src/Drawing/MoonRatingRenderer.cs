@@ -5,9 +5,9 @@ using Android.Runtime;
 using Android.Views;
 using IxdeTia.Extensions;
 using IxdeTia.UI;
-using BralaZo.Droid.Android.Controls;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonRatingView), typeof(IxdeTia.Drawing.MoonRatingViewRenderer))]
 namespace IxdeTia.Drawing
 {
     /// <summary>

@@ -2,9 +2,9 @@ using Android.Content;
 using Android.Graphics.Drawables;
 using Android.Support.V4.Content;
 using IxdeTia.Extensions;
-using BralaZo.Droid.Android.Controls;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonTextarea), typeof(IxdeTia.Drawing.MoonTextareaRenderer))]
 namespace IxdeTia.Drawing
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using BralaZo.Droid.Android.Controls;
 using Xamarin.Forms.Platform.Android;
 using Android.Graphics.Drawables;
 using Android.Graphics;
@@ -10,6 +9,7 @@ using Android.Support.V4.Content;
 using Android;
 using IxdeTia.Extensions;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonTextbox), typeof(IxdeTia.Drawing.MoonTextboxRenderer))]
 namespace IxdeTia.Drawing
 {
     /// <summary>

@@ -24,6 +24,7 @@ using Java.IO;
 using Environment = System.Environment;
 using Path = Android.Graphics.Path;
 using Color = Android.Graphics.Color;
+using Rect = Android.Graphics.Rect;
 using File = Java.IO.File;
 
 namespace IxdeTia.Drawing
@@ -185,14 +186,14 @@ namespace IxdeTia.Drawing
             base.OnDraw(canvas);
 
 
-            // Real-time mode draws hold images, and every other mode draws coloured circles for
+            // Model mode draws hold images, and every other mode draws coloured circles for
             // the switched-on LEDs only.
             if (MoonboardSystem.Locations.IsNotNull() && MoonboardSystem.Locations.Count > 0)
             {
                 // Half of the system's LED size is used as the drawing size.
                 int ledSize = (int)(MoonboardSystem.LedSize / 2f);
 
-                if (MoonboardSystem.Mode == SystemMode.RealTime)
+                if (MoonboardSystem.Mode == SystemMode.Model)
                 {
                     var imageScale = GetBitmapScale();
 
@@ -556,7 +557,7 @@ namespace IxdeTia.Drawing
         {
             if (MoonboardSystem.Locations.IsNotNull())
             {
-                if (MoonboardSystem.Mode == SystemMode.ProblemDesign || MoonboardSystem.Mode == SystemMode.RealTime || MoonboardSystem.Mode == SystemMode.ProblemClimb)
+                if (MoonboardSystem.Mode == SystemMode.Add || MoonboardSystem.Mode == SystemMode.Model)
                 {
                     if (e.Action == MotionEventActions.Down)
                     {
@@ -564,17 +565,17 @@ namespace IxdeTia.Drawing
 
                         if (location.IsNotNull())
                         {
-                            if (MoonboardSystem.Mode == SystemMode.ProblemDesign)
+                            if (MoonboardSystem.Mode == SystemMode.Add)
                             {
                                 if (location.Led.SwitchedOn)
                                 {
                                     switch (location.Type)
                                     {
                                         case MoveType.Start:
-                                            location.Type = MoveType.Move;
+                                            location.Type = MoveType.Problem;
                                             location.Led.Color = MoonboardSystem.ProblemColor;
                                             break;
-                                        case MoveType.Move:
+                                        case MoveType.Problem:
                                             // A Move hold whose index is a start slot goes back to
                                             // Start when switched off, so it comes back as a start
                                             // hold next time.
@@ -600,7 +601,7 @@ namespace IxdeTia.Drawing
                                     // on as a normal move instead of being refused.
                                     if (MoonboardSystem.HasReachedMaximumStartMoves && location.Type == MoveType.Start)
                                     {
-                                        location.Type = MoveType.Move;
+                                        location.Type = MoveType.Problem;
                                         location.Led.Color = MoonboardSystem.ProblemColor;
                                         location.Led.SwitchedOn = true;
                                     }
@@ -641,7 +642,7 @@ namespace IxdeTia.Drawing
         {
             var flingDetected = false;
 
-            if (MoonboardSystem.Mode == SystemMode.Standard)
+            if (MoonboardSystem.Mode == SystemMode.View)
             {
                 // A vertical swipe longer than 300 px that is also fast enough moves up or down,
                 // and anything else is treated as a left or right route change. A vertical fling
@@ -678,12 +679,12 @@ namespace IxdeTia.Drawing
                     {
                         case Direction.left:
                             {
-                                MoonboardSystem.RequestChangeProblem(ChangeProblemRequest.Left);
+                                MoonboardSystem.RequestChangeProblem(ChangeProblemRequest.Previous);
                                 break;
                             }
                         case Direction.right:
                             {
-                                MoonboardSystem.RequestChangeProblem(ChangeProblemRequest.Right);
+                                MoonboardSystem.RequestChangeProblem(ChangeProblemRequest.Next);
                                 break;
                             }
                     }

@@ -6,7 +6,6 @@ using Android.Graphics.Drawables;
 using Java.Lang;
 using IxdeTia.Drawing;
 using IxdeTia.Extensions;
-using IxdeTia.IO;
 using IxdeTia.Moonboard;
 using IxdeTia.UI;
 using Xamarin.Forms;
@@ -91,9 +90,9 @@ namespace IxdeTia.Drawing
         {
             Bitmap _imageBitmap;
 
-            // An empty system shows the bundled photo; any other mode loads the JPEG for the
-            // current hold setup from local storage.
-            if (moonboardDrawView.MoonboardSystem.Mode == MoonboardSystem.SystemMode.Empty)
+            // Model mode shows the bundled photo, which the hold images are drawn on; any other
+            // mode loads the JPEG for the current hold setup from local storage.
+            if (moonboardDrawView.MoonboardSystem.Mode == MoonboardSystem.SystemMode.Model)
             {
                 _imageBitmap = BitmapFactory.DecodeResource(Context.Resources, Resource.Drawable.moon2016);
                 moonboardDrawView.SetImageBitmap(_imageBitmap);

@@ -2,6 +2,7 @@ using System;
 using Android.Content;
 using Android.Widget;
 
+[assembly: Xamarin.Forms.Dependency(typeof(IxdeTia.Helpers.IntentHelper))]
 namespace IxdeTia.Helpers
 {
     public class IntentHelper:IIntent

@@ -2,6 +2,7 @@ using IOFile = Java.IO.File;
 using Android.OS;
 using Android.Widget;
 
+[assembly: Xamarin.Forms.Dependency(typeof(IxdeTia.Helpers.MediaHelper))]
 namespace IxdeTia.Helpers
 {
 

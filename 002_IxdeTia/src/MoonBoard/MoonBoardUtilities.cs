@@ -3,8 +3,8 @@ using Android.App;
 using Android.OS;
 using IxdeTia.DataViews;
 using IxdeTia.Moonboard;
-using IxdeTia.Shared.Data;
 
+[assembly: Xamarin.Forms.Dependency(typeof(IxdeTia.MoonBoard.MoonBoardUtilities))]
 namespace IxdeTia.MoonBoard
 {
     public class MoonBoardUtilities : IMoonBoardUtilities

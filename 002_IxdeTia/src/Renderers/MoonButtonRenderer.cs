@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using APPEXTENSIONS = IxdeTia.Extensions;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonButton), typeof(IxdeTia.Renderers.MoonButtonRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Xamarin.Forms.Platform.Android;
 using APPEXTENSIONS = IxdeTia.Extensions;
 using Color = Xamarin.Forms.Color;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonHUDView), typeof(IxdeTia.Renderers.MoonHUDViewRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>

@@ -7,6 +7,7 @@ using Xamarin.Forms.Platform.Android;
 using APPEXTENSIONS = IxdeTia.Extensions;
 using Color = Xamarin.Forms.Color;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonMenuItemsLayout), typeof(IxdeTia.Renderers.MoonMenuItemsLayoutRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>

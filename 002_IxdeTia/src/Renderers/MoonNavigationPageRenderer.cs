@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(NavigationPage), typeof(IxdeTia.Renderers.MoonNavigationPageRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>

@@ -5,6 +5,7 @@ using Xamarin.Forms.Platform.Android;
 using Android.Views;
 using APPEXTENSIONS = IxdeTia.Extensions;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonShape), typeof(IxdeTia.Renderers.MoonShapeRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>

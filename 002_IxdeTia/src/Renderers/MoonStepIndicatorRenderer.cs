@@ -6,6 +6,7 @@ using IxdeTia.UI;
 using Xamarin.Forms.Platform.Android;
 using APPEXTENSIONS = IxdeTia.Extensions;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(IxdeTia.UI.MoonStepIndicator), typeof(IxdeTia.Renderers.MoonStepIndicatorRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>

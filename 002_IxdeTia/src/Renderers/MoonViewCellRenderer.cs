@@ -11,12 +11,12 @@ using Android.Text.Style;
 using Android.Graphics;
 using IxdeTia.Renderers;
 using Android.Support.V4.Content;
-using IxdeTia.Common;
 using Square.Picasso;
 using IxdeTia.Renderers.Controls;
 using Android.Graphics.Drawables;
 using IxdeTia.Shared;
 
+[assembly: Xamarin.Forms.ExportCell(typeof(IxdeTia.UI.MoonBaseViewCell), typeof(IxdeTia.Renderers.MoonViewCellRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>
@@ -47,33 +47,33 @@ namespace IxdeTia.Renderers
 
             switch (viewType)
             {
-                case MoonListView.ViewTypes.Problem:
+                case MoonListView.ViewTypes.ProblemView:
                     view = ProcessProblemViewCell(context, view, (MoonProblemViewCell)moonViewCell);
                     break;
-                case MoonListView.ViewTypes.MyProblem:
+                case MoonListView.ViewTypes.MyProblemView:
                     view = ProcessMyProblemViewCell(context, view, (MoonProblemViewCell)moonViewCell);
                     break;
-                case MoonListView.ViewTypes.Bookmarked20:
+                case MoonListView.ViewTypes.Bookmarked20View:
                     view = ProcessBookmarked20ViewCell(context, view, (MoonProblemViewCell)moonViewCell);
                     break;
-                case MoonListView.ViewTypes.Setter:
+                case MoonListView.ViewTypes.SetterView:
                     view = ProcessSetterViewCell(context, view, (MoonSetterViewCell)moonViewCell);
                     break;
-                case MoonListView.ViewTypes.Comment:
+                case MoonListView.ViewTypes.CommentView:
                     view = ProcessCommentViewCell(context, view, (MoonLogbookCommentViewCell)moonViewCell);
                     break;
-                case MoonListView.ViewTypes.MoonBoardUser:
+                case MoonListView.ViewTypes.MoonBoardUserView:
                     // An as-cast gives null when the cell is a different subclass. The matching
                     // Process method then fails on its first member access rather than at the
                     // cast.
-                    MoonBoardUserViewCell moonBoardUserViewCell = moonViewCell as MoonBoardUserViewCell;
+                    UI.MoonBoardUserViewCell moonBoardUserViewCell = moonViewCell as UI.MoonBoardUserViewCell;
                     view = ProcessMoonBoardUserViewCell(context, view, moonBoardUserViewCell);
                     break;
-                case MoonListView.ViewTypes.MoonBoardContact:
-                    MoonBoardContactViewCell moonBoardContactViewCell = moonViewCell as MoonBoardContactViewCell;
+                case MoonListView.ViewTypes.MoonBoardContactView:
+                    UI.MoonBoardContactViewCell moonBoardContactViewCell = moonViewCell as UI.MoonBoardContactViewCell;
                     view = ProcessMoonBoardContactViewCell(context, view, moonBoardContactViewCell);
                     break;
-                case MoonListView.ViewTypes.Ranking:
+                case MoonListView.ViewTypes.RankingView:
                     MoonRankingViewCell moonRankingViewCell = moonViewCell as MoonRankingViewCell;
                     view = ProcessRankingViewCell(context, view, moonRankingViewCell);
                     break;
@@ -91,27 +91,27 @@ namespace IxdeTia.Renderers
                         view = ProcessUIMenuHeaderViewCell(context, view, moonMenuHeaderViewCell);
                     }
                     break;
-                case MoonListView.ViewTypes.LogbookSummary:
+                case MoonListView.ViewTypes.LogbookSummaryView:
 
                     MoonLogbookHeaderViewCell logbookSummaryViewCell = moonViewCell as MoonLogbookHeaderViewCell;
                     view = ProcessLogbookSummaryViewCell(context, view, logbookSummaryViewCell);
                     break;
-                case MoonListView.ViewTypes.Logbook:
+                case MoonListView.ViewTypes.LogbookEntryView:
 
                     MoonLogbookEntryViewCell logbookViewCell = moonViewCell as MoonLogbookEntryViewCell;
                     view = ProcessLogbookEntryViewCell(context, view, logbookViewCell);
                     break;
-                case MoonListView.ViewTypes.LogbookDate:
+                case MoonListView.ViewTypes.LogbookDateView:
 
                     MoonLogbookDateViewCell logbookDateViewCell = moonViewCell as MoonLogbookDateViewCell;
                     view = ProcessLogbookDateViewCell(context, view, logbookDateViewCell);
                     break;
-                case MoonListView.ViewTypes.Holdsetup:
+                case MoonListView.ViewTypes.HoldsetupView:
 
                     MoonHoldsetupViewCell holdsetupViewCell = moonViewCell as MoonHoldsetupViewCell;
                     view = ProcessHoldsetupViewCell(context, view, holdsetupViewCell);
                     break;
-                case MoonListView.ViewTypes.Directory:
+                case MoonListView.ViewTypes.MoonBoardDirectory:
 
                     MoonDirectoryItemViewCell directoryItemViewCell = moonViewCell as MoonDirectoryItemViewCell;
                     view = ProcessDirectoryItemViewCell(context, view, directoryItemViewCell);
@@ -336,13 +336,13 @@ namespace IxdeTia.Renderers
         /// Binds a contact row. Which buttons get handlers depends on the contact Status when the
         /// view is first inflated.
         /// </summary>
-        private View ProcessMoonBoardContactViewCell(Context context, View view, MoonBoardContactViewCell moonViewCell)
+        private View ProcessMoonBoardContactViewCell(Context context, View view, UI.MoonBoardContactViewCell moonViewCell)
         {
-            var cell = view as MoonBoardContactViewCell;
+            var cell = view as Controls.MoonBoardContactViewCell;
             if (cell.IsNull())
             {
                 var activity = context as Android.App.Activity;
-                cell = activity.LayoutInflater.Inflate(Resource.Layout.tem_moonBoardContact, null) as MoonBoardContactViewCell;
+                cell = activity.LayoutInflater.Inflate(Resource.Layout.tem_moonBoardContact, null) as Controls.MoonBoardContactViewCell;
 
                 // The add button is wired only for Approved and Deletion contacts, and the delete
                 // button only for Approved and Pending ones. A recycled view keeps the handlers
@@ -362,7 +362,7 @@ namespace IxdeTia.Renderers
                                 // button to the enclosing cell and reads the contact bound there
                                 // at click time. This is why line 351 reassigns the contact on
                                 // every bind.
-                                var contactViewCell = (sender as ImageButton).GetParent<MoonBoardContactViewCell>();
+                                var contactViewCell = (sender as ImageButton).GetParent<Controls.MoonBoardContactViewCell>();
                                 moonListView.AddCommand.Execute(contactViewCell.MoonBoardContact);
                             };
                         }
@@ -378,7 +378,7 @@ namespace IxdeTia.Renderers
                         {
                             button.Click += (object sender, EventArgs e) =>
                             {
-                                var contactViewCell = (sender as ImageButton).GetParent<MoonBoardContactViewCell>();
+                                var contactViewCell = (sender as ImageButton).GetParent<Controls.MoonBoardContactViewCell>();
                                 moonListView.DeleteCommand.Execute(contactViewCell.MoonBoardContact);
                             };
                         }
@@ -986,13 +986,13 @@ namespace IxdeTia.Renderers
         /// Binds a user row. The add handler is wired only when the view is inflated, and it reads
         /// the user from the enclosing cell at click time.
         /// </summary>
-        private View ProcessMoonBoardUserViewCell(Context context, View view, MoonBoardUserViewCell moonViewCell)
+        private View ProcessMoonBoardUserViewCell(Context context, View view, UI.MoonBoardUserViewCell moonViewCell)
         {
-            var cell = view as MoonBoardUserViewCell;
+            var cell = view as Controls.MoonBoardUserViewCell;
             if (cell.IsNull())
             {
                 var activity = context as Android.App.Activity;
-                cell = activity.LayoutInflater.Inflate(Resource.Layout.tem_moonBoardUser, null) as MoonBoardUserViewCell;
+                cell = activity.LayoutInflater.Inflate(Resource.Layout.tem_moonBoardUser, null) as Controls.MoonBoardUserViewCell;
 
                 using (var button = cell.FindViewById<ImageButton>(Resource.Id.addButton))
                 {
@@ -1000,7 +1000,7 @@ namespace IxdeTia.Renderers
                     {
                         button.Click += (object sender, EventArgs e) =>
                         {
-                            var userViewCell = (sender as ImageButton).GetParent<MoonBoardUserViewCell>();
+                            var userViewCell = (sender as ImageButton).GetParent<Controls.MoonBoardUserViewCell>();
                             moonListView.AddCommand.Execute(userViewCell.MoonBoardUser);
                         };
                     }

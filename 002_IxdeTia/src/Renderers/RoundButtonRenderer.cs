@@ -13,6 +13,7 @@ using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 using ImageButton = Android.Widget.ImageButton;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonRoundButton), typeof(IxdeTia.Renderers.RoundButtonRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>

@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonRoundImage), typeof(IxdeTia.Renderers.RoundImageRenderer))]
 namespace IxdeTia.Renderers
 {
     /// <summary>

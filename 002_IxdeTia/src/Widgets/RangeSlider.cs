@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.OS;
 using Android.Views;
-using Android.Views.Animations;
 using Android.Widget;
 using IxdeTia.Extensions;
 using Java.Lang;
@@ -11,7 +10,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using System.Collections.Generic;
 using Android.Graphics;
-using IxdeTia.Classes;
 using System;
 using View = Android.Views.View;
 using ImageButton = Android.Widget.ImageButton;

@@ -2,7 +2,7 @@ using Xamarin.Forms;
 
 namespace IxdeTia.UI
 {
-    public class MoonLogbookEntryViewCell : ViewCell
+    public class MoonLogbookEntryViewCell : MoonBaseViewCell
     {
     /// <summary>
     /// With no default value, this stays null until the binding supplies an entry.

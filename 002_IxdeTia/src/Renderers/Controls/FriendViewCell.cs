@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using IxdeTia.ExtensionsMethod.Droid;
 
 namespace IxdeTia.Renderers.Controls
 {
@@ -31,10 +30,10 @@ namespace IxdeTia.Renderers.Controls
                 // and this throws.
                 ToggleSelected(value ? ViewStates.Visible : ViewStates.Invisible);
                 if (isSelected){
-                    SetBackgroundResource(Moon.Droid.Resource.Drawable.cell_item_selected);
+                    SetBackgroundResource(Resource.Drawable.cell_item_selected);
                 }
                 else{
-                    SetBackgroundResource(Moon.Droid.Resource.Drawable.cell_item_unselected);
+                    SetBackgroundResource(Resource.Drawable.cell_item_unselected);
                 }
             }
         }
@@ -45,13 +44,13 @@ namespace IxdeTia.Renderers.Controls
         /// </summary>
         public override void SetBackgroundColor(Color color)
         {
-            FindViewById<LinearLayout>(Moon.Droid.Resource.Id.itemContainer).SetBackgroundColor(color);
+            FindViewById<LinearLayout>(Resource.Id.itemContainer).SetBackgroundColor(color);
         }
 
 
         void ToggleSelected(ViewStates visibility = ViewStates.Visible)
         {
-            FindViewById<ImageView>(Moon.Droid.Resource.Id.doneView).Visibility = visibility;
+            FindViewById<ImageView>(Resource.Id.doneView).Visibility = visibility;
         }
     }
 

@@ -4,7 +4,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using IxdeTia.DataViews;
-using IxdeTia.ExtensionsMethod.Droid;
 using Xamarin.Forms;
 
 namespace IxdeTia.Renderers.Controls

@@ -3,7 +3,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using IxdeTia.DataViews;
-using IxdeTia.ExtensionsMethod.Droid;
 
 namespace IxdeTia.Renderers.Controls
 {
@@ -36,7 +35,7 @@ namespace IxdeTia.Renderers.Controls
         /// </summary>
         void ToggleSelected(ViewStates visibility = ViewStates.Visible)
         {
-            FindViewById<ImageView>(Moon.Droid.Resource.Id.doneView).Visibility = visibility;
+            FindViewById<ImageView>(Resource.Id.doneView).Visibility = visibility;
         }
     }
 }

@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Util;
 using Android.Widget;
-using IxdeTia.ExtensionsMethod.Droid;
 using Xamarin.Forms.Platform.Android;
 
 namespace IxdeTia.Renderers.Controls

@@ -30,10 +30,10 @@ namespace IxdeTia.Renderers.Controls
                 // The background resource replaces any colour set earlier on this view itself.
                 isSelected = value;
                 if (isSelected){
-                    SetBackgroundResource(Moon.Droid.Resource.Drawable.cell_item_selected);
+                    SetBackgroundResource(Resource.Drawable.cell_item_selected);
                 }
                 else{
-                    SetBackgroundResource(Moon.Droid.Resource.Drawable.cell_item_unselected);
+                    SetBackgroundResource(Resource.Drawable.cell_item_unselected);
                 }
             }
         }
@@ -44,7 +44,7 @@ namespace IxdeTia.Renderers.Controls
         /// </summary>
         public override void SetBackgroundColor(Color color)
         {
-            FindViewById<LinearLayout>(Moon.Droid.Resource.Id.itemContainer).SetBackgroundColor(color);
+            FindViewById<LinearLayout>(Resource.Id.itemContainer).SetBackgroundColor(color);
         }
     }
 }

@@ -30,10 +30,10 @@ namespace IxdeTia.Renderers.Controls
                 isSelected = value;
                 // Each set reapplies the drawable, even when the value has not changed.
                 if (isSelected){
-                    SetBackgroundResource(Moon.Droid.Resource.Drawable.cell_item_selected);
+                    SetBackgroundResource(Resource.Drawable.cell_item_selected);
                 }
                 else{
-                    SetBackgroundResource(Moon.Droid.Resource.Drawable.cell_item_unselected);
+                    SetBackgroundResource(Resource.Drawable.cell_item_unselected);
                 }
             }
         }
@@ -43,7 +43,7 @@ namespace IxdeTia.Renderers.Controls
         /// </summary>
         public override void SetBackgroundColor(Color color)
         {
-            FindViewById<LinearLayout>(Moon.Droid.Resource.Id.itemContainer).SetBackgroundColor(color);
+            FindViewById<LinearLayout>(Resource.Id.itemContainer).SetBackgroundColor(color);
         }
     }
 }

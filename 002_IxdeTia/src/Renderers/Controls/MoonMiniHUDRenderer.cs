@@ -1,16 +1,15 @@
 using System;
 using Android.Content;
-using Android.Gestures;
 using Android.Views;
 using Android.Widget;
 using IxdeTia.Extensions;
-using IxdeTia.ExtensionsMethod.Droid;
 using IxdeTia.UI;
 using Point = Android.Graphics.Point;
 using Rect = Android.Graphics.Rect;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonMiniHUDView), typeof(IxdeTia.Renderers.Controls.MoonMiniHUDRenderer))]
 namespace IxdeTia.Renderers.Controls
 {
     /// <summary>

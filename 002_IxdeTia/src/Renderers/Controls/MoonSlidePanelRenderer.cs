@@ -9,6 +9,7 @@ using IxdeTia.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonSlidePanel), typeof(IxdeTia.Renderers.Controls.MoonSlidePanelRenderer))]
 namespace IxdeTia.Renderers.Controls
 {
     /// <summary>

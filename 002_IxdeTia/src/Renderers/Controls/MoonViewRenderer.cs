@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using GestureDetector = Android.Views.GestureDetector;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonView), typeof(IxdeTia.Renderers.Controls.MoonViewRenderer))]
 namespace IxdeTia.Renderers.Controls
 {
     /// <summary>

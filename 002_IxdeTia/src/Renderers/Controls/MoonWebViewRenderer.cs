@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using FormsWebView = Xamarin.Forms.WebView;
 
+[assembly: ExportRenderer(typeof(IxdeTia.UI.MoonWebView), typeof(IxdeTia.Renderers.Controls.MoonWebViewRenderer))]
 namespace IxdeTia.Renderers.Controls
 {
     /// <summary>

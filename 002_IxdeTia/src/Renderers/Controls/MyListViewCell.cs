@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Util;
 using Android.Widget;
 using IxdeTia.DataViews;
-using IxdeTia.ExtensionsMethod.Droid;
 
 namespace IxdeTia.Renderers.Controls
 {

@@ -24,7 +24,7 @@ namespace IxdeTia.Renderers.Controls
             set{
                 isSelected = value;
                 // The background is the same whether value is true or false.
-                SetBackgroundResource(Moon.Droid.Resource.Drawable.cell_item_unselected);
+                SetBackgroundResource(Resource.Drawable.cell_item_unselected);
             }
         }
     }

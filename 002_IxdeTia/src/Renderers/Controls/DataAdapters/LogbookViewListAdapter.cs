@@ -63,7 +63,7 @@ namespace IxdeTia.Renderers.Controls.DataAdapters
             View view = convertView;
             if (view == null)
             {
-                view = Context.LayoutInflater.Inflate(Moon.Droid.Resource.Layout.LogbookTableHeader, null); // ExpandableList Header
+                view = Context.LayoutInflater.Inflate(Resource.Layout.LogbookTableHeader, null); // ExpandableList Header
             }
             // Detaching first keeps exactly one handler per group, however many times it is bound
             // or recycled.
@@ -104,11 +104,11 @@ namespace IxdeTia.Renderers.Controls.DataAdapters
 
         void ProcessHeaderCell(View view, LogbookSummaryView logbook)
         {
-            view.FindViewById<TextView>(Moon.Droid.Resource.Id.dateClimbed).Text = logbook.DateClimbedAsString;
+            view.FindViewById<TextView>(Resource.Id.dateClimbed).Text = logbook.DateClimbedAsString;
             // Zero and more than one take the plural: 0 gives "0 - problems", 1 gives "1 -
             // problem", 3 gives "3 - problems".
             var suffix = logbook.Count > 1 || logbook.Count == 0 ? "problems" : "problem";
-            view.FindViewById<TextView>(Moon.Droid.Resource.Id.problemCount).Text = string.Format("{0} - {1}", logbook.Count, suffix);
+            view.FindViewById<TextView>(Resource.Id.problemCount).Text = string.Format("{0} - {1}", logbook.Count, suffix);
         }
 
         public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
@@ -117,7 +117,7 @@ namespace IxdeTia.Renderers.Controls.DataAdapters
             if (item == null){
                 // The cast is null if the layout root is not a LogbookViewCell, and the next line
                 // would then throw.
-                item = Context.LayoutInflater.Inflate(Moon.Droid.Resource.Layout.LogbookTableItem, null) as LogbookViewCell;
+                item = Context.LayoutInflater.Inflate(Resource.Layout.LogbookTableItem, null) as LogbookViewCell;
                 // The handler is added only for new cells; recycled cells keep theirs and read the
                 // current entry from sender.
                 if (!item.HasOnClickListeners){
