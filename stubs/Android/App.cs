@@ -95,6 +95,9 @@ namespace Android.App
 
         public void PerformDestroy() => OnDestroy();
 
+        // The back button with nothing left to go back to ends the activity.
+        public virtual void OnBackPressed() => Finish();
+
         protected virtual void OnCreate(Bundle savedInstanceState) { }
 
         protected virtual void OnStart() { }

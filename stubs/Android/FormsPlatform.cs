@@ -55,7 +55,9 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.context = context;
             this.application = application;
-            application.DescendantAdded += (s, e) =>
+            // As Android's fragment transactions and view attachment, renderers come on the main
+            // thread's next turn, after the work the new page has already posted there.
+            application.DescendantAdded += (s, e) => Device.BeginInvokeOnMainThread(() =>
             {
                 if (e.Element is VisualElement v && IsShown(v))
                 {
@@ -63,8 +65,14 @@ namespace Xamarin.Forms.Platform.Android
                     if (v is Page)
                         LayoutRoots();
                 }
-            };
+            });
             application.DescendantRemoved += (s, e) => { if (e.Element is VisualElement v) Remove(v); };
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
+                Popup.Show("alert: " + alert.Title + ": " + alert.Message, new[] { alert.Accept, alert.Cancel }, choice => alert.SetResult(choice != null && choice != alert.Cancel)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
+                Popup.Show("action sheet: " + sheet.Title, sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }), choice => sheet.SetResult(choice ?? sheet.Cancel)));
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, prompt) =>
+                Popup.Show("prompt: " + prompt.Title + ": " + prompt.Message, new[] { prompt.Accept, prompt.Cancel }, choice => prompt.SetResult(choice == prompt.Cancel ? null : choice)));
             application.ModalPushed += (s, e) => Refresh();
             application.ModalPopped += (s, e) => Refresh();
             application.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Refresh(); };
@@ -155,6 +163,41 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
+    // An alert, action sheet or prompt on screen, as Android's dialog shows it, until the user answers.
+    public sealed class Popup
+    {
+        static readonly List<Popup> showing = new List<Popup>();
+        readonly Action<string> answer;
+
+        Popup(string text, IEnumerable<string> options, Action<string> answer)
+        {
+            Text = text;
+            Options = options.Where(it => it != null).ToList();
+            this.answer = answer;
+        }
+
+        // The popups on screen, oldest first.
+        public static IReadOnlyList<Popup> Showing { get { lock (showing) return showing.ToList(); } }
+
+        public string Text { get; }
+
+        public IReadOnlyList<string> Options { get; }
+
+        internal static void Show(string text, IEnumerable<string> options, Action<string> answer)
+        {
+            var popup = new Popup(text, options, answer);
+            lock (showing) showing.Add(popup);
+            Console.WriteLine(text + " [" + string.Join(" | ", popup.Options) + "]");
+        }
+
+        // The button the user presses (null: dismissed), or for a prompt the text typed.
+        public void Answer(string choice)
+        {
+            lock (showing) showing.Remove(this);
+            answer(choice);
+        }
+    }
+
     public class FormsAppCompatActivity : global::Android.Support.V7.App.AppCompatActivity
     {
         Application application;
@@ -166,6 +209,13 @@ namespace Xamarin.Forms.Platform.Android
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Application.SetCurrentApplication(application);
             new Platform(this, application);
+        }
+
+        // The back button goes to the shown page first; if nothing there takes it, Android's back runs.
+        public override void OnBackPressed()
+        {
+            if (application?.MainPage?.SendBackButtonPressed() != true)
+                base.OnBackPressed();
         }
 
         protected override void OnStart()

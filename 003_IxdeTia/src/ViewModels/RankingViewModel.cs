@@ -115,8 +115,9 @@ namespace IxdeTia.ViewModels
 
         #region Public Methods
         /// <summary>
-        /// The first read blocks on the fetch. Because the result is assigned on the main thread
-        /// afterwards, this getter can still return null on that read.
+        /// The first read starts the fetch and returns null; the result is assigned on the main
+        /// thread afterwards. (Waiting here on the main thread would never end: the fetch's own
+        /// continuations need that thread.)
         /// </summary>
         public IEnumerable<RankingView> Rankings
         {
@@ -124,7 +125,7 @@ namespace IxdeTia.ViewModels
             {
                 if (rankings.IsNull())
                 {
-                    GetMoonBoardRankingsAsync().GetAwaiter().GetResult();
+                    _ = GetMoonBoardRankingsAsync();
                 }
                 return rankings;
             }

@@ -1,0 +1,381 @@
+// Stand-in for Android's part in running the app: starts MainActivity as Android does and acts on the
+// shown page as a finger would, through the calls Android's platform makes (a native click, text typed
+// into the native field, an item click on a renderer's native list, touches on the board's draw view).
+namespace IxdeTia.Host
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Text;
+    using Android.OS;
+    using Android.Views;
+    using IxdeTia.Drawing;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Platform.Android;
+    using FormsView = Xamarin.Forms.View;
+
+    public class Host
+    {
+        public Host(string dataFolder)
+        {
+            // The app keeps its database and files in its personal folder, as on a device; .NET gives
+            // that folder as $HOME/Documents when it exists.
+            Directory.CreateDirectory(Path.Combine(dataFolder, "Documents"));
+            System.Environment.SetEnvironmentVariable("HOME", Path.GetFullPath(dataFolder));
+        }
+
+        public MainActivity Activity { get; private set; }
+
+        public bool Finished { get; private set; }
+
+        // As Android starts the launcher activity (002 has no Application class). Call on the main thread.
+        public void Start()
+        {
+            Activity = new MainActivity();
+            Activity.PerformCreate(new Bundle());
+            Activity.PerformStart();
+            Activity.PerformResume();
+            Forms.RunPending();
+        }
+
+        // Runs one typed command on the main thread and says what it did, or why it could not.
+        public string Execute(string line)
+        {
+            var words = line.Trim().Split(' ', 2);
+            var argument = words.Length > 1 ? words[1].Trim() : "";
+            try
+            {
+                var result = words[0] switch
+                {
+                    "show" => Show(),
+                    "tap" => Tap(argument),
+                    "type" => Type(argument),
+                    "pick" => Pick(argument),
+                    "toggle" => Toggle(argument),
+                    "row" => Row(argument),
+                    "board" => Board(argument),
+                    "swipe" => Swipe(argument),
+                    "menu" => Menu(),
+                    "back" => Back(),
+                    "answer" => Answer(argument),
+                    "wait" => Wait(argument),
+                    "quit" => Quit(),
+                    "" => "",
+                    _ => "unknown command: " + words[0]
+                };
+                Forms.Pump(TimeSpan.FromMilliseconds(300));
+                return result;
+            }
+            catch (Exception e)
+            {
+                return "failed: " + e;
+            }
+        }
+
+        // The page on screen: the top modal page, else the main page, down through menus and navigation.
+        public static Page ShownPage()
+        {
+            var main = Application.Current.MainPage;
+            var page = main.Navigation.ModalStack.LastOrDefault() ?? main;
+            while (true)
+            {
+                switch (page)
+                {
+                    case FlyoutPage flyout:
+                        page = flyout.IsPresented ? flyout.Flyout : flyout.Detail;
+                        break;
+                    case NavigationPage navigation:
+                        page = navigation.CurrentPage;
+                        break;
+                    case TabbedPage tabs:
+                        page = tabs.CurrentPage;
+                        break;
+                    default:
+                        return page;
+                }
+            }
+        }
+
+        static IEnumerable<VisualElement> Visible(Element root)
+        {
+            foreach (var child in ((IElementController)root).LogicalChildren.OfType<VisualElement>())
+            {
+                if (!child.IsVisible)
+                    continue;
+                yield return child;
+                foreach (var inner in Visible(child))
+                    yield return inner;
+            }
+        }
+
+        static string Text(VisualElement element) => element switch
+        {
+            Button button => button.Text,
+            Label label => label.FormattedText?.ToString() ?? label.Text,
+            Entry entry => entry.Text,
+            Editor editor => editor.Text,
+            _ => null
+        };
+
+        string Show()
+        {
+            var page = ShownPage();
+            var output = new StringBuilder($"page {page.GetType().Name} \"{page.Title}\"");
+            foreach (var element in Visible(page))
+            {
+                var name = element.StyleId == null ? "" : " " + element.StyleId;
+                var line = element switch
+                {
+                    Button button => $"button{name} \"{button.Text}\"",
+                    ImageButton _ => $"image button{name}",
+                    Label label when !string.IsNullOrEmpty(Text(label)) => $"label{name} \"{Text(label)}\"",
+                    Entry entry => $"entry{name} \"{entry.Text}\" (placeholder \"{entry.Placeholder}\")",
+                    Editor editor => $"editor{name} \"{editor.Text}\"",
+                    Picker picker => $"picker{name} \"{picker.Title}\": {picker.SelectedIndex} of [{string.Join(", ", PickerTexts(picker))}]",
+                    DatePicker date => $"date{name} {date.Date:yyyy-MM-dd}",
+                    Switch toggle => $"switch{name} {(toggle.IsToggled ? "on" : "off")}",
+                    CheckBox box => $"checkbox{name} {(box.IsChecked ? "on" : "off")}",
+                    ListView list => $"list{name}: {Rows(list).Count} rows" + string.Concat(Rows(list).Select((row, i) => $"\n    [{i}] {Describe(row)}")),
+                    UI.MoonboardView board => $"board{name}: {OnHolds(board)}",
+                    FormsView view when view.StyleId != null && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() => $"tappable{name}",
+                    _ => null
+                };
+                if (line != null)
+                    output.Append("\n  ").Append(line);
+            }
+            foreach (var popup in Popup.Showing)
+                output.Append("\n  showing ").Append(popup.Text).Append(" [").Append(string.Join(" | ", popup.Options)).Append(']');
+            return output.ToString();
+        }
+
+        static List<string> PickerTexts(Picker picker) => picker.Items.Count > 0 || picker.ItemsSource == null
+            ? picker.Items.ToList()
+            : picker.ItemsSource.Cast<object>().Select(Describe).ToList();
+
+        static List<object> Rows(ListView list) => list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+
+        static string Describe(object item)
+        {
+            if (item is string text)
+                return text;
+            var parts = new[] { "Name", "Title", "Description", "Text", "Nickname", "Grade", "Setby" }
+                .Select(it => item.GetType().GetProperty(it)?.GetValue(item)?.ToString())
+                .Where(it => !string.IsNullOrEmpty(it));
+            var described = string.Join(" · ", parts);
+            return described.Length > 0 ? described : item.ToString();
+        }
+
+        static string OnHolds(UI.MoonboardView board)
+        {
+            var system = board.MoonboardSystem;
+            var on = system?.Locations?.Where(it => it.Led.SwitchedOn).Select(it => it.Name + "(" + it.Type + ")");
+            return on == null ? "no holds" : "holds on: " + string.Join(" ", on);
+        }
+
+        // A name (x:Name) or the visible text of an element on the shown page.
+        static T Find<T>(string nameOrText) where T : VisualElement
+        {
+            var shown = Visible(ShownPage()).OfType<T>().ToList();
+            return shown.FirstOrDefault(it => it.StyleId == nameOrText)
+                ?? shown.FirstOrDefault(it => string.Equals(Text(it)?.Trim(), nameOrText, StringComparison.OrdinalIgnoreCase))
+                ?? throw new InvalidOperationException($"no {typeof(T).Name} \"{nameOrText}\" on {ShownPage().GetType().Name}");
+        }
+
+        static global::Android.Views.View Native(VisualElement element) =>
+            (Platform.GetRenderer(element) as IVisualElementRenderer)?.View is ViewGroup renderer && renderer.ChildCount > 0 ? renderer.GetChildAt(0) : null;
+
+        string Tap(string target)
+        {
+            var element = Find<VisualElement>(target);
+            var native = Native(element);
+            if (native != null && native.PerformClick())
+                return "tapped " + target;
+            switch (element)
+            {
+                case Button button:
+                    ((IButtonController)button).SendClicked();
+                    return "tapped " + target;
+                case ImageButton imageButton:
+                    ((IButtonController)imageButton).SendClicked();
+                    return "tapped " + target;
+            }
+            for (Element at = element; at is FormsView view; at = at.Parent)
+            {
+                var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                if (tap != null)
+                {
+                    tap.SendTapped(view);
+                    return "tapped " + target;
+                }
+            }
+            return target + " does not take taps";
+        }
+
+        string Type(string argument)
+        {
+            var parts = argument.Split(' ', 2);
+            var text = parts.Length > 1 ? parts[1] : "";
+            var element = Find<InputView>(parts[0]);
+            if (Native(element) is global::Android.Widget.TextView field)
+                field.Text = text;
+            else
+                element.SetValue(element is Entry ? Entry.TextProperty : Editor.TextProperty, text);
+            // The keyboard's done key.
+            (element as IEntryController)?.SendCompleted();
+            (element as IEditorController)?.SendCompleted();
+            return $"typed \"{text}\" into {parts[0]}";
+        }
+
+        string Pick(string argument)
+        {
+            var parts = argument.Split(' ', 2);
+            var picker = Find<Picker>(parts[0]);
+            var choice = parts.Length > 1 ? parts[1] : "";
+            var index = int.TryParse(choice, out var number) ? number : PickerTexts(picker).FindIndex(it => string.Equals(it, choice, StringComparison.OrdinalIgnoreCase));
+            if (index < 0 || index >= PickerTexts(picker).Count)
+                return $"{parts[0]} has no choice \"{choice}\"";
+            picker.SelectedIndex = index;
+            return $"picked {PickerTexts(picker)[index]} in {parts[0]}";
+        }
+
+        string Toggle(string name)
+        {
+            var element = Find<VisualElement>(name);
+            switch (element)
+            {
+                case Switch toggle:
+                    toggle.IsToggled = !toggle.IsToggled;
+                    return $"{name} {(toggle.IsToggled ? "on" : "off")}";
+                case CheckBox box:
+                    box.IsChecked = !box.IsChecked;
+                    return $"{name} {(box.IsChecked ? "on" : "off")}";
+            }
+            return name + " is not a switch";
+        }
+
+        string Row(string argument)
+        {
+            var parts = argument.Split(' ');
+            var list = parts.Length > 1 ? Find<ListView>(parts[0]) : Visible(ShownPage()).OfType<ListView>().First();
+            var index = int.Parse(parts.Last(), CultureInfo.InvariantCulture);
+            if (index < 0 || index >= Rows(list).Count)
+                return $"no row {index}";
+            if (Native(list) is global::Android.Widget.ListView native)
+                native.PerformItemClick(null, index, index);
+            else
+                list.NotifyRowTapped(index, ((ITemplatedItemsView<Cell>)list).TemplatedItems[index]);
+            return $"row {index}: {Describe(Rows(list)[index])}";
+        }
+
+        static MoonboardDrawView DrawView() =>
+            Native(Visible(ShownPage()).OfType<UI.MoonboardView>().FirstOrDefault() ?? throw new InvalidOperationException("no board on this page")) as MoonboardDrawView;
+
+        static void Touch(global::Android.Views.View view, float x1, float y1, float x2, float y2)
+        {
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x1, y1, 0));
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, x2, y2, 0));
+        }
+
+        string Board(string hold)
+        {
+            var view = DrawView();
+            var location = view.MoonboardSystem.Locations?.FirstOrDefault(it => string.Equals(it.Name, hold, StringComparison.OrdinalIgnoreCase));
+            if (location == null)
+                return "no hold " + hold + " on the board";
+            Touch(view, location.X, location.Y, location.X, location.Y);
+            return $"touched {location.Name}: {(location.Led.SwitchedOn ? "on" : "off")} {location.Type}";
+        }
+
+        string Swipe(string direction)
+        {
+            var view = DrawView();
+            float w = view.Width, h = view.Height;
+            var (x1, y1, x2, y2) = direction switch
+            {
+                "left" => (0.8f * w, 0.5f * h, 0.2f * w, 0.5f * h),
+                "right" => (0.2f * w, 0.5f * h, 0.8f * w, 0.5f * h),
+                "up" => (0.5f * w, 0.8f * h, 0.5f * w, 0.2f * h),
+                "down" => (0.5f * w, 0.2f * h, 0.5f * w, 0.8f * h),
+                _ => throw new ArgumentException("swipe left|right|up|down")
+            };
+            Touch(view, x1, y1, x2, y2);
+            return "swiped " + direction;
+        }
+
+        string Menu()
+        {
+            var flyout = Application.Current.MainPage as FlyoutPage ?? throw new InvalidOperationException("no side menu");
+            flyout.IsPresented = true;
+            return "menu open";
+        }
+
+        string Back()
+        {
+            Activity.OnBackPressed();
+            if (!Activity.IsFinishing)
+                return "back";
+            Quit();
+            return "back: the app closed";
+        }
+
+        // Answers what is on screen, oldest first: an alert or action sheet, an Android dialog, a
+        // permission request (accept grants it), a snackbar's action.
+        string Answer(string choice)
+        {
+            var popup = Popup.Showing.FirstOrDefault();
+            if (popup != null)
+            {
+                var option = choice == "accept" ? popup.Options.FirstOrDefault()
+                    : choice == "cancel" ? popup.Options.LastOrDefault()
+                    : popup.Options.FirstOrDefault(it => string.Equals(it, choice, StringComparison.OrdinalIgnoreCase)) ?? choice;
+                popup.Answer(option);
+                return $"answered \"{option}\" to {popup.Text}";
+            }
+            var dialog = global::Android.App.Dialog.Showing.OfType<global::Android.App.AlertDialog>().FirstOrDefault();
+            if (dialog != null)
+            {
+                if (int.TryParse(choice, out var item))
+                    dialog.PerformItemClick(item);
+                else
+                    dialog.PerformButtonClick(global::Android.Content.DialogButtonType.Negative);
+                return "answered the dialog: " + choice;
+            }
+            var request = Activity.PendingPermissionRequests.Keys.Cast<int?>().FirstOrDefault();
+            if (request != null)
+            {
+                var permissions = string.Join(", ", Activity.PendingPermissionRequests[request.Value]);
+                Activity.AnswerPermissionRequest(request.Value, choice != "cancel");
+                return (choice != "cancel" ? "granted " : "refused ") + permissions;
+            }
+            var snackbar = global::Android.Support.Design.Widget.Snackbar.Shown;
+            if (snackbar != null && choice != "cancel")
+            {
+                snackbar.PerformAction();
+                return "pressed the snackbar's action";
+            }
+            return "nothing to answer";
+        }
+
+        string Wait(string seconds)
+        {
+            var time = TimeSpan.FromSeconds(double.Parse(seconds, CultureInfo.InvariantCulture));
+            Forms.Pump(time);
+            return $"waited {time.TotalSeconds} s";
+        }
+
+        string Quit()
+        {
+            if (!Finished)
+            {
+                Finished = true;
+                Activity.PerformPause();
+                Activity.PerformStop();
+                Activity.PerformDestroy();
+            }
+            return "quit";
+        }
+    }
+}

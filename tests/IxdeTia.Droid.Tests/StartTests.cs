@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xunit;
+
+namespace IxdeTia.Droid.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void ANewInstallStartsOnTheChoiceToSignInOrSignUp()
+        {
+            // The Host as its users run it, with a data folder of its own.
+            var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "IxdeTia.Host.dll")}\" \"{Path.Combine(Path.GetTempPath(), "ixdetia-droid-tests", Guid.NewGuid().ToString("N"))}\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            using (var host = Process.Start(start))
+            {
+                host.StandardInput.WriteLine("show");
+                host.StandardInput.WriteLine("quit");
+                var output = host.StandardOutput.ReadToEnd();
+                Assert.True(host.WaitForExit(30000));
+                Assert.Contains("page PreAuthorisation", output);
+                Assert.Contains("button \"LOG IN\"", output);
+                Assert.Contains("button \"SIGN UP\"", output);
+            }
+        }
+
+        /// <summary>
+        /// Each page is built from its XAML and opened on the app's navigation as the app opens
+        /// it, renderers and all; then each content view no page showed is opened on a page of
+        /// its own. A missing resource, converter or named element fails it.
+        /// </summary>
+        [Fact]
+        public void EveryPageAndContentViewOpensWithItsViewModel()
+        {
+            var views = typeof(App).Assembly.GetTypes()
+                .Where(it => !it.IsAbstract && (typeof(Page).IsAssignableFrom(it) || typeof(ContentView).IsAssignableFrom(it))
+                    && it.GetMethod("InitializeComponent", BindingFlags.NonPublic | BindingFlags.Instance) != null)
+                .OrderBy(it => typeof(Page).IsAssignableFrom(it) ? 0 : 1).ThenBy(it => it.Name)
+                .ToList();
+            var shown = new HashSet<Type> { AndroidHost.Run(() => Application.Current.MainPage.GetType()) };
+            var failures = new List<string>();
+            foreach (var type in views.Where(it => !shown.Contains(it)))
+            {
+                var push = AndroidHost.Run(() =>
+                {
+                    try
+                    {
+                        var view = (VisualElement)Activator.CreateInstance(type);
+                        var page = view as Page ?? new ContentPage { Content = (View)view };
+                        var opened = ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PushAsync(page);
+                        AndroidHost.Host.Execute("wait 0.2");
+                        shown.UnionWith(page.Descendants().Select(it => it.GetType()));
+                        return opened;
+                    }
+                    catch (Exception e)
+                    {
+                        return Task.FromException(e);
+                    }
+                });
+                if (push.IsFaulted)
+                    failures.Add(type.Name + ": " + push.Exception.GetBaseException());
+                while (AndroidHost.Crashes.TryDequeue(out var crash))
+                    failures.Add(type.Name + " (later): " + crash);
+                AndroidHost.Run(() => ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopToRootAsync());
+            }
+            Assert.True(failures.Count == 0, string.Join("\n", failures));
+        }
+    }
+}
