@@ -131,6 +131,44 @@ namespace IxdeTia {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
 			
+			public const int foot = 0x7f07006b;
+			public const int h1 = 0x7f07006c;
+			public const int h2 = 0x7f07006d;
+			public const int h3 = 0x7f07006e;
+			public const int h4 = 0x7f07006f;
+			public const int h5 = 0x7f070070;
+			public const int h6 = 0x7f070071;
+			public const int h7 = 0x7f070072;
+			public const int h8 = 0x7f070073;
+			public const int h9 = 0x7f070074;
+			public const int h10 = 0x7f070075;
+			public const int h11 = 0x7f070076;
+			public const int h12 = 0x7f070077;
+			public const int h13 = 0x7f070078;
+			public const int h14 = 0x7f070079;
+			public const int h15 = 0x7f07007a;
+			public const int h16 = 0x7f07007b;
+			public const int h17 = 0x7f07007c;
+			public const int h18 = 0x7f07007d;
+			public const int h19 = 0x7f07007e;
+			public const int h20 = 0x7f07007f;
+			public const int h21 = 0x7f070080;
+			public const int h22 = 0x7f070081;
+			public const int h23 = 0x7f070082;
+			public const int h24 = 0x7f070083;
+			public const int h25 = 0x7f070084;
+			public const int h26 = 0x7f070085;
+			public const int h27 = 0x7f070086;
+			public const int h28 = 0x7f070087;
+			public const int h29 = 0x7f070088;
+			public const int h30 = 0x7f070089;
+			public const int h31 = 0x7f07008a;
+			public const int h32 = 0x7f07008b;
+			public const int h33 = 0x7f07008c;
+			public const int h34 = 0x7f07008d;
+			public const int h35 = 0x7f07008e;
+			public const int h36 = 0x7f07008f;
+			
 			private Drawable() {
 			}
 		}

@@ -127,6 +127,19 @@ namespace Android.Widget
 
         public void SetImageDrawable(Drawable drawable) { Drawable = drawable; RequestLayout(); Invalidate(); }
 
+        // As Android sets the drawing matrix when the view is laid out: FIT_CENTER scales the picture
+        // to fit the view, keeping its proportions, and centres it.
+        protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+            base.OnLayout(changed, left, top, right, bottom);
+            if (Drawable == null || scaleType != ScaleType.FitCenter || Drawable.IntrinsicWidth <= 0 || Drawable.IntrinsicHeight <= 0)
+                return;
+            float scale = Math.Min((float)Width / Drawable.IntrinsicWidth, (float)Height / Drawable.IntrinsicHeight);
+            imageMatrix = new Matrix();
+            imageMatrix.PostScale(scale, scale);
+            imageMatrix.PostTranslate((Width - Drawable.IntrinsicWidth * scale) / 2, (Height - Drawable.IntrinsicHeight * scale) / 2);
+        }
+
         public void SetImageBitmap(Bitmap bm) { SetImageDrawable(bm == null ? null : new BitmapDrawable(Context?.Resources, bm)); }
 
         public void SetImageResource(int resId) { SetImageDrawable(resId == 0 ? null : Context.GetDrawable(resId)); }

@@ -111,9 +111,10 @@ namespace IxdeTia.Host
             }
         }
 
+        // A menu button shows its text in a label of its own (CustomText).
         static string Text(VisualElement element) => element switch
         {
-            Button button => button.Text,
+            Button button => string.IsNullOrEmpty(button.Text) ? button.GetType().GetProperty("CustomText")?.GetValue(button) as string : button.Text,
             Label label => label.FormattedText?.ToString() ?? label.Text,
             Entry entry => entry.Text,
             Editor editor => editor.Text,
@@ -124,17 +125,18 @@ namespace IxdeTia.Host
         {
             var page = ShownPage();
             var output = new StringBuilder($"page {page.GetType().Name} \"{page.Title}\"");
+            var pickers = 0;
             foreach (var element in Visible(page))
             {
                 var name = element.StyleId == null ? "" : " " + element.StyleId;
                 var line = element switch
                 {
-                    Button button => $"button{name} \"{button.Text}\"",
+                    Button button => $"button{name} \"{Text(button)}\"",
                     ImageButton _ => $"image button{name}",
                     Label label when !string.IsNullOrEmpty(Text(label)) => $"label{name} \"{Text(label)}\"",
                     Entry entry => $"entry{name} \"{entry.Text}\" (placeholder \"{entry.Placeholder}\")",
                     Editor editor => $"editor{name} \"{editor.Text}\"",
-                    Picker picker => $"picker{name} \"{picker.Title}\": {picker.SelectedIndex} of [{string.Join(", ", PickerTexts(picker))}]",
+                    Picker picker => $"picker #{++pickers}{name} \"{picker.Title}\": {picker.SelectedIndex} of [{string.Join(", ", PickerTexts(picker))}]",
                     DatePicker date => $"date{name} {date.Date:yyyy-MM-dd}",
                     Switch toggle => $"switch{name} {(toggle.IsToggled ? "on" : "off")}",
                     CheckBox box => $"checkbox{name} {(box.IsChecked ? "on" : "off")}",
@@ -180,7 +182,7 @@ namespace IxdeTia.Host
         {
             var shown = Visible(ShownPage()).OfType<T>().ToList();
             return shown.FirstOrDefault(it => it.StyleId == nameOrText)
-                ?? shown.FirstOrDefault(it => string.Equals(Text(it)?.Trim(), nameOrText, StringComparison.OrdinalIgnoreCase))
+                ?? shown.OrderBy(it => it is Button ? 0 : 1).FirstOrDefault(it => string.Equals(Text(it)?.Trim(), nameOrText, StringComparison.OrdinalIgnoreCase))
                 ?? throw new InvalidOperationException($"no {typeof(T).Name} \"{nameOrText}\" on {ShownPage().GetType().Name}");
         }
 
@@ -232,7 +234,8 @@ namespace IxdeTia.Host
         string Pick(string argument)
         {
             var parts = argument.Split(' ', 2);
-            var picker = Find<Picker>(parts[0]);
+            // A picker without a name goes by its place on the page, as show numbers it (#1, #2, ...).
+            var picker = parts[0].StartsWith("#") ? Visible(ShownPage()).OfType<Picker>().ElementAt(int.Parse(parts[0].Substring(1)) - 1) : Find<Picker>(parts[0]);
             var choice = parts.Length > 1 ? parts[1] : "";
             var index = int.TryParse(choice, out var number) ? number : PickerTexts(picker).FindIndex(it => string.Equals(it, choice, StringComparison.OrdinalIgnoreCase));
             if (index < 0 || index >= PickerTexts(picker).Count)
@@ -256,18 +259,36 @@ namespace IxdeTia.Host
             return name + " is not a switch";
         }
 
+        // "row LIST INDEX" taps the row; "row LIST INDEX #N" taps the Nth button of that row.
         string Row(string argument)
         {
             var parts = argument.Split(' ');
+            var button = parts.Length > 2 && parts[2].StartsWith("#") ? int.Parse(parts[2].Substring(1), CultureInfo.InvariantCulture) : 0;
             var list = parts.Length > 1 ? Find<ListView>(parts[0]) : Visible(ShownPage()).OfType<ListView>().First();
-            var index = int.Parse(parts.Last(), CultureInfo.InvariantCulture);
+            var index = int.Parse(parts[parts.Length > 1 ? 1 : 0], CultureInfo.InvariantCulture);
             if (index < 0 || index >= Rows(list).Count)
                 return $"no row {index}";
+            if (button > 0)
+                return TapInRow(((ITemplatedItemsView<Cell>)list).TemplatedItems[index], button) + $" in row {index}: {Describe(Rows(list)[index])}";
             if (Native(list) is global::Android.Widget.ListView native)
                 native.PerformItemClick(null, index, index);
             else
                 list.NotifyRowTapped(index, ((ITemplatedItemsView<Cell>)list).TemplatedItems[index]);
             return $"row {index}: {Describe(Rows(list)[index])}";
+        }
+
+        // A button in a row does what its renderer does on a click: it runs its command.
+        static string TapInRow(Cell cell, int button)
+        {
+            var view = (cell as ViewCell)?.View;
+            var commanded = new Element[] { view }.Concat(view?.Descendants() ?? new Element[0])
+                .Where(it => it?.GetType().GetProperty("Command")?.GetValue(it) is System.Windows.Input.ICommand).ToList();
+            if (button > commanded.Count)
+                return "no button #" + button;
+            var element = commanded[button - 1];
+            var command = (System.Windows.Input.ICommand)element.GetType().GetProperty("Command").GetValue(element);
+            command.Execute(element.GetType().GetProperty("CommandParameter")?.GetValue(element));
+            return "tapped button #" + button;
         }
 
         static MoonboardDrawView DrawView() =>

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using SQLite;
+using Xunit;
+
+namespace IxdeTia.Droid.Tests
+{
+    /// <summary>
+    /// The web API stand-in and the Host run as their users run them, as child processes: the
+    /// server on the app's API host, the Host with a new data folder for each install.
+    /// </summary>
+    public class ServerTests
+    {
+        static readonly string Output = AppContext.BaseDirectory;
+
+        static Process Start(string dll, string arguments)
+        {
+            var start = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}") { RedirectStandardInput = true, RedirectStandardOutput = true };
+            return Process.Start(start);
+        }
+
+        // The server project's build beside this one (…/tests/IxdeTia.Droid.Tests/bin/CONFIG/net10.0/).
+        static Process StartServer()
+        {
+            var framework = new DirectoryInfo(Output.TrimEnd(Path.DirectorySeparatorChar));
+            var root = framework.Parent.Parent.Parent.Parent.Parent.FullName;
+            var server = Start(Path.Combine(root, "stubs", "ApiServer", "bin", framework.Parent.Name, framework.Name, "IxdeTia.ApiServer.dll"), "");
+            using var client = new HttpClient();
+            for (var tries = 0; ; tries++)
+            {
+                try
+                {
+                    if (client.GetAsync("http://localhost:5080/api/v1/countries").Result.IsSuccessStatusCode)
+                        return server;
+                }
+                catch (AggregateException) when (tries < 100)
+                {
+                    System.Threading.Thread.Sleep(200);
+                }
+            }
+        }
+
+        static string RunHost(string folder, params string[] commands)
+        {
+            using var host = Start(Path.Combine(Output, "IxdeTia.Host.dll"), $"\"{folder}\"");
+            foreach (var command in commands.Append("quit"))
+                host.StandardInput.WriteLine(command);
+            var output = host.StandardOutput.ReadToEnd();
+            Assert.True(host.WaitForExit(60000));
+            return output;
+        }
+
+        static string NewInstall() => Path.Combine(Path.GetTempPath(), "ixdetia-droid-tests", Guid.NewGuid().ToString("N"));
+
+        /// <summary>The layout choice after signing in or up: the seeded setup, its hold sets, its angle.</summary>
+        static readonly string[] ChooseTheLayout =
+        {
+            "pick #1 0", "wait 1", "row LstVwHoldsets 0 #1", "row LstVwHoldsets 1 #1", "row LstVwHoldsets 2 #1", "pick #2 0",
+            "tap APPLY", "wait 3", "tap APPLY SETUP", "wait 2", "answer accept", "wait 6", "show"
+        };
+
+        [Fact]
+        public void ANewUserSignsUpAndOnAnotherInstallSignsInAndTheFirstSyncFillsTheTables()
+        {
+            using var server = StartServer();
+            try
+            {
+                var user = "climber" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                var signUp = RunHost(NewInstall(), new[]
+                {
+                    "tap SIGN UP", "wait 1", "tap CONTINUE", "answer accept",
+                    $"type TxtUsername {user}", "type TxtNickname Climb", "type TxtFirstname Ann", "type TxtLastname Smith",
+                    "type TxtCity Leeds", "pick pkrCountry United Kingdom", "type TxtEmail ann@example.com", "type TxtPassword secret123",
+                    "tap CONTINUE", "wait 1", "tap AGREE & REGISTER", "wait 4", "show"
+                }.Concat(ChooseTheLayout).ToArray());
+                Assert.Contains("alert: IxdeTia: One or more fields are not valid", signUp);
+                Assert.Contains("page Holdsetup", signUp);
+                Assert.Contains("list LstVwProblems: 5 rows", signUp);
+                Assert.Contains("FIRST LIGHT · 6B+ · SAMSET", signUp);
+
+                // Meanwhile the user logs an ascent and keeps a list (on another device).
+                using (var client = new HttpClient())
+                {
+                    var token = client.PostAsync("http://localhost:5080/api/v1/token", new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        ["grant_type"] = "password", ["username"] = user, ["password"] = "secret123", ["client_id"] = "IxdeTia"
+                    })).Result.Content.ReadAsStringAsync().Result;
+                    client.DefaultRequestHeaders.Add("Authorization", "BEARER " + JsonDocument.Parse(token).RootElement.GetProperty("access_token").GetString());
+                    foreach (var (path, body) in new[]
+                    {
+                        ("logbookentry/add", "{\"Problem\":{\"ApiId\":101},\"NumberOfTries\":\"Flashed\",\"DateClimbed\":\"2026-12-01T10:00:00\"}"),
+                        ("list/add", "{\"Name\":\"Projects\",\"HoldsetupId\":15,\"ConfigurationId\":1,\"Items\":[102,103]}")
+                    })
+                    {
+                        var response = client.PostAsync("http://localhost:5080/api/v1/" + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
+                        Assert.True(response.IsSuccessStatusCode, path);
+                    }
+                }
+
+                var install = NewInstall();
+                var signIn = RunHost(install, new[]
+                {
+                    "tap LOG IN", "wait 1", $"type TxtUsername {user}", "type TxtPassword secret123", "tap SIGN IN", "wait 4", "show"
+                }.Concat(ChooseTheLayout).ToArray());
+                Assert.Contains("page Holdsetup", signIn);
+                Assert.Contains("list LstVwProblems: 5 rows", signIn);
+
+                using var database = new SQLiteConnection(Path.Combine(install, "Documents", "moon.db"));
+                int Count(string sql) => database.ExecuteScalar<int>(sql);
+                Assert.Equal(1, Count("select count(*) from holdsetup where apiid = 15"));
+                Assert.Equal(5, Count("select count(*) from problem"));
+                Assert.Equal(1, Count("select count(*) from logbookentry"));
+                Assert.Equal(1, Count("select count(*) from mylist where name = 'Projects'"));
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+    }
+}
