@@ -75,11 +75,13 @@ namespace IxdeTia.Droid.Tests
                 var signUp = RunHost(NewInstall(), new[]
                 {
                     "tap SIGN UP", "wait 1", "tap CONTINUE", "answer accept",
-                    $"type TxtUsername {user}", "type TxtNickname Climb", "type TxtFirstname Ann", "type TxtLastname Smith",
+                    "type TxtUsername setter", "type TxtNickname Climb", "type TxtFirstname Ann", "type TxtLastname Smith",
                     "type TxtCity Leeds", "pick pkrCountry United Kingdom", "type TxtEmail ann@example.com", "type TxtPassword secret123",
-                    "tap CONTINUE", "wait 1", "tap AGREE & REGISTER", "wait 4", "show"
+                    "tap CONTINUE", "wait 1", "tap AGREE & REGISTER", "wait 2", "show",
+                    $"type TxtUsername {user}", "tap AGREE & REGISTER", "wait 4", "show"
                 }.Concat(ChooseTheLayout).ToArray());
                 Assert.Contains("alert: IxdeTia: One or more fields are not valid", signUp);
+                Assert.Contains("The username setter is already taken.", signUp);
                 Assert.Contains("page Holdsetup", signUp);
                 Assert.Contains("list LstVwProblems: 5 rows", signUp);
                 Assert.Contains("FIRST LIGHT · 6B+ · SAMSET", signUp);
@@ -106,8 +108,10 @@ namespace IxdeTia.Droid.Tests
                 var install = NewInstall();
                 var signIn = RunHost(install, new[]
                 {
-                    "tap LOG IN", "wait 1", $"type TxtUsername {user}", "type TxtPassword secret123", "tap SIGN IN", "wait 4", "show"
+                    "tap LOG IN", "wait 1", $"type TxtUsername {user}", "type TxtPassword wrongpass1", "tap SIGN IN", "wait 2", "show",
+                    "type TxtPassword secret123", "tap SIGN IN", "wait 4", "show"
                 }.Concat(ChooseTheLayout).ToArray());
+                Assert.Contains("The user name or password is incorrect.", signIn);
                 Assert.Contains("page Holdsetup", signIn);
                 Assert.Contains("list LstVwProblems: 5 rows", signIn);
 
