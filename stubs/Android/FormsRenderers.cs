@@ -342,7 +342,12 @@ namespace Xamarin.Forms.Platform.Android
         {
             var cell = Items.TemplatedItems[position];
             var renderer = Registrar.Registered.GetHandlerForObject<CellRenderer>(cell) ?? new CellRenderer();
-            return renderer.GetCell(cell, convertView, parent, context);
+            // As Forms' Android list: each row is a layout holding the cell's view.
+            var row = convertView as global::Android.Widget.LinearLayout ?? new global::Android.Widget.LinearLayout(context);
+            var view = renderer.GetCell(cell, row.ChildCount > 0 ? row.GetChildAt(0) : null, parent, context);
+            row.RemoveAllViews();
+            row.AddView(view);
+            return row;
         }
     }
 

@@ -4,6 +4,7 @@ namespace Android.Views
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using Android.Content;
     using Android.Graphics;
     using Android.Graphics.Drawables;
@@ -705,16 +706,41 @@ namespace Android.Views
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
 
-        // There are no layout files here: a resource inflates to an empty LinearLayout.
+        // Reads the layout file Resources/layout/<entry name>.xml next to the program, as aapt would
+        // have compiled it: each tag is a view class (a framework short name, or the app's own class by
+        // its full name) built with the (Context, IAttributeSet) or (Context) constructor, and
+        // android:id names an id of the app's Resource.Id class.
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            var view = new Android.Widget.LinearLayout(context);
+            var file = System.IO.Path.Combine(Android.Content.Res.Resources.Root, "layout", context.Resources.GetResourceEntryName(resource) + ".xml");
+            var view = Create(System.Xml.Linq.XElement.Load(file));
             if (root == null) return view;
             if (!attachToRoot) { view.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent); return view; }
             root.AddView(view);
             return root;
+        }
+
+        static readonly System.Xml.Linq.XNamespace AndroidXml = "http://schemas.android.com/apk/res/android";
+
+        View Create(System.Xml.Linq.XElement element)
+        {
+            var name = element.Name.LocalName;
+            var type = name.Contains('.')
+                ? AppDomain.CurrentDomain.GetAssemblies().Select(it => it.GetType(name)).FirstOrDefault(it => it != null)
+                : Type.GetType("Android.Widget." + name) ?? Type.GetType("Android.Views." + name);
+            if (type == null) throw new InvalidOperationException("Binary XML: error inflating class " + name);
+            var view = (View)(type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) }) != null
+                ? Activator.CreateInstance(type, context, null)
+                : Activator.CreateInstance(type, context));
+            var id = ((string)element.Attribute(AndroidXml + "id"))?.Split('/').Last();
+            if (id != null)
+                view.Id = (int)AppDomain.CurrentDomain.GetAssemblies().Where(it => !it.IsDynamic).SelectMany(it => it.GetExportedTypes())
+                    .Where(it => it.Name == "Id" && it.DeclaringType?.Name == "Resource").Select(it => it.GetField(id)).First(it => it != null).GetValue(null);
+            foreach (var child in element.Elements())
+                ((ViewGroup)view).AddView(Create(child));
+            return view;
         }
     }
 }

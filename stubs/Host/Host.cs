@@ -111,10 +111,12 @@ namespace IxdeTia.Host
             }
         }
 
-        // A menu button shows its text in a label of its own (CustomText).
+        // A menu button shows its text in a label of its own (CustomText), or only its icon (ItemType).
         static string Text(VisualElement element) => element switch
         {
-            Button button => string.IsNullOrEmpty(button.Text) ? button.GetType().GetProperty("CustomText")?.GetValue(button) as string : button.Text,
+            Button button when string.IsNullOrEmpty(button.Text) => button.GetType().GetProperty("CustomText")?.GetValue(button) as string is string text && text.Length > 0
+                ? text : button.GetType().GetProperty("ItemType")?.GetValue(button)?.ToString(),
+            Button button => button.Text,
             Label label => label.FormattedText?.ToString() ?? label.Text,
             Entry entry => entry.Text,
             Editor editor => editor.Text,
@@ -271,7 +273,7 @@ namespace IxdeTia.Host
             if (button > 0)
                 return TapInRow(((ITemplatedItemsView<Cell>)list).TemplatedItems[index], button) + $" in row {index}: {Describe(Rows(list)[index])}";
             if (Native(list) is global::Android.Widget.ListView native)
-                native.PerformItemClick(null, index, index);
+                native.PerformItemClick(native.Adapter?.GetView(index, null, native), index, index);
             else
                 list.NotifyRowTapped(index, ((ITemplatedItemsView<Cell>)list).TemplatedItems[index]);
             return $"row {index}: {Describe(Rows(list)[index])}";
