@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using IxdeTia.Data;
 using IxdeTia.Data.Entities;
+using IxdeTia.DataViews;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 
@@ -13,7 +15,7 @@ namespace IxdeTia.Droid.Tests
 {
     /// <summary>
     /// The app started once for the test run by the Host, as Android starts it, for a user who has
-    /// signed in and chosen the wall's layout: MainActivity is created and taken through OnCreate, OnStart and OnResume on a main thread of
+    /// signed in, chosen the wall's layout and synced one problem: MainActivity is created and taken through OnCreate, OnStart and OnResume on a main thread of
     /// its own, which then runs the main-thread queue. Tests run their steps on that thread.
     /// </summary>
     internal static class AndroidHost
@@ -86,6 +88,14 @@ namespace IxdeTia.Droid.Tests
                 workunit.HoldRepository.Insert(hold);
                 workunit.LocationRepository.Insert(new Location { Description = place, HoldId = hold.Id, HoldLayoutId = 1 });
             }
+            // One problem of the wall's, as the first sync stores it.
+            workunit.ProblemRepository.SaveFromView(new ProblemView
+            {
+                ApiId = 101, Name = "First light", Grade = "6B+", Setby = "setter", SetbyId = "u1", Method = "Feet follow hands",
+                MoonBoardConfigurationId = 1, Holdsetup = new HoldsetupView { Description = setup.Description },
+                Holdsets = new List<HoldsetView> { new HoldsetView { ApiId = 4 } },
+                Moves = new List<MoveView> { new MoveView { Description = "A5", IsStart = true }, new MoveView { Description = "F9" }, new MoveView { Description = "K18", IsEnd = true } }
+            });
         }
 
         /// <summary>Runs a step on the main thread of the started app and waits for it.</summary>

@@ -21,6 +21,16 @@ namespace IxdeTia.Droid.Tests
         static Locations BoardLocations() => new Locations(Holds.Select(it => new LocationView { Description = it }));
 
         [Fact]
+        public void AProblemChosenFromTheListLightsOnTheWall()
+        {
+            var host = AndroidHost.Host;
+            AndroidHost.Run(() => ((Xamarin.Forms.FlyoutPage)Xamarin.Forms.Application.Current.MainPage).Detail.Navigation.PopToRootAsync());
+            foreach (var command in new[] { "tap START CLIMBING!", "wait 1", "row LstVwProblems 0", "tap LightsOn", "answer accept", "wait 0.5", "answer accept" })
+                AndroidHost.Run(() => host.Execute(command));
+            AndroidHost.WaitFor(() => { lock (SimulatedWall.Messages) return SimulatedWall.Messages.Contains("l#S4,P99,E197#"); });
+        }
+
+        [Fact]
         public void AProblemLightsTheWallOverBluetoothIn20CharacterPieces()
         {
             var bluetooth = AndroidHost.Run(() =>
