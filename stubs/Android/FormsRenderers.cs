@@ -332,15 +332,35 @@ namespace Xamarin.Forms.Platform.Android
 
         ITemplatedItemsView<Cell> Items => listView;
 
-        public override int Count => Items.ListProxy?.Count ?? 0;
+        // As Forms' Android list: a grouped list's rows are each group's header, then its items.
+        System.Collections.Generic.List<(Cell Cell, object Item)> Rows()
+        {
+            var rows = new System.Collections.Generic.List<(Cell, object)>();
+            var templated = Items.TemplatedItems;
+            for (int i = 0; i < templated.Count; i++)
+            {
+                if (!listView.IsGroupingEnabled)
+                {
+                    rows.Add((templated[i], templated[i].BindingContext));
+                    continue;
+                }
+                var group = templated.GetGroup(i);
+                rows.Add((group.HeaderContent, group.HeaderContent.BindingContext));
+                foreach (var cell in group)
+                    rows.Add((cell, cell.BindingContext));
+            }
+            return rows;
+        }
 
-        public override Java.Lang.Object GetItem(int position) => new JavaObjectWrapper(Items.ListProxy[position]);
+        public override int Count => Rows().Count;
+
+        public override Java.Lang.Object GetItem(int position) => new JavaObjectWrapper(Rows()[position].Item);
 
         public override long GetItemId(int position) => position;
 
         public override AView GetView(int position, AView convertView, ViewGroup parent)
         {
-            var cell = Items.TemplatedItems[position];
+            var cell = Rows()[position].Cell;
             var renderer = Registrar.Registered.GetHandlerForObject<CellRenderer>(cell) ?? new CellRenderer();
             // As Forms' Android list: each row is a layout holding the cell's view.
             var row = convertView as global::Android.Widget.LinearLayout ?? new global::Android.Widget.LinearLayout(context);

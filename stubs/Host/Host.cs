@@ -159,13 +159,15 @@ namespace IxdeTia.Host
             ? picker.Items.ToList()
             : picker.ItemsSource.Cast<object>().Select(Describe).ToList();
 
-        static List<object> Rows(ListView list) => list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+        // The list's rows as Android's list has them: in a grouped list, each group, then its items.
+        static List<object> Rows(ListView list) => list.ItemsSource?.Cast<object>()
+            .SelectMany(it => list.IsGroupingEnabled && it is IEnumerable group ? new[] { it }.Concat(group.Cast<object>()) : new[] { it }).ToList() ?? new List<object>();
 
         static string Describe(object item)
         {
             if (item is string text)
                 return text;
-            var parts = new[] { "Name", "Title", "Description", "Text", "Nickname", "Grade", "Setby" }
+            var parts = new[] { "GroupName", "Name", "Title", "Description", "Text", "Nickname", "Grade", "Setby" }
                 .Select(it => item.GetType().GetProperty(it)?.GetValue(item)?.ToString())
                 .Where(it => !string.IsNullOrEmpty(it));
             var described = string.Join(" · ", parts);
