@@ -127,7 +127,7 @@ namespace IxdeTia.Host
         {
             var page = ShownPage();
             var output = new StringBuilder($"page {page.GetType().Name} \"{page.Title}\"");
-            var pickers = 0;
+            int pickers = 0, entries = 0;
             foreach (var element in Visible(page))
             {
                 var name = element.StyleId == null ? "" : " " + element.StyleId;
@@ -136,7 +136,7 @@ namespace IxdeTia.Host
                     Button button => $"button{name} \"{Text(button)}\"",
                     ImageButton _ => $"image button{name}",
                     Label label when !string.IsNullOrEmpty(Text(label)) => $"label{name} \"{Text(label)}\"",
-                    Entry entry => $"entry{name} \"{entry.Text}\" (placeholder \"{entry.Placeholder}\")",
+                    Entry entry => $"entry #{++entries}{name} \"{entry.Text}\" (placeholder \"{entry.Placeholder}\")",
                     Editor editor => $"editor{name} \"{editor.Text}\"",
                     Picker picker => $"picker #{++pickers}{name} \"{picker.Title}\": {picker.SelectedIndex} of [{string.Join(", ", PickerTexts(picker))}]",
                     DatePicker date => $"date{name} {date.Date:yyyy-MM-dd}",
@@ -181,10 +181,12 @@ namespace IxdeTia.Host
             return on == null ? "no holds" : "holds on: " + string.Join(" ", on);
         }
 
-        // A name (x:Name) or the visible text of an element on the shown page.
+        // A name (x:Name), the visible text of an element on the shown page, or #N: the Nth of its kind.
         static T Find<T>(string nameOrText) where T : VisualElement
         {
             var shown = Visible(ShownPage()).OfType<T>().ToList();
+            if (nameOrText.StartsWith("#") && int.TryParse(nameOrText.Substring(1), out var nth) && nth >= 1 && nth <= shown.Count)
+                return shown[nth - 1];
             return shown.FirstOrDefault(it => it.StyleId == nameOrText)
                 ?? shown.OrderBy(it => it is Button ? 0 : 1).FirstOrDefault(it => string.Equals(Text(it)?.Trim(), nameOrText, StringComparison.OrdinalIgnoreCase))
                 ?? throw new InvalidOperationException($"no {typeof(T).Name} \"{nameOrText}\" on {ShownPage().GetType().Name}");
@@ -238,8 +240,7 @@ namespace IxdeTia.Host
         string Pick(string argument)
         {
             var parts = argument.Split(' ', 2);
-            // A picker without a name goes by its place on the page, as show numbers it (#1, #2, ...).
-            var picker = parts[0].StartsWith("#") ? Visible(ShownPage()).OfType<Picker>().ElementAt(int.Parse(parts[0].Substring(1)) - 1) : Find<Picker>(parts[0]);
+            var picker = Find<Picker>(parts[0]);
             var choice = parts.Length > 1 ? parts[1] : "";
             var index = int.TryParse(choice, out var number) ? number : PickerTexts(picker).FindIndex(it => string.Equals(it, choice, StringComparison.OrdinalIgnoreCase));
             if (index < 0 || index >= PickerTexts(picker).Count)
@@ -310,7 +311,11 @@ namespace IxdeTia.Host
             var location = view.MoonboardSystem.Locations?.FirstOrDefault(it => string.Equals(it.Name, hold, StringComparison.OrdinalIgnoreCase));
             if (location == null)
                 return "no hold " + hold + " on the board";
-            Touch(view, location.X, location.Y, location.X, location.Y);
+            // Where the view draws the hold: the picture sits at the image matrix's translation, inside the padding.
+            var matrix = new float[9];
+            view.ImageMatrix.GetValues(matrix);
+            float x = location.X + matrix[global::Android.Graphics.Matrix.MtransX] + view.PaddingLeft, y = location.Y + matrix[global::Android.Graphics.Matrix.MtransY] + view.PaddingTop;
+            Touch(view, x, y, x, y);
             return $"touched {location.Name}: {(location.Led.SwitchedOn ? "on" : "off")} {location.Type}";
         }
 
