@@ -58,6 +58,8 @@ namespace IxdeTia.Droid.Tests
                         var page = view as Page ?? new ContentPage { Content = (View)view };
                         var opened = ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PushAsync(page);
                         AndroidHost.Host.Execute("wait 0.2");
+                        if (view is Page && page.BindingContext == null)
+                            return Task.FromException(new Exception("no view model"));
                         shown.UnionWith(page.Descendants().Select(it => it.GetType()));
                         return opened;
                     }
