@@ -191,29 +191,18 @@ public static partial class Accounts
     {
         lock (Gate)
         {
-            foreach (var s in Seed.Data.Users)
+            foreach (var seed in Seed.Data.Users)
             {
-                if (users.Any(u => u.Id == s.Id || u.Username.Equals(s.Username, StringComparison.OrdinalIgnoreCase)))
+                if (users.Any(u => u.Id == seed.Id || u.Username.Equals(seed.Username, StringComparison.OrdinalIgnoreCase)))
                 {
                     continue;
                 }
-                users.Add(new User
-                {
-                    Id = s.Id,
-                    Username = s.Username,
-                    Password = s.Password,
-                    Firstname = s.Firstname,
-                    Lastname = s.Lastname,
-                    Nickname = s.Nickname,
-                    Email = s.Email,
-                    City = s.City,
-                    Country = s.Country,
-                    // The seed user set the seed wall's problems, so the seed wall counts as theirs.
-                    HasOwnMoonBoard = true,
-                    AgreeTerms = true,
-                    CanShareData = true,
-                    DateInserted = Now(),
-                });
+                // The seed user set the seed wall's problems, so the seed wall counts as theirs.
+                seed.HasOwnMoonBoard = true;
+                seed.AgreeTerms = true;
+                seed.CanShareData = true;
+                seed.DateInserted = Now();
+                users.Add(seed);
             }
         }
     }

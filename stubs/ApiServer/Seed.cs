@@ -12,19 +12,6 @@ public class SeedCountry
     public string Description { get; set; }
 }
 
-public class SeedUser
-{
-    public string Id { get; set; }
-    public string Username { get; set; }
-    public string Password { get; set; }
-    public string Firstname { get; set; }
-    public string Lastname { get; set; }
-    public string Nickname { get; set; }
-    public string Email { get; set; }
-    public string City { get; set; }
-    public string Country { get; set; }
-}
-
 public class SeedConfiguration
 {
     public int Id { get; set; }
@@ -80,7 +67,7 @@ public record BoardHold(int Number, int HoldsetId, BoardLocation Location, int D
 public class SeedData
 {
     public List<SeedCountry> Countries { get; set; } = new();
-    public List<SeedUser> Users { get; set; } = new();
+    public List<User> Users { get; set; } = new();
     public List<SeedHoldsetup> Holdsetups { get; set; } = new();
     public List<SeedProblem> Problems { get; set; } = new();
 }
