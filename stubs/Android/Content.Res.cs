@@ -17,18 +17,28 @@ namespace Android.Content.Res
 
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
 
+        static System.Collections.Generic.List<FieldInfo> fields;
         static System.Collections.Generic.Dictionary<int, string> entryNames;
+
+        // The int constants of the generated Resource classes (Resource.Drawable, Resource.Id, ...).
+        static System.Collections.Generic.List<FieldInfo> Fields => fields ??= AppDomain.CurrentDomain.GetAssemblies()
+            .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+            .Where(t => t.DeclaringType != null && t.DeclaringType.Name == "Resource")
+            .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
+            .Where(f => f.IsLiteral && f.FieldType == typeof(int))
+            .ToList();
 
         public string GetResourceEntryName(int resid)
         {
-            var names = entryNames ??= AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .Where(t => t.DeclaringType != null && t.DeclaringType.Name == "Resource")
-                .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
-                .Where(f => f.IsLiteral && f.FieldType == typeof(int))
-                .GroupBy(f => (int)f.GetRawConstantValue())
-                .ToDictionary(g => g.Key, g => g.First().Name);
+            var names = entryNames ??= Fields.GroupBy(f => (int)f.GetRawConstantValue()).ToDictionary(g => g.Key, g => g.First().Name);
             return names.TryGetValue(resid, out var name) ? name : throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
+        }
+
+        // The id that "@+id/name" names in a layout or drawable file.
+        internal static int IdOf(string reference)
+        {
+            var name = reference.Split('/').Last();
+            return (int)Fields.First(f => f.DeclaringType.Name == "Id" && f.Name == name).GetRawConstantValue();
         }
 
         // The file Resources/drawable/<entry name>.*: an image, or an XML shape or layer-list of shapes.
@@ -48,8 +58,8 @@ namespace Android.Content.Res
             var layers = new Android.Graphics.Drawables.LayerDrawable(items.Select(_ => (Android.Graphics.Drawables.Drawable)new Android.Graphics.Drawables.GradientDrawable()).ToArray());
             for (int i = 0; i < items.Length; i++)
             {
-                var layerId = ((string)items[i].Attribute(android + "id"))?.Split('/').Last();
-                if (layerId != null) layers.SetId(i, entryNames.First(it => it.Value == layerId).Key);
+                var layerId = (string)items[i].Attribute(android + "id");
+                if (layerId != null) layers.SetId(i, IdOf(layerId));
             }
             return layers;
         }

@@ -734,10 +734,9 @@ namespace Android.Views
             var view = (View)(type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) }) != null
                 ? Activator.CreateInstance(type, context, null)
                 : Activator.CreateInstance(type, context));
-            var id = ((string)element.Attribute(AndroidXml + "id"))?.Split('/').Last();
+            var id = (string)element.Attribute(AndroidXml + "id");
             if (id != null)
-                view.Id = (int)AppDomain.CurrentDomain.GetAssemblies().Where(it => !it.IsDynamic).SelectMany(it => it.GetExportedTypes())
-                    .Where(it => it.Name == "Id" && it.DeclaringType?.Name == "Resource").Select(it => it.GetField(id)).First(it => it != null).GetValue(null);
+                view.Id = Android.Content.Res.Resources.IdOf(id);
             foreach (var child in element.Elements())
                 ((ViewGroup)view).AddView(Create(child));
             return view;
