@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using IxdeTia.Data;
 using IxdeTia.Data.Entities;
 using IxdeTia.DataViews;
+using IxdeTia.Tests;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 
@@ -24,7 +27,7 @@ namespace IxdeTia.Droid.Tests
 
         static readonly Lazy<Host.Host> host = new Lazy<Host.Host>(() => OnMain(() =>
         {
-            var folder = Path.Combine(Path.GetTempPath(), "ixdetia-droid-tests", Guid.NewGuid().ToString("N"));
+            var folder = NewInstall();
             var started = new Host.Host(folder);
             SignedInWithABoard(Path.Combine(folder, "Documents"));
             started.Start();
@@ -69,25 +72,7 @@ namespace IxdeTia.Droid.Tests
             workunit.Initialize();
             App.Workunit = workunit;
             workunit.SettingsRepository.Insert(new Settings { HasLoggedIn = true, HasPerformedSetup = true, AgreeTerms = true, HasUpgraded = true, AccessToken = "token", BluetoothTimeout = 1 });
-            var setup = new HoldSetup { ApiId = 15, Description = "Wall 2016", Image = "wall2016", HoldLayoutId = 1 };
-            workunit.HoldsetupRepository.Insert(setup);
-            var board = new MyMoonboard { HoldsetupId = setup.Id, MoonBoardConfigurationId = 1, LedIsHollow = true };
-            workunit.MyMoonboardRepository.Insert(board);
-            workunit.Context.Insert(new MoonBoardConfiguration { Id = 1, Description = "40 degrees" });
-            workunit.Context.Insert(new MoonBoardConfigurationHoldSetups { MoonBoardConfigurationId = 1, HoldSetupId = setup.Id });
-            foreach (var (apiId, name) in new[] { (4, "Hold set A"), (5, "Hold set B") })
-            {
-                var set = new HoldSet { ApiId = apiId, Description = name, Color = "White" };
-                workunit.HoldsetRepository.Insert(set);
-                workunit.Context.Insert(new HoldsetToHoldSetup { HoldSetupId = setup.Id, HoldSetId = set.Id });
-            }
-            workunit.MyMoonboardRepository.AddHoldsets(workunit.HoldsetRepository.GetAll().ConvertAll(it => it.Id), board.Id);
-            foreach (var (number, place) in new[] { ("1", "A5"), ("2", "F9"), ("3", "K18"), ("4", "B18") })
-            {
-                var hold = new Hold { Number = number, HoldsetId = workunit.HoldsetRepository.GetAll()[0].Id };
-                workunit.HoldRepository.Insert(hold);
-                workunit.LocationRepository.Insert(new Location { Description = place, HoldId = hold.Id, HoldLayoutId = 1 });
-            }
+            var setup = TestData.AddBoard(workunit);
             // One problem of the wall's, as the first sync stores it.
             workunit.ProblemRepository.SaveFromView(new ProblemView
             {
@@ -97,6 +82,25 @@ namespace IxdeTia.Droid.Tests
                 Moves = new List<MoveView> { new MoveView { Description = "A5", IsStart = true }, new MoveView { Description = "F9" }, new MoveView { Description = "K18", IsEnd = true } }
             });
         }
+
+        internal static Process Start(string dll, string arguments)
+        {
+            var start = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}") { RedirectStandardInput = true, RedirectStandardOutput = true };
+            return Process.Start(start);
+        }
+
+        /// <summary>The Host as its users run it, as a child process with the given data folder: the commands, then quit.</summary>
+        internal static string RunHost(string folder, int exitSeconds, params string[] commands)
+        {
+            using var host = Start(Path.Combine(AppContext.BaseDirectory, "IxdeTia.Host.dll"), $"\"{folder}\"");
+            foreach (var command in commands.Append("quit"))
+                host.StandardInput.WriteLine(command);
+            var output = host.StandardOutput.ReadToEnd();
+            Assert.True(host.WaitForExit(exitSeconds * 1000));
+            return output;
+        }
+
+        internal static string NewInstall() => Path.Combine(Path.GetTempPath(), "ixdetia-droid-tests", Guid.NewGuid().ToString("N"));
 
         /// <summary>Runs a step on the main thread of the started app and waits for it.</summary>
         internal static T Run<T>(Func<T> step)

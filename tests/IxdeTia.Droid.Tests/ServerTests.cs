@@ -19,18 +19,12 @@ namespace IxdeTia.Droid.Tests
     {
         static readonly string Output = AppContext.BaseDirectory;
 
-        static Process Start(string dll, string arguments)
-        {
-            var start = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}") { RedirectStandardInput = true, RedirectStandardOutput = true };
-            return Process.Start(start);
-        }
-
         // The server project's build beside this one (…/tests/IxdeTia.Droid.Tests/bin/CONFIG/net10.0/).
         static Process StartServer()
         {
             var framework = new DirectoryInfo(Output.TrimEnd(Path.DirectorySeparatorChar));
             var root = framework.Parent.Parent.Parent.Parent.Parent.FullName;
-            var server = Start(Path.Combine(root, "stubs", "ApiServer", "bin", framework.Parent.Name, framework.Name, "IxdeTia.ApiServer.dll"), "");
+            var server = AndroidHost.Start(Path.Combine(root, "stubs", "ApiServer", "bin", framework.Parent.Name, framework.Name, "IxdeTia.ApiServer.dll"), "");
             using var client = new HttpClient();
             for (var tries = 0; ; tries++)
             {
@@ -46,18 +40,6 @@ namespace IxdeTia.Droid.Tests
             }
         }
 
-        static string RunHost(string folder, params string[] commands)
-        {
-            using var host = Start(Path.Combine(Output, "IxdeTia.Host.dll"), $"\"{folder}\"");
-            foreach (var command in commands.Append("quit"))
-                host.StandardInput.WriteLine(command);
-            var output = host.StandardOutput.ReadToEnd();
-            Assert.True(host.WaitForExit(60000));
-            return output;
-        }
-
-        static string NewInstall() => Path.Combine(Path.GetTempPath(), "ixdetia-droid-tests", Guid.NewGuid().ToString("N"));
-
         /// <summary>The layout choice after signing in or up: the seeded setup, its hold sets, its angle.</summary>
         static readonly string[] ChooseTheLayout =
         {
@@ -72,7 +54,7 @@ namespace IxdeTia.Droid.Tests
             try
             {
                 var user = "climber" + Guid.NewGuid().ToString("N").Substring(0, 6);
-                var signUp = RunHost(NewInstall(), new[]
+                var signUp = AndroidHost.RunHost(AndroidHost.NewInstall(), 60, new[]
                 {
                     "tap SIGN UP", "wait 1", "tap CONTINUE", "answer accept",
                     "type TxtUsername setter", "type TxtNickname Climb", "type TxtFirstname Ann", "type TxtLastname Smith",
@@ -105,8 +87,8 @@ namespace IxdeTia.Droid.Tests
                     }
                 }
 
-                var install = NewInstall();
-                var signIn = RunHost(install, new[]
+                var install = AndroidHost.NewInstall();
+                var signIn = AndroidHost.RunHost(install, 60, new[]
                 {
                     "tap LOG IN", "wait 1", $"type TxtUsername {user}", "type TxtPassword wrongpass1", "tap SIGN IN", "wait 2", "show",
                     "type TxtPassword secret123", "tap SIGN IN", "wait 4", "show"

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -15,22 +13,10 @@ namespace IxdeTia.Droid.Tests
         [Fact]
         public void ANewInstallStartsOnTheChoiceToSignInOrSignUp()
         {
-            // The Host as its users run it, with a data folder of its own.
-            var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "IxdeTia.Host.dll")}\" \"{Path.Combine(Path.GetTempPath(), "ixdetia-droid-tests", Guid.NewGuid().ToString("N"))}\"")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            using (var host = Process.Start(start))
-            {
-                host.StandardInput.WriteLine("show");
-                host.StandardInput.WriteLine("quit");
-                var output = host.StandardOutput.ReadToEnd();
-                Assert.True(host.WaitForExit(30000));
-                Assert.Contains("page PreAuthorisation", output);
-                Assert.Contains("button \"LOG IN\"", output);
-                Assert.Contains("button \"SIGN UP\"", output);
-            }
+            var output = AndroidHost.RunHost(AndroidHost.NewInstall(), 30, "show");
+            Assert.Contains("page PreAuthorisation", output);
+            Assert.Contains("button \"LOG IN\"", output);
+            Assert.Contains("button \"SIGN UP\"", output);
         }
 
         /// <summary>

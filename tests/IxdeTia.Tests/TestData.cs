@@ -30,29 +30,39 @@ namespace IxdeTia.Tests
                     workunit.Initialize();
                     App.Workunit = workunit;
 
-                    Setup = new HoldSetup { ApiId = 15, Description = "Wall 2016", Image = "wall2016", HoldLayoutId = 1 };
-                    workunit.HoldsetupRepository.Insert(Setup);
-                    var board = new MyMoonboard { HoldsetupId = Setup.Id, MoonBoardConfigurationId = 1, LedIsHollow = true };
-                    workunit.MyMoonboardRepository.Insert(board);
-                    workunit.Context.Insert(new MoonBoardConfiguration { Id = 1, Description = "40 degrees" });
-                    workunit.Context.Insert(new MoonBoardConfigurationHoldSetups { MoonBoardConfigurationId = 1, HoldSetupId = Setup.Id });
-                    foreach (var (apiId, name) in new[] { (4, "Hold set A"), (5, "Hold set B") })
-                    {
-                        var set = new HoldSet { ApiId = apiId, Description = name, Color = "White" };
-                        workunit.HoldsetRepository.Insert(set);
-                        workunit.Context.Insert(new HoldsetToHoldSetup { HoldSetupId = Setup.Id, HoldSetId = set.Id });
-                    }
-                    workunit.MyMoonboardRepository.AddHoldsets(workunit.HoldsetRepository.GetAll().ConvertAll(it => it.Id), board.Id);
-                    // A few holds of set A, where the board has them.
-                    foreach (var (number, place) in new[] { ("1", "A5"), ("2", "F9"), ("3", "K18"), ("4", "B18") })
-                    {
-                        var hold = new Hold { Number = number, HoldsetId = workunit.HoldsetRepository.GetAll()[0].Id };
-                        workunit.HoldRepository.Insert(hold);
-                        workunit.LocationRepository.Insert(new Location { Description = place, HoldId = hold.Id, HoldLayoutId = 1 });
-                    }
+                    Setup = AddBoard(workunit);
                 }
                 return workunit;
             }
+        }
+
+        /// <summary>
+        /// The user's board: a hold setup with two hold sets and one configuration, chosen for
+        /// the user's board, and a few holds of set A, where the board has them.
+        /// </summary>
+        internal static HoldSetup AddBoard(Workunit workunit)
+        {
+            var setup = new HoldSetup { ApiId = 15, Description = "Wall 2016", Image = "wall2016", HoldLayoutId = 1 };
+            workunit.HoldsetupRepository.Insert(setup);
+            var board = new MyMoonboard { HoldsetupId = setup.Id, MoonBoardConfigurationId = 1, LedIsHollow = true };
+            workunit.MyMoonboardRepository.Insert(board);
+            workunit.Context.Insert(new MoonBoardConfiguration { Id = 1, Description = "40 degrees" });
+            workunit.Context.Insert(new MoonBoardConfigurationHoldSetups { MoonBoardConfigurationId = 1, HoldSetupId = setup.Id });
+            foreach (var (apiId, name) in new[] { (4, "Hold set A"), (5, "Hold set B") })
+            {
+                var set = new HoldSet { ApiId = apiId, Description = name, Color = "White" };
+                workunit.HoldsetRepository.Insert(set);
+                workunit.Context.Insert(new HoldsetToHoldSetup { HoldSetupId = setup.Id, HoldSetId = set.Id });
+            }
+            workunit.MyMoonboardRepository.AddHoldsets(workunit.HoldsetRepository.GetAll().ConvertAll(it => it.Id), board.Id);
+            // A few holds of set A, where the board has them.
+            foreach (var (number, place) in new[] { ("1", "A5"), ("2", "F9"), ("3", "K18"), ("4", "B18") })
+            {
+                var hold = new Hold { Number = number, HoldsetId = workunit.HoldsetRepository.GetAll()[0].Id };
+                workunit.HoldRepository.Insert(hold);
+                workunit.LocationRepository.Insert(new Location { Description = place, HoldId = hold.Id, HoldLayoutId = 1 });
+            }
+            return setup;
         }
 
         /// <summary>Stores a problem on hold set A the way the sync and the create page do.</summary>
