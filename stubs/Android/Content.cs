@@ -15,7 +15,6 @@ namespace Android.Content
         public const string ClipboardService = "clipboard";
 
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
-        static readonly List<Intent> startedActivities = new List<Intent>();
         static readonly Dictionary<string, object> services = new Dictionary<string, object>();
         static readonly Resources resources = new Resources();
         static readonly AssetManager assets = new AssetManager();
@@ -49,13 +48,8 @@ namespace Android.Content
 
         public virtual void SetTheme(int resid) { ThemeResId = resid; }
 
-        // The intents the app asked to start, in order, for the host to read (no other apps run here).
-        public static IReadOnlyList<Intent> StartedActivities { get { lock (startedActivities) return startedActivities.ToList(); } }
-
-        public virtual void StartActivity(Intent intent)
-        {
-            lock (startedActivities) startedActivities.Add(intent);
-        }
+        // No other app runs here, so an intent to start one goes nowhere.
+        public virtual void StartActivity(Intent intent) { }
 
         // One shared object per service name, as Android gives each process.
         public virtual object GetSystemService(string name)
@@ -114,12 +108,9 @@ namespace Android.Content
         public ContextWrapper(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
-    // The settings store behind Android.Provider.Settings.
     public class ContentResolver : Java.Lang.Object
     {
         internal ContentResolver() { }
-
-        internal Dictionary<string, string> Settings { get; } = new Dictionary<string, string>();
     }
 
     public class Intent : Java.Lang.Object, Android.OS.IParcelable

@@ -47,8 +47,8 @@ namespace Android.OS
     {
         internal PowerManager() { }
 
-        // Battery saver, off unless the host switches it on.
-        public bool IsPowerSaveMode { get; set; }
+        // Battery saver is off here.
+        public bool IsPowerSaveMode => false;
     }
 
     public static class Environment

@@ -1,8 +1,7 @@
-// Stand-in for Mono.Android's Android.Provider namespace: system settings kept by the content resolver.
+// Stand-in for Mono.Android's Android.Provider namespace: the system settings, none of which is set here.
 namespace Android.Provider
 {
     using System;
-    using System.Globalization;
     using Android.Content;
 
     public sealed class Settings
@@ -16,25 +15,10 @@ namespace Android.Provider
 
             Global() { }
 
-            public static float GetFloat(ContentResolver cr, string name)
-            {
-                lock (cr.Settings)
-                {
-                    if (!cr.Settings.TryGetValue(name, out var value)) throw new SettingNotFoundException(name);
-                    return float.Parse(value, CultureInfo.InvariantCulture);
-                }
-            }
+            // No setting is set on this device, as on one whose developer options were never opened.
+            public static float GetFloat(ContentResolver cr, string name) => throw new SettingNotFoundException(name);
 
-            public static float GetFloat(ContentResolver cr, string name, float def)
-            {
-                lock (cr.Settings) return cr.Settings.TryGetValue(name, out var value) ? float.Parse(value, CultureInfo.InvariantCulture) : def;
-            }
-
-            public static bool PutFloat(ContentResolver cr, string name, float value)
-            {
-                lock (cr.Settings) cr.Settings[name] = value.ToString(CultureInfo.InvariantCulture);
-                return true;
-            }
+            public static float GetFloat(ContentResolver cr, string name, float def) => def;
         }
 
         public class SettingNotFoundException : Exception
