@@ -39,8 +39,8 @@ public static partial class Accounts
     /// <summary>The client id the app sends with every token request (AppSettings.Client).</summary>
     public const string ClientId = "IxdeTia";
 
-    /// <summary>Access token lifetime in seconds (expires_in); Program sets it from --TokenLifetime.</summary>
-    public static int TokenLifetimeSeconds = 3600;
+    /// <summary>Access token lifetime in seconds (expires_in).</summary>
+    const int TokenLifetimeSeconds = 3600;
 
     /// <summary>Refresh token lifetime: 14 days.</summary>
     public static int RefreshLifetimeSeconds = 14 * 24 * 3600;

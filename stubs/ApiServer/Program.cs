@@ -14,12 +14,6 @@ if (string.IsNullOrEmpty(builder.Configuration["urls"]))
     builder.WebHost.UseUrls("http://localhost:5080");
 }
 
-// Optional: --TokenLifetime SECONDS (default 3600) to see the app's refresh-token grant at work.
-if (int.TryParse(builder.Configuration["TokenLifetime"], out var lifetime) && lifetime > 0)
-{
-    Accounts.TokenLifetimeSeconds = lifetime;
-}
-
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.Logging.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
 
