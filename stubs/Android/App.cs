@@ -166,6 +166,34 @@ namespace Android.App
         public virtual void Dismiss() { lock (showing) showing.Remove(this); }
     }
 
+    // The calendar dialog a date field opens; the user sets a date on it.
+    public class DatePickerDialog : Dialog
+    {
+        readonly EventHandler<DateSetEventArgs> callBack;
+
+        public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth)
+        {
+            this.callBack = callBack;
+            Date = new DateTime(year, monthOfYear + 1, dayOfMonth);
+        }
+
+        public DateTime Date { get; }
+
+        // The user picks a date and presses OK: the dialog closes and reports it.
+        public void PerformDateSet(DateTime date)
+        {
+            Dismiss();
+            callBack?.Invoke(this, new DateSetEventArgs(date));
+        }
+
+        public class DateSetEventArgs : EventArgs
+        {
+            public DateSetEventArgs(DateTime date) { Date = date; }
+
+            public DateTime Date { get; }
+        }
+    }
+
     public class AlertDialog : Dialog
     {
         AlertDialog(Builder builder)

@@ -119,6 +119,8 @@ namespace Xamarin.Forms.Platform.Android
                 RemoveView(Control);
             Control = control;
             AddView(control);
+            // As Forms: the native view's focus is the element's.
+            control.FocusChange += (s, a) => { if (Element != null) ((IElementController)Element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, a.HasFocus); };
         }
 
         protected override void Dispose(bool disposing)
@@ -211,6 +213,7 @@ namespace Xamarin.Forms.Platform.Android
         string SelectedText() => Element.SelectedIndex >= 0 && Element.SelectedIndex < Element.Items.Count ? Element.Items[Element.SelectedIndex] : null;
     }
 
+    // A tap on the field opens the date dialog at the element's date; the date set there is the element's.
     public class DatePickerRenderer : ViewRenderer<DatePicker, global::Android.Widget.EditText>
     {
         public DatePickerRenderer(Context context) : base(context) { }
@@ -218,7 +221,10 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<DatePicker> e)
         {
             if (e.NewElement != null && Control == null)
+            {
                 SetNativeControl(new global::Android.Widget.EditText(Context));
+                Control.Click += (s, a) => new global::Android.App.DatePickerDialog(Context, (o, set) => Element.Date = set.Date, Element.Date.Year, Element.Date.Month - 1, Element.Date.Day).Show();
+            }
             if (e.NewElement != null)
                 Control.Text = e.NewElement.Date.ToString(e.NewElement.Format);
             base.OnElementChanged(e);
@@ -311,7 +317,10 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
         {
             if (e.NewElement != null && Control == null)
+            {
                 SetNativeControl(new global::Android.Widget.ListView(Context));
+                Control.ItemLongClick += (s, a) => a.Handled = ((ListViewAdapter)Control.Adapter).ShowContextActions(a.Position);
+            }
             if (e.NewElement != null)
                 Control.Adapter = new ListViewAdapter(Context, e.NewElement);
             base.OnElementChanged(e);
@@ -353,6 +362,33 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public override int Count => Rows().Count;
+
+        // As Forms' list on a long press: a cell's context actions are offered (here as a context
+        // menu) and the press is taken; a cell without them leaves it to the list.
+        public bool ShowContextActions(int position)
+        {
+            var cell = Rows()[position].Cell;
+            if (!cell.HasContextActions)
+                return false;
+            var menu = new global::Android.Views.ContextMenu();
+            foreach (var action in cell.ContextActions)
+                menu.Add(action.Text).SetOnMenuItemClickListener(new ContextActionClick(action));
+            global::Android.Views.ContextMenu.Shown = menu;
+            return true;
+        }
+
+        sealed class ContextActionClick : Java.Lang.Object, IMenuItemOnMenuItemClickListener
+        {
+            readonly MenuItem action;
+
+            public ContextActionClick(MenuItem action) { this.action = action; }
+
+            public bool OnMenuItemClick(IMenuItem item)
+            {
+                ((IMenuItemController)action).Activate();
+                return true;
+            }
+        }
 
         public override Java.Lang.Object GetItem(int position) => new JavaObjectWrapper(Rows()[position].Item);
 

@@ -97,6 +97,32 @@ namespace Android.Views
 
         public bool HasOnClickListeners => click != null;
 
+        static View focused;
+
+        public bool IsFocused => focused == this;
+
+        public event EventHandler<FocusChangeEventArgs> FocusChange;
+
+        // As Android: one view of the window has the focus; the view that loses it is told first.
+        public bool RequestFocus()
+        {
+            if (focused == this)
+                return true;
+            var old = focused;
+            focused = this;
+            old?.FocusChange?.Invoke(old, new FocusChangeEventArgs(false));
+            FocusChange?.Invoke(this, new FocusChangeEventArgs(true));
+            return true;
+        }
+
+        public void ClearFocus()
+        {
+            if (focused != this)
+                return;
+            focused = null;
+            FocusChange?.Invoke(this, new FocusChangeEventArgs(false));
+        }
+
         EventHandler click;
 
         public event EventHandler Click { add { click += value; Clickable = true; } remove { click -= value; } }
@@ -268,6 +294,13 @@ namespace Android.Views
             public bool Handled { get; set; }
 
             public MotionEvent Event { get; }
+        }
+
+        public class FocusChangeEventArgs : EventArgs
+        {
+            public FocusChangeEventArgs(bool hasFocus) { HasFocus = hasFocus; }
+
+            public bool HasFocus { get; }
         }
 
         public class LongClickEventArgs : EventArgs
@@ -608,6 +641,9 @@ namespace Android.Views
         public IContextMenu SetHeaderIcon(int iconRes) => this;
 
         public IMenuItem Add(string title) => Add(0, 0, 0, title);
+
+        // The user closes the menu without picking an item.
+        public void Cancel() { if (Shown == this) Shown = null; }
 
         public IMenuItem Add(int groupId, int itemId, int order, string title)
         {

@@ -313,6 +313,19 @@ namespace Android.Widget
 
         public void SmoothScrollToPositionFromTop(int position, int offset) { SetSelection(position); }
 
+        // As Android's layout once the list is scrolled to a row: the adapter's view for it is the
+        // list's first shown child, where the platform hands it touches.
+        public virtual View ShowRow(int position) => AttachRow(Adapter.GetView(position, null, this), position);
+
+        protected View AttachRow(View row, int position)
+        {
+            RemoveAllViews();
+            (row.Parent as ViewGroup)?.RemoveView(row);
+            AddView(row);
+            FirstVisiblePosition = position;
+            return row;
+        }
+
         public override Java.Lang.Object GetItemAtPosition(int position) => Adapter == null || position < 0 || position >= Adapter.Count ? null : Adapter.GetItem(position);
 
         protected override long GetItemIdAtPosition(int position) => Adapter == null || position < 0 || position >= Adapter.Count ? long.MinValue : Adapter.GetItemId(position);
@@ -440,6 +453,14 @@ namespace Android.Widget
             var c = new ChildClickEventArgs(true, this, view, group, child, id);
             ChildClick(this, c);
             return c.Handled;
+        }
+
+        public override View ShowRow(int position)
+        {
+            var (group, child) = Unflatten(position);
+            var adapter = ExpandableListAdapter;
+            return AttachRow(child < 0 ? adapter.GetGroupView(group, IsGroupExpanded(group), null, this)
+                : adapter.GetChildView(group, child, child == adapter.GetChildrenCount(group) - 1, null, this), position);
         }
 
         // Flat list position -> (group, child); child is -1 for a group header.

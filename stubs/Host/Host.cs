@@ -1,6 +1,7 @@
 // Stand-in for Android's part in running the app: starts MainActivity as Android does and acts on the
 // shown page as a finger would, through the calls Android's platform makes (a native click, text typed
-// into the native field, an item click on a renderer's native list, touches on the board's draw view).
+// into the focused native field, clicks and long presses on the rows a native list's adapter made, a
+// date set on the date dialog, touches on the board's draw view and the range slider's knobs).
 namespace IxdeTia.Host
 {
     using System;
@@ -56,6 +57,8 @@ namespace IxdeTia.Host
                     "pick" => Pick(argument),
                     "toggle" => Toggle(argument),
                     "row" => Row(argument),
+                    "hold" => Hold(argument),
+                    "slide" => Slide(argument),
                     "board" => Board(argument),
                     "swipe" => Swipe(argument),
                     "menu" => Menu(),
@@ -127,7 +130,7 @@ namespace IxdeTia.Host
         {
             var page = ShownPage();
             var output = new StringBuilder($"page {page.GetType().Name} \"{page.Title}\"");
-            int pickers = 0, entries = 0;
+            int pickers = 0, entries = 0, dates = 0, sliders = 0;
             foreach (var element in Visible(page))
             {
                 var name = element.StyleId == null ? "" : " " + element.StyleId;
@@ -135,11 +138,13 @@ namespace IxdeTia.Host
                 {
                     Button button => $"button{name} \"{Text(button)}\"",
                     ImageButton _ => $"image button{name}",
-                    Label label when !string.IsNullOrEmpty(Text(label)) => $"label{name} \"{Text(label)}\"",
+                    Label label when !string.IsNullOrEmpty(Text(label)) => $"label{name} \"{Text(label)}\"" + string.Concat(TappableSpans(label).Select(it => $" (tap \"{it.Text.Trim()}\")")),
                     Entry entry => $"entry #{++entries}{name} \"{entry.Text}\" (placeholder \"{entry.Placeholder}\")",
                     Editor editor => $"editor{name} \"{editor.Text}\"",
                     Picker picker => $"picker #{++pickers}{name} \"{picker.Title}\": {picker.SelectedIndex} of [{string.Join(", ", PickerTexts(picker))}]",
-                    DatePicker date => $"date{name} {date.Date:yyyy-MM-dd}",
+                    DatePicker date => $"date #{++dates}{name} {date.Date:yyyy-MM-dd}",
+                    UI.MoonRangeSlider slider => $"range slider #{++sliders}{name} {slider.LeftValue}..{slider.RightValue} of [{string.Join(", ", slider.Values ?? new List<string>())}]",
+                    WebView web => $"web view{name} {(web.Source as UrlWebViewSource)?.Url}",
                     Switch toggle => $"switch{name} {(toggle.IsToggled ? "on" : "off")}",
                     CheckBox box => $"checkbox{name} {(box.IsChecked ? "on" : "off")}",
                     ListView list => $"list{name}: {Rows(list).Count} rows" + string.Concat(Rows(list).Select((row, i) => $"\n    [{i}] {Describe(row)}")),
@@ -152,6 +157,8 @@ namespace IxdeTia.Host
             }
             foreach (var popup in Popup.Showing)
                 output.Append("\n  showing ").Append(popup.Text).Append(" [").Append(string.Join(" | ", popup.Options)).Append(']');
+            if (ContextMenu.Shown is ContextMenu menu)
+                output.Append("\n  showing ").Append(MenuText(menu));
             return output.ToString();
         }
 
@@ -159,15 +166,26 @@ namespace IxdeTia.Host
             ? picker.Items.ToList()
             : picker.ItemsSource.Cast<object>().Select(Describe).ToList();
 
-        // The list's rows as Android's list has them: in a grouped list, each group, then its items.
-        static List<object> Rows(ListView list) => list.ItemsSource?.Cast<object>()
-            .SelectMany(it => list.IsGroupingEnabled && it is IEnumerable group ? new[] { it }.Concat(group.Cast<object>()) : new[] { it }).ToList() ?? new List<object>();
+        static string MenuText(ContextMenu menu) => $"context menu {menu.HeaderTitle} [{string.Join(" | ", menu.Items.Select(it => it.Title))}]";
+
+        // The list's rows as Android's list has them: in a grouped list, each group, then its items (in
+        // an expandable list, only an open group's). Android draws each group header first, and an
+        // adapter may open its group then.
+        static List<object> Rows(ListView list)
+        {
+            var expandable = Native(list) as global::Android.Widget.ExpandableListView;
+            var adapter = expandable?.ExpandableListAdapter;
+            for (int g = 0; g < (adapter?.GroupCount ?? 0); g++)
+                adapter.GetGroupView(g, expandable.IsGroupExpanded(g), null, expandable);
+            return list.ItemsSource?.Cast<object>().SelectMany((it, g) => list.IsGroupingEnabled && it is IEnumerable group
+                ? new[] { it }.Concat(expandable == null || expandable.IsGroupExpanded(g) ? group.Cast<object>() : new object[0]) : new[] { it }).ToList() ?? new List<object>();
+        }
 
         static string Describe(object item)
         {
             if (item is string text)
                 return text;
-            var parts = new[] { "GroupName", "Name", "Title", "Description", "Text", "Nickname", "Grade", "Setby" }
+            var parts = new[] { "GroupName", "DateClimbedAsString", "Name", "Title", "Description", "Text", "Nickname", "Grade", "Setby", "SetBy" }
                 .Select(it => item.GetType().GetProperty(it)?.GetValue(item)?.ToString())
                 .Where(it => !string.IsNullOrEmpty(it));
             var described = string.Join(" · ", parts);
@@ -188,9 +206,15 @@ namespace IxdeTia.Host
             if (nameOrText.StartsWith("#") && int.TryParse(nameOrText.Substring(1), out var nth) && nth >= 1 && nth <= shown.Count)
                 return shown[nth - 1];
             return shown.FirstOrDefault(it => it.StyleId == nameOrText)
-                ?? shown.OrderBy(it => it is Button ? 0 : 1).FirstOrDefault(it => string.Equals(Text(it)?.Trim(), nameOrText, StringComparison.OrdinalIgnoreCase))
+                ?? shown.OrderBy(it => it is Button ? 0 : TakesTaps(it) ? 1 : 2).FirstOrDefault(it => string.Equals(Text(it)?.Trim(), nameOrText, StringComparison.OrdinalIgnoreCase)
+                    || TappableSpans(it).Any(span => string.Equals(span.Text?.Trim(), nameOrText, StringComparison.OrdinalIgnoreCase)))
                 ?? throw new InvalidOperationException($"no {typeof(T).Name} \"{nameOrText}\" on {ShownPage().GetType().Name}");
         }
+
+        static bool TakesTaps(Element element) => element is ImageButton || element is FormsView view && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || TakesTaps(view.Parent));
+
+        static IEnumerable<Span> TappableSpans(Element element) =>
+            (element as Label)?.FormattedText?.Spans.Where(it => it.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? new Span[0];
 
         static global::Android.Views.View Native(VisualElement element) =>
             (Platform.GetRenderer(element) as IVisualElementRenderer)?.View is ViewGroup renderer && renderer.ChildCount > 0 ? renderer.GetChildAt(0) : null;
@@ -210,6 +234,14 @@ namespace IxdeTia.Host
                     ((IButtonController)imageButton).SendClicked();
                     return "tapped " + target;
             }
+            // As Forms' tap handling: the span under the finger takes the tap, sent from its label.
+            var span = TappableSpans(element).FirstOrDefault(it => string.Equals(it.Text?.Trim(), target, StringComparison.OrdinalIgnoreCase));
+            if (span != null)
+            {
+                foreach (var spanTap in span.GestureRecognizers.OfType<TapGestureRecognizer>())
+                    spanTap.SendTapped((FormsView)element);
+                return "tapped " + target;
+            }
             for (Element at = element; at is FormsView view; at = at.Parent)
             {
                 var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
@@ -227,11 +259,15 @@ namespace IxdeTia.Host
             var parts = argument.Split(' ', 2);
             var text = parts.Length > 1 ? parts[1] : "";
             var element = Find<InputView>(parts[0]);
-            if (Native(element) is global::Android.Widget.TextView field)
+            var field = Native(element) as global::Android.Widget.TextView;
+            // The finger on the field gives it the focus, then the keys type the text.
+            field?.RequestFocus();
+            if (field != null)
                 field.Text = text;
             else
                 element.SetValue(element is Entry ? Entry.TextProperty : Editor.TextProperty, text);
-            // The keyboard's done key.
+            // The keyboard's done key: the field gives up the focus, then the entry is completed.
+            field?.ClearFocus();
             (element as IEntryController)?.SendCompleted();
             (element as IEditorController)?.SendCompleted();
             return $"typed \"{text}\" into {parts[0]}";
@@ -240,13 +276,50 @@ namespace IxdeTia.Host
         string Pick(string argument)
         {
             var parts = argument.Split(' ', 2);
-            var picker = Find<Picker>(parts[0]);
             var choice = parts.Length > 1 ? parts[1] : "";
+            if (DateTime.TryParseExact(choice, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+                return PickDate(Find<DatePicker>(parts[0]), parts[0], date);
+            var picker = Find<Picker>(parts[0]);
             var index = int.TryParse(choice, out var number) ? number : PickerTexts(picker).FindIndex(it => string.Equals(it, choice, StringComparison.OrdinalIgnoreCase));
             if (index < 0 || index >= PickerTexts(picker).Count)
                 return $"{parts[0]} has no choice \"{choice}\"";
             picker.SelectedIndex = index;
             return $"picked {PickerTexts(picker)[index]} in {parts[0]}";
+        }
+
+        // A tap on the date field opens its dialog; the date is set there.
+        static string PickDate(DatePicker picker, string name, DateTime date)
+        {
+            Native(picker)?.PerformClick();
+            var dialog = global::Android.App.Dialog.Showing.OfType<global::Android.App.DatePickerDialog>().LastOrDefault();
+            if (dialog == null)
+                return name + " opens no date dialog";
+            dialog.PerformDateSet(date);
+            return $"picked {picker.Date:yyyy-MM-dd} in {name}";
+        }
+
+        // Drags each knob of the range slider to its step (a step's index or its label), as a finger does.
+        string Slide(string argument)
+        {
+            var parts = argument.Split(' ');
+            var element = Find<UI.MoonRangeSlider>(parts[0]);
+            if (!(Native(element) is IxdeTia.Widgets.RangeSlider slider) || parts.Length < 3)
+                return "slide NAME LOW HIGH on a shown range slider";
+            var steps = new[] { parts[1], parts[2] }.Select(it => int.TryParse(it, out var n) ? n : slider.Values.FindIndex(v => string.Equals(v, it, StringComparison.OrdinalIgnoreCase))).ToArray();
+            if (steps.Any(it => it < 0 || it >= slider.Values.Count) || steps[0] > steps[1])
+                return $"{parts[0]} has no range {parts[1]}..{parts[2]}";
+            // The knobs are the slider's image buttons (left, then right); the knob moving outwards goes first.
+            var knobs = Enumerable.Range(0, slider.ChildCount).Select(slider.GetChildAt).OfType<IxdeTia.Widgets.RangeSliderButton>().OrderBy(it => it.GetX()).ToArray();
+            var order = steps[0] > slider.RightValue ? new[] { 1, 0 } : new[] { 0, 1 };
+            var segment = (slider.Width - 10) / slider.Values.Count;
+            foreach (var i in order)
+            {
+                float x = knobs[i].GetX() + knobs[i].Width / 2f, y = knobs[i].GetY() + knobs[i].Height / 2f;
+                slider.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
+                slider.DispatchTouchEvent(MotionEvent.Obtain(0, 50, MotionEventActions.Move, steps[i] * segment + 5, y, 0));
+                slider.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, steps[i] * segment + 5, y, 0));
+            }
+            return $"slid {parts[0]} to {element.Values[(int)element.LeftValue]}..{element.Values[(int)element.RightValue]}";
         }
 
         string Toggle(string name)
@@ -264,25 +337,82 @@ namespace IxdeTia.Host
             return name + " is not a switch";
         }
 
-        // "row LIST INDEX" taps the row; "row LIST INDEX #N" taps the Nth button of that row.
+        // "row LIST INDEX" taps the row the list's adapter made; "row LIST INDEX #N" the Nth button in it.
         string Row(string argument)
         {
             var parts = argument.Split(' ');
             var button = parts.Length > 2 && parts[2].StartsWith("#") ? int.Parse(parts[2].Substring(1), CultureInfo.InvariantCulture) : 0;
-            var list = parts.Length > 1 ? Find<ListView>(parts[0]) : Visible(ShownPage()).OfType<ListView>().First();
-            var index = int.Parse(parts[parts.Length > 1 ? 1 : 0], CultureInfo.InvariantCulture);
-            if (index < 0 || index >= Rows(list).Count)
+            var (list, index, rows) = ListRow(parts);
+            if (index < 0 || index >= rows.Count)
                 return $"no row {index}";
+            var said = $" row {index}: {Describe(rows[index])}";
+            if (!(Native(list) is global::Android.Widget.ListView native))
+            {
+                if (button > 0)
+                    return TapInRow(CellAt(list, index), button) + " in" + said;
+                list.NotifyRowTapped(index, CellAt(list, index));
+                return said.Trim();
+            }
+            var row = native.ShowRow(index);
             if (button > 0)
-                return TapInRow(((ITemplatedItemsView<Cell>)list).TemplatedItems[index], button) + $" in row {index}: {Describe(Rows(list)[index])}";
-            if (Native(list) is global::Android.Widget.ListView native)
-                native.PerformItemClick(native.Adapter?.GetView(index, null, native), index, index);
-            else
-                list.NotifyRowTapped(index, ((ITemplatedItemsView<Cell>)list).TemplatedItems[index]);
-            return $"row {index}: {Describe(Rows(list)[index])}";
+            {
+                // The row's buttons as the adapter made them; a row drawn by Forms has them in its cell.
+                var buttons = Buttons(row).ToList();
+                if (buttons.Count == 0)
+                    return TapInRow(CellAt(list, index), button) + " in" + said;
+                if (button > buttons.Count)
+                    return $"no button #{button} (of {buttons.Count}) in" + said;
+                var tapped = buttons[button - 1];
+                var id = tapped.Id == -1 ? "" : " " + tapped.Context.Resources.GetResourceEntryName(tapped.Id);
+                return (tapped.PerformClick() ? $"tapped button #{button}{id}" : $"button #{button}{id} takes no click") + " in" + said;
+            }
+            // A row that takes clicks itself gets the tap; else the list reports an item click.
+            if (!row.PerformClick())
+                native.PerformItemClick(row, index, index);
+            return said.Trim();
         }
 
-        // A button in a row does what its renderer does on a click: it runs its command.
+        // A long press on the row the list's adapter made: the row's own long click, else the list's
+        // (its item long click, then its context menu). Choose from a menu with "answer".
+        string Hold(string argument)
+        {
+            var (list, index, rows) = ListRow(argument.Split(' '));
+            if (index < 0 || index >= rows.Count)
+                return $"no row {index}";
+            if (!(Native(list) is global::Android.Widget.ListView native))
+                return "no native list to press on";
+            var held = native.ShowRow(index).PerformLongClick();
+            return $"held row {index}: {Describe(rows[index])}" + (ContextMenu.Shown is ContextMenu menu ? "\n" + MenuText(menu) : held ? "" : " (nothing took it)");
+        }
+
+        static (ListView, int, List<object>) ListRow(string[] parts)
+        {
+            var list = parts.Length > 1 ? Find<ListView>(parts[0]) : Visible(ShownPage()).OfType<ListView>().First();
+            return (list, int.Parse(parts[parts.Length > 1 ? 1 : 0], CultureInfo.InvariantCulture), Rows(list));
+        }
+
+        // The cell of a Forms-drawn row: in a grouped list, each group's header cell, then its cells.
+        static Cell CellAt(ListView list, int index)
+        {
+            var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            return list.IsGroupingEnabled
+                ? Enumerable.Range(0, templated.Count).Select(templated.GetGroup).SelectMany(group => new[] { group.HeaderContent }.Concat(group)).ElementAt(index)
+                : templated[index];
+        }
+
+        static IEnumerable<global::Android.Views.View> Buttons(global::Android.Views.View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                yield break;
+            if (view is global::Android.Widget.Button || view is global::Android.Widget.ImageButton)
+                yield return view;
+            if (view is ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    foreach (var inner in Buttons(group.GetChildAt(i)))
+                        yield return inner;
+        }
+
+        // A button in a Forms-drawn row does what its renderer does on a click: it runs its command.
         static string TapInRow(Cell cell, int button)
         {
             var view = (cell as ViewCell)?.View;
@@ -351,10 +481,21 @@ namespace IxdeTia.Host
             return "back: the app closed";
         }
 
-        // Answers what is on screen, oldest first: an alert or action sheet, an Android dialog, a
+        // Answers what is on screen, oldest first: a context menu (an item by its title), an alert or action sheet, an Android dialog, a
         // permission request (accept grants it), a snackbar's action.
         string Answer(string choice)
         {
+            if (ContextMenu.Shown is ContextMenu menu)
+            {
+                var item = choice == "accept" ? menu.Items.FirstOrDefault() : menu.Items.FirstOrDefault(it => string.Equals(it.Title, choice, StringComparison.OrdinalIgnoreCase));
+                if (item == null)
+                {
+                    menu.Cancel();
+                    return "closed the context menu";
+                }
+                item.Invoke();
+                return $"chose \"{item.Title}\"";
+            }
             var popup = Popup.Showing.FirstOrDefault();
             if (popup != null)
             {
