@@ -166,7 +166,7 @@ namespace IxdeTia.Host
             ? picker.Items.ToList()
             : picker.ItemsSource.Cast<object>().Select(Describe).ToList();
 
-        static string MenuText(ContextMenu menu) => $"context menu {menu.HeaderTitle} [{string.Join(" | ", menu.Items.Select(it => it.Title))}]";
+        static string MenuText(ContextMenu menu) => $"context menu{(string.IsNullOrEmpty(menu.HeaderTitle) ? "" : " " + menu.HeaderTitle)} [{string.Join(" | ", menu.Items.Select(it => it.Title))}]";
 
         // The list's rows as Android's list has them: in a grouped list, each group, then its items (in
         // an expandable list, only an open group's). Android draws each group header first, and an
