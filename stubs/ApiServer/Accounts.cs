@@ -173,8 +173,8 @@ public static partial class Accounts
         app.MapGet("/api/v1/systemsettings", (HttpContext ctx) =>
         {
             if (UserOf(ctx) == null) return Denied();
-            // No qualifier period is run by this stand-in.
-            return Json(new SystemSettingsDto { MoonBoardMastersQualifiersLive = false, MoonBoardMastersQualifiersLiveDate = DateTime.Today });
+            // The qualifiers are live while the MastersQualifiersLive setting is true (e.g. --MastersQualifiersLive true).
+            return Json(new SystemSettingsDto { MoonBoardMastersQualifiersLive = app.Configuration.GetValue<bool>("MastersQualifiersLive"), MoonBoardMastersQualifiersLiveDate = DateTime.Today });
         });
 
         app.MapGet("/api/v1/directory", Directory);
@@ -186,7 +186,7 @@ public static partial class Accounts
         MapSocial(app);
     }
 
-    /// <summary>Registers the seed users (the setters of the seed problems) under their seed ids.</summary>
+    /// <summary>Registers the seed users (the setter of the seed problems, an admin) under their seed ids.</summary>
     static void SeedUsers()
     {
         lock (Gate)
@@ -197,8 +197,8 @@ public static partial class Accounts
                 {
                     continue;
                 }
-                // The seed user set the seed wall's problems, so the seed wall counts as theirs.
-                seed.HasOwnMoonBoard = true;
+                // The seed wall counts as the own wall of the user who set its problems.
+                seed.HasOwnMoonBoard = Seed.Data.Problems.Any(p => p.SetbyId == seed.Id);
                 seed.AgreeTerms = true;
                 seed.CanShareData = true;
                 seed.DateInserted = Now();

@@ -39,15 +39,6 @@ public static partial class Accounts
     /// <summary>Beta video embed codes by problem ApiId.</summary>
     static readonly Dictionary<int, List<string>> betaVideos = new Dictionary<int, List<string>>();
 
-    /// <summary>True when a beta video was added to the problem (S2 may use it for HasBetaVideo).</summary>
-    public static bool HasBetaVideo(int problemApiId)
-    {
-        lock (Gate)
-        {
-            return betaVideos.ContainsKey(problemApiId);
-        }
-    }
-
     static void MapSocial(WebApplication app)
     {
         // GET api/v1/contacts[/insertedTicks][/updatedTicks]
@@ -329,6 +320,7 @@ public static partial class Accounts
                 return Fail("This beta video was already added to the problem.");
             }
             list.Add(view.EmbedCode);
+            Board.MarkBetaVideo(view.ProblemApiId);
             return Ok("Beta video added.", null, view.ProblemApiId);
         }
     }

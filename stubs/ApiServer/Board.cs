@@ -131,6 +131,17 @@ public static partial class Board
         lock (Gate) return Problems.FirstOrDefault(p => p.ApiId == apiId);
     }
 
+    /// <summary>Marks the problem as having a beta video, as the app marks it locally; the feed sends it as updated.</summary>
+    public static void MarkBetaVideo(int apiId)
+    {
+        lock (Gate)
+        {
+            var problem = Problems.First(p => p.ApiId == apiId);
+            problem.HasBetaVideo = true;
+            problem.DateUpdated = Stamp();
+        }
+    }
+
     /// <summary>A problem as the app's ProblemView JSON object.</summary>
     public static object ProblemViewOf(BoardProblem p) => ProblemView(p);
 

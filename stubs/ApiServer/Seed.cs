@@ -1,5 +1,5 @@
 // Stand-in for the web API's stored reference data (the real service and its database can't be had):
-// loads seed.json once at start — countries, the seed user(s) who set the seed problems, the hold
+// loads seed.json once at start — countries, the seed users (the setter of the seed problems, an admin), the hold
 // setup with its hold sets, holds and configuration, and the seed problems — and builds the 11 x 18
 // grid of board locations (A1..K18) that the holds sit on.
 using System.Text.Json;

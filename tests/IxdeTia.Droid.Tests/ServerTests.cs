@@ -65,7 +65,7 @@ namespace IxdeTia.Droid.Tests
                 Assert.Contains("alert: IxdeTia: One or more fields are not valid", signUp);
                 Assert.Contains("The username setter is already taken.", signUp);
                 Assert.Contains("page Holdsetup", signUp);
-                Assert.Contains("list LstVwProblems: 5 rows", signUp);
+                Assert.Contains("list LstVwProblems: 7 rows", signUp);
                 Assert.Contains("FIRST LIGHT · 6B+ · SAMSET", signUp);
 
                 // Meanwhile the user logs an ascent and keeps a list (on another device).
@@ -95,12 +95,12 @@ namespace IxdeTia.Droid.Tests
                 }.Concat(ChooseTheLayout).ToArray());
                 Assert.Contains("The user name or password is incorrect.", signIn);
                 Assert.Contains("page Holdsetup", signIn);
-                Assert.Contains("list LstVwProblems: 5 rows", signIn);
+                Assert.Contains("list LstVwProblems: 7 rows", signIn);
 
                 using var database = new SQLiteConnection(Path.Combine(install, "Documents", "moon.db"));
                 int Count(string sql) => database.ExecuteScalar<int>(sql);
                 Assert.Equal(1, Count("select count(*) from holdsetup where apiid = 15"));
-                Assert.Equal(5, Count("select count(*) from problem"));
+                Assert.Equal(7, Count("select count(*) from problem"));
                 Assert.Equal(1, Count("select count(*) from logbookentry"));
                 Assert.Equal(1, Count("select count(*) from mylist where name = 'Projects'"));
             }
