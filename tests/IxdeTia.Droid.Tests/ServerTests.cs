@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
+using System.Threading.Tasks;
 using SQLite;
 using Xunit;
 
@@ -20,11 +21,11 @@ namespace IxdeTia.Droid.Tests
         static readonly string Output = AppContext.BaseDirectory;
 
         // The server project's build beside this one (…/tests/IxdeTia.Droid.Tests/bin/CONFIG/net10.0/).
-        static Process StartServer()
+        static Process StartServer(string arguments = "")
         {
             var framework = new DirectoryInfo(Output.TrimEnd(Path.DirectorySeparatorChar));
             var root = framework.Parent.Parent.Parent.Parent.Parent.FullName;
-            var server = AndroidHost.Start(Path.Combine(root, "stubs", "ApiServer", "bin", framework.Parent.Name, framework.Name, "IxdeTia.ApiServer.dll"), "");
+            var server = AndroidHost.Start(Path.Combine(root, "stubs", "ApiServer", "bin", framework.Parent.Name, framework.Name, "IxdeTia.ApiServer.dll"), arguments);
             using var client = new HttpClient();
             for (var tries = 0; ; tries++)
             {
@@ -103,6 +104,64 @@ namespace IxdeTia.Droid.Tests
                 Assert.Equal(7, Count("select count(*) from problem"));
                 Assert.Equal(1, Count("select count(*) from logbookentry"));
                 Assert.Equal(1, Count("select count(*) from mylist where name = 'Projects'"));
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        static readonly string[] SignInAsTheAdmin =
+            new[] { "tap LOG IN", "wait 1", "type TxtUsername wallmod", "type TxtPassword Wallmod123!", "tap SIGN IN", "wait 4" }.Concat(ChooseTheLayout).ToArray();
+
+        [Fact]
+        public void WithQualifiersLiveAnInstallAssessesThenGetsTheAdminsEditsAndBetaVideoAndStartsOnTheMastersSplash()
+        {
+            using var server = StartServer("--MastersQualifiersLive true");
+            try
+            {
+                // One install takes the assessment with max BLACK MAGIC (the wizard's icon buttons by place, #N),
+                // open past the app's system-settings poll.
+                var install = AndroidHost.NewInstall();
+                var assessing = Task.Run(() => AndroidHost.RunHost(install, 120, SignInAsTheAdmin
+                    .Concat(new[] { "menu", "wait 1", "row list 2", "wait 3", "tap START A NEW ASSESSMENT", "wait 2", "pick #1 MALE" })
+                    .Concat(Enumerable.Repeat("tap #25", 17))
+                    .Concat(new[]
+                    {
+                        "type #2 180", "type #3 70", "type #4 182", "pick #2 Bouldering", "pick #3 3 days", "pick #4 7B+", "pick #5 7A", "tap #53", "wait 3",
+                        "row LstVwProblems 0", "wait 2", "tap #20", "wait 2", "pick pkrNumberOfTries 2nd try", "tap #29", "wait 2", "tap #24", "wait 2",
+                        "type #1 20", "tap #35", "wait 2", "show"
+                    }).ToArray()));
+
+                // Meanwhile, after that install's first sync, the admin on another install renames and regrades one
+                // problem, deletes another and adds a beta video to a third.
+                var admin = AndroidHost.RunHost(AndroidHost.NewInstall(), 120, new[] { "wait 10" }.Concat(SignInAsTheAdmin).Concat(new[]
+                {
+                    "row LstVwProblems 4", "wait 1", "tap MIXED FEELINGS, 6C+", "wait 1", "show", "tap Edit", "wait 2", "type #1 MIXED BAG", "pick #1 7A",
+                    "tap Update problem", "answer accept", "wait 3", "answer accept", "back", "wait 1",
+                    "row LstVwProblems 2", "wait 1", "tap EASY TIGER, 6B+", "wait 1", "tap Delete", "answer accept", "wait 3", "answer accept",
+                    "menu", "wait 1", "row list 5", "wait 2", "row LstVwProblems 4", "wait 1", "type #1 https://www.instagram.com/p/YbrBeta1", "tap ADD BETA VIDEO", "wait 3"
+                }).ToArray());
+                Assert.Contains("button \"Edit\"", admin);
+                Assert.Contains("alert: IxdeTia: Updated problem MIXED BAG", admin);
+                Assert.Contains("alert: IxdeTia: EASY TIGER removed.", admin);
+                Assert.Contains("alert: IxdeTia: The beta video was added to YELLOW BRICK ROAD.", admin);
+
+                var endurance = assessing.Result;
+                endurance = endurance.Substring(endurance.LastIndexOf("> show"));
+                Assert.Contains("CHOOSE YOUR STRENGTH ENDURANCE PROBLEM", endurance);
+                Assert.Contains("LONG HAUL, 7A+", endurance);
+
+                var again = AndroidHost.RunHost(install, 60, new[]
+                {
+                    "show", "tap NOT NOW", "wait 2", "tap Refresh", "wait 4", "show"
+                });
+                Assert.Contains("page MBMasters", again);
+                Assert.Contains("MIXED BAG · 7A · SAMSET", again);
+                Assert.DoesNotContain("EASY TIGER", again);
+                // What the BETA VIDEOS filter reads.
+                using var database = new SQLiteConnection(Path.Combine(install, "Documents", "moon.db"));
+                Assert.Equal(new[] { "YELLOW BRICK ROAD" }, database.QueryScalars<string>("select name from problem where hasbetavideo = 1"));
             }
             finally
             {
