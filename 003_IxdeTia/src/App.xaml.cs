@@ -557,7 +557,7 @@ namespace IxdeTia
 			{
 				if (Settings.ShowMBSplashOnNextBoot)
 				{
-					initialPage = new MBMasters();
+					initialPage = new MBMasters { Key = "MBMasters" };
 				}
 				else
 				{

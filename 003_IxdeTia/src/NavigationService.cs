@@ -192,6 +192,11 @@ namespace IxdeTia
                 var page = constructor.Invoke(parameters)
                     as Page;
 
+                if (page is MoonContentPage moonPage)
+                {
+                    moonPage.Key = pageKey;
+                }
+
 #pragma warning disable 4014
                 // The push goes to App.Master.Detail, not to _navigation, and runs later on the
                 // main thread, so the new page is not on the stack when this method returns.

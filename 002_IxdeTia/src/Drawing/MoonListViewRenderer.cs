@@ -178,6 +178,7 @@ namespace IxdeTia.Drawing
                     break;
                 case UI.MoonListView.ViewTypes.LogbookView:
                 case UI.MoonListView.ViewTypes.LogbookSummaryView:
+                case UI.MoonListView.ViewTypes.LogbookDateView:
                     var logbookview = obj.Cast<LogbookSummaryView>();
                     moonListView.InvokeItemSelectedEvent<LogbookSummaryView>(logbookview);
                     break;

@@ -344,11 +344,12 @@ namespace IxdeTia.Renderers
                 var activity = context as Android.App.Activity;
                 cell = activity.LayoutInflater.Inflate(Resource.Layout.tem_moonBoardContact, null) as Controls.MoonBoardContactViewCell;
 
-                // The add button is wired only for Approved and Deletion contacts, and the delete
-                // button only for Approved and Pending ones. A recycled view keeps the handlers
-                // from the contact it was first inflated for.
+                // The add button is wired only for Approved, Deletion and Pending (incoming
+                // request) contacts, and the delete button only for Approved and Pending ones. A
+                // recycled view keeps the handlers from the contact it was first inflated for.
                 if (moonViewCell.MoonBoardContact.Status == ContactStatus.Approved ||
-                    moonViewCell.MoonBoardContact.Status == ContactStatus.Deletion)
+                    moonViewCell.MoonBoardContact.Status == ContactStatus.Deletion ||
+                    moonViewCell.MoonBoardContact.Status == ContactStatus.Pending)
                 {
                     // Dispose releases only the managed peer of the button. The Java view stays in
                     // the layout and keeps its Click handler.
@@ -390,10 +391,10 @@ namespace IxdeTia.Renderers
             {
                 using (var pendingDeleteLayout = cell.FindViewById<LinearLayout>(Resource.Id.pendingDeleteLayout))
                 {
-                    // Only Pending, Deletion and Denied change visibility here. An Approved
-                    // contact keeps whatever visibility the layout or an earlier binding of this
-                    // view left.
-                    if (moonViewCell.MoonBoardContact.Status == ContactStatus.Pending)
+                    // Only RequestSent (the user's own request, which only the other user can
+                    // approve), Deletion and Denied change visibility here. An Approved contact
+                    // keeps whatever visibility the layout or an earlier binding of this view left.
+                    if (moonViewCell.MoonBoardContact.Status == ContactStatus.RequestSent)
                     {
                         approvalLayer.Visibility = ViewStates.Gone;
                         pendingDeleteLayout.Visibility = ViewStates.Visible;

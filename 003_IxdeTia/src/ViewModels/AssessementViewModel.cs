@@ -857,26 +857,27 @@ namespace IxdeTia.ViewModels
                     break;
 
                 case AssessmentStage.PracticeRepsProblem:
-                    // The finger strength fields (added weight and ratio) are saved on leaving
-                    // that screen, which comes just before this one in the stage order.
-                    UpdateAssessment(AssessmentStage.FingerStrength, update);
+                    // This case follows MaxProblemResults, so the max problem results entered on
+                    // the previous screen are saved here, before the board moves to the practice
+                    // problem.
+                    UpdateAssessment(AssessmentStage.MaxProblem, update);
                     DisplayPracticeRepsView();
                     SaveCurrentStage(AssessmentStage.PracticeRepsProblem);
                     break;
 
                 case AssessmentStage.FingerStrength:
-                    // This case follows MaxProblemResults, so the max problem results entered on
-                    // the previous screen are saved here.
-                    UpdateAssessment(AssessmentStage.MaxProblemResults, update);
+                    // Nothing is saved for PracticeRepsProblem (UpdateAssessment has no case for
+                    // it). The call only keeps the pattern of saving the previous stage.
+                    UpdateAssessment(AssessmentStage.PracticeRepsProblem, update);
                     DisplayFingerStrengthView();
                     SaveCurrentStage(AssessmentStage.FingerStrength);
                     break;
 
                 case AssessmentStage.SelectRepsProblem:
 
-                    // Nothing is saved for PracticeRepsProblem (UpdateAssessment has no case for
-                    // it). The call only keeps the pattern of saving the previous stage.
-                    UpdateAssessment(AssessmentStage.PracticeRepsProblem, update);
+                    // The finger strength fields (added weight and ratio) are saved on leaving
+                    // that screen, which comes just before this one in the stage order.
+                    UpdateAssessment(AssessmentStage.FingerStrength, update);
                     DisplayProblemForReps();
                     SaveCurrentStage(AssessmentStage.SelectRepsProblem);
                     break;

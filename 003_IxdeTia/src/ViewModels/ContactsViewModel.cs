@@ -378,10 +378,13 @@ namespace IxdeTia.ViewModels
 
                                     // The status is set before the view is added to the blocked
                                     // list and turned into a user view. The user view carries this
-                                    // status into any existing database row.
+                                    // status into any existing database row, and the climber as
+                                    // the one who blocked, so the row is kept.
                                     view.Status = ContactStatus.Blocked;
                                     AddContactViewToGroup(MoonBoardBlockedContactGroups, view);
-                                    UpdateMoonBoardUserDB(ContactView.ToMoonBoardUserView(view, ContactStatus.Blocked), ContactStatus.Blocked);
+                                    var blocked = ContactView.ToMoonBoardUserView(view, ContactStatus.Blocked);
+                                    blocked.ActionByMoonId = App.Climber.UserId;
+                                    UpdateMoonBoardUserDB(blocked, ContactStatus.Blocked);
                                     // When the server returns a timestamp, it becomes the new
                                     // update mark and a refresh fetches whatever else changed. If
                                     // the timestamp cannot be parsed, TryParse sets the mark to
@@ -536,10 +539,8 @@ namespace IxdeTia.ViewModels
                     RemoveContactViewFromGroup(groups, view);
 
                     //Delete user from database
-                    App.Workunit.ContactRepository.Delete(view.Id);
+                    App.Workunit.ContactRepository.Delete(App.Workunit.ContactRepository.First(it => it.UserId == view.UserId));
                     UpdateNoUserLabels();
-                    // The local row is deleted by the view's Id, while the server call and the
-                    // list lookup use UserId.
                     return groups.Count == 0;
                 }
                 else if (response != null)

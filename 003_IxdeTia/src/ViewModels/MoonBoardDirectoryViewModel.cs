@@ -84,12 +84,13 @@ namespace IxdeTia.ViewModels
         public ICommand ClimbHereCommand => climbHereCommand ?? (climbHereCommand = new RelayCommand(async () =>
         {
             // Saves the directory board as the user's board, then tells the logbook its selected
-            // board changed so bindings refresh before going back.
+            // board changed so bindings refresh before going back to the page the directory was
+            // opened from (AddToLogbook or, from the menu, any page).
             App.MyMoonboard.MoonBoardDirectoryId = SelectedMoonBoardDirectoryItem.Id;
             App.MyMoonboard.Name = SelectedMoonBoardDirectoryItem.Name;
             App.MyMoonboard.Update();
             App.Locator.Logbook.RaisePropertyChanged(nameof(App.Locator.Logbook.SelectedMoonBoard));
-            await NavigateBackTo(typeof(AddToLogbook), 1);
+            await NavigateBackBefore(typeof(MoonBoardDirectory));
         }));
 
         public MoonBoardDirectoryViewModel(INavigationService navigationService) : base(navigationService)

@@ -256,13 +256,12 @@ namespace IxdeTia.ViewModels
                                     User = null;
                                     ShowAuthOption = false;
 
-                                    // LastKnownId is stored only on the setup-complete path, so
-                                    // the wipe check above does not see users who have not
-                                    // finished hold setup.
+                                    // LastKnownId is stored on every sign-in and sign-up, so
+                                    // the wipe check above sees the next user who signs in.
+                                    App.Settings.LastKnownId = App.Climber.UserId;
                                     if (App.Settings.HasPerformedSetup)
                                     {
                                         App.Settings.HasLoggedIn = true;
-                                        App.Settings.LastKnownId = App.Climber.UserId;
                                         App.Settings.AgreeTerms = auth.AgreeTerms;
                                         App.Settings.Update();
 

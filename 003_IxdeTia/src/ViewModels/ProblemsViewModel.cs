@@ -1184,6 +1184,7 @@ namespace IxdeTia.ViewModels
                             DeviceHelper.Execute(() =>
                             {
                                 DataSource.SortBy = SortedBy;
+                                DataSource.SaveFilterState();
                                 CurrentProblemList.Clear();
                                 ShouldResetToStart = true;
                             });
@@ -1489,6 +1490,7 @@ namespace IxdeTia.ViewModels
                         // Set last, so the data source sees the final setter and repeat settings
                         // when the list repages.
                         DataSource.FilterBy = filter;
+                        DataSource.SaveFilterState();
                         CurrentProblemList.Clear();
                         ShouldResetToStart = true;
                     });

@@ -377,8 +377,7 @@ namespace IxdeTia.ViewModels
             ListSetText.Spans.Add(new Span { Text = "You have selected the list " });
             ListSetText.Spans.Add(new Span { Text = Timer.List?.Name, ForegroundColor = AppSettings.MoonOrangeColor });
             ListSetText.Spans.Add(new Span { Text = " which has been split into " });
-            ListSetText.Spans.Add(new Span { Text = lists.Count.ToString(), ForegroundColor = AppSettings.MoonOrangeColor });
-            ListSetText.Spans.Add(new Span { Text = AppSettings.CountToDisplayText(lists.Count, "set") });
+            ListSetText.Spans.Add(new Span { Text = AppSettings.CountToDisplayText(lists.Count, "set"), ForegroundColor = AppSettings.MoonOrangeColor });
 
             ListSetButtonText = DefaultChangeSetButtonText;
             ShowListSetText = true;
