@@ -103,6 +103,8 @@ namespace IxdeTia.Droid.Tests
                 Assert.Equal(5, Count("select count(*) from problem"));
                 Assert.Equal(1, Count("select count(*) from logbookentry"));
                 Assert.Equal(1, Count("select count(*) from mylist where name = 'Projects'"));
+                // A first sign-in records the user, so the next user's sign-in wipes this one's data.
+                Assert.Equal(1, Count("select count(*) from settings s join climber c on s.lastknownid = c.userid"));
             }
             finally
             {

@@ -1,0 +1,37 @@
+using System.Linq;
+using IxdeTia.DataViews;
+using Xamarin.Forms;
+using Xunit;
+
+namespace IxdeTia.Droid.Tests
+{
+    /// <summary>Jobs of the started app that once gave a wrong result (issue 15).</summary>
+    public class AppSlipTests
+    {
+        static INavigation Navigation => ((FlyoutPage)Application.Current.MainPage).Detail.Navigation;
+
+        [Fact]
+        public void APageOpenedByItsKeyCanBeRemovedByThatKey()
+        {
+            AndroidHost.Run(() => App.AppNavigationService.NavigateTo("MBMasters"));
+            AndroidHost.WaitFor(() => Navigation.NavigationStack.Any(it => it is Pages.MBMasters));
+            AndroidHost.Run(() => App.AppNavigationService.Remove("MBMasters"));
+            Assert.False(AndroidHost.Run(() => Navigation.NavigationStack.Any(it => it is Pages.MBMasters)));
+        }
+
+        [Fact]
+        public void AListSplitIntoTwoSetsSaysSo()
+        {
+            var timers = AndroidHost.Run(() => App.Locator.Timers);
+            var text = AndroidHost.Run(() =>
+            {
+                var list = new MyListView(Enumerable.Range(1, 4).Select(it => new ProblemView { ApiId = it })) { Name = "Projects" };
+                timers.Timer = new MoonTimerView { List = list };
+                timers.Sets = 2;
+                timers.SplitListIntoSetsCommand.Execute(null);
+                return timers.ListSetText.ToString();
+            });
+            Assert.Equal("You have selected the list Projects which has been split into 2 sets", text);
+        }
+    }
+}
