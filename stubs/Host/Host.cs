@@ -118,7 +118,7 @@ namespace IxdeTia.Host
         static string Text(VisualElement element) => element switch
         {
             Button button when string.IsNullOrEmpty(button.Text) => button.GetType().GetProperty("CustomText")?.GetValue(button) as string is string text && text.Length > 0
-                ? text : button.GetType().GetProperty("ItemType")?.GetValue(button)?.ToString(),
+                ? text : button.GetType().GetProperty("ItemType")?.GetValue(button)?.ToString() ?? (button.ImageSource as FileImageSource)?.File,
             Button button => button.Text,
             Label label => label.FormattedText?.ToString() ?? label.Text,
             Entry entry => entry.Text,
