@@ -42,7 +42,8 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     // Keeps a renderer for every shown element (the main page and the modal pages, with everything
-    // under them) whose type has a registered renderer, as Android's platform does.
+    // under them) whose type has a registered renderer, and sends pages Appearing and Disappearing
+    // as they are attached and detached, as Android's platform does.
     public class Platform
     {
         static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), null);
@@ -50,6 +51,7 @@ namespace Xamarin.Forms.Platform.Android
         readonly Context context;
         readonly Application application;
         readonly HashSet<VisualElement> rendered = new HashSet<VisualElement>();
+        List<Page> appeared = new List<Page>();
 
         internal Platform(Context context, Application application)
         {
@@ -65,8 +67,16 @@ namespace Xamarin.Forms.Platform.Android
                     if (v is Page)
                         LayoutRoots();
                 }
+                if (e.Element is Page)
+                    SendAppearing();
             });
-            application.DescendantRemoved += (s, e) => { if (e.Element is VisualElement v) Remove(v); };
+            application.DescendantRemoved += (s, e) =>
+            {
+                if (e.Element is VisualElement v)
+                    Remove(v);
+                if (e.Element is Page)
+                    Device.BeginInvokeOnMainThread(SendAppearing);
+            };
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
                 Popup.Show("alert: " + alert.Title + ": " + alert.Message, new[] { alert.Accept, alert.Cancel }, choice => alert.SetResult(choice != null && choice != alert.Cancel)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
@@ -109,6 +119,37 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var element in shown)
                 Show(element);
             LayoutRoots();
+            // The window attaches the new views on the main thread's next turn (at start, after OnResume).
+            Device.BeginInvokeOnMainThread(SendAppearing);
+        }
+
+        // As the page renderers are attached to the window and detached: the pages on screen are the top
+        // modal page, else the main page, with a menu's flyout and detail and the current page of a
+        // navigation page. Disappearing goes to each page that left the screen, then Appearing to each new one.
+        void SendAppearing()
+        {
+            var shown = new List<Page>();
+            void Add(Page page)
+            {
+                if (page == null)
+                    return;
+                shown.Add(page);
+                if (page is FlyoutPage flyout)
+                {
+                    Add(flyout.Flyout);
+                    Add(flyout.Detail);
+                }
+                else if (page is IPageContainer<Page> container)
+                    Add(container.CurrentPage);
+            }
+            Add(application.NavigationProxy.ModalStack.LastOrDefault() ?? application.MainPage);
+            var gone = appeared.Except(shown).Reverse().ToList();
+            var added = shown.Except(appeared).ToList();
+            appeared = shown;
+            foreach (var page in gone)
+                ((IPageController)page).SendDisappearing();
+            foreach (var page in added)
+                ((IPageController)page).SendAppearing();
         }
 
         // As Android lays out the window: the shown pages fill the screen (in Forms' units), and each

@@ -34,6 +34,8 @@ namespace IxdeTia.Droid.Tests
                 .ToList();
             var shown = new HashSet<Type> { AndroidHost.Run(() => Application.Current.MainPage.GetType()) };
             var failures = new List<string>();
+            // TimerSettings opens from the Timer page, which has a timer.
+            AndroidHost.Run(() => App.Locator.Timer.Timer = new DataViews.MoonTimerView());
             foreach (var type in views.Where(it => !shown.Contains(it)))
             {
                 var push = AndroidHost.Run(() =>
