@@ -46,7 +46,8 @@ namespace Android.Content.Res
         {
             var name = GetResourceEntryName(id);
             var folder = Path.Combine(Root, "drawable");
-            var file = Directory.Exists(folder) ? Directory.GetFiles(folder, name + ".*").FirstOrDefault() : null;
+            // Android's build lowercases resource file names, so a name finds its file whatever its case.
+            var file = Directory.Exists(folder) ? Directory.GetFiles(folder, name + ".*", new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive }).FirstOrDefault() : null;
             if (file == null) throw new NotFoundException("Drawable " + name + " (0x" + id.ToString("x") + ") has no file in " + folder);
             if (Path.GetExtension(file) != ".xml")
                 return new Android.Graphics.Drawables.BitmapDrawable(this, Android.Graphics.BitmapFactory.DecodeFile(file));

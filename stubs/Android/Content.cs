@@ -48,8 +48,8 @@ namespace Android.Content
 
         public virtual void SetTheme(int resid) { ThemeResId = resid; }
 
-        // No other app runs here, so an intent to start one goes nowhere.
-        public virtual void StartActivity(Intent intent) { }
+        // No other app runs here: the started intent is printed on the program's output.
+        public virtual void StartActivity(Intent intent) => Console.WriteLine("started intent: " + intent);
 
         // One shared object per service name, as Android gives each process.
         public virtual object GetSystemService(string name)
@@ -161,6 +161,13 @@ namespace Android.Content
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
 
         public Java.Lang.Object GetParcelableExtra(string name) => extras.TryGetValue(name, out var v) ? v as Java.Lang.Object : null;
+
+        // The action, type, and the title, text, stream and offered intent among the extras.
+        public override string ToString() => string.Join(", ", new[] { Action, Type == null ? null : "type " + Type }
+            .Concat(new[] { (ExtraTitle, "title"), (ExtraText, "text"), (ExtraStream, "stream"), (ExtraIntent, "intent") }
+                .Where(it => extras.ContainsKey(it.Item1))
+                .Select(it => it.Item2 + (extras[it.Item1] is Intent offered ? " {" + offered + "}" : " " + extras[it.Item1])))
+            .Where(it => it != null));
     }
 
     public class IntentFilter : Java.Lang.Object

@@ -650,7 +650,13 @@ namespace Android.Views
     {
         readonly HashSet<WindowFeatures> features = new HashSet<WindowFeatures>();
 
-        public Window() { DecorView = new Android.Widget.FrameLayout(null); }
+        // The decor view fills the screen, as the window manager lays it out.
+        public Window()
+        {
+            var screen = new DisplayMetrics();
+            DecorView = new Android.Widget.FrameLayout(null);
+            DecorView.Layout(0, 0, screen.WidthPixels, screen.HeightPixels);
+        }
 
         public View DecorView { get; }
 

@@ -1,6 +1,6 @@
 // Stand-in for Syncfusion's SfChart for Xamarin.Forms (not served here): a plain Forms view that
 // holds the chart's axes, series, title, legend and behaviours as bindable properties and draws
-// nothing. SaveAsImage writes nothing (there is no drawn image to save).
+// nothing. SaveAsImage writes a blank image of the chart's size, as the Android build saves one.
 namespace Syncfusion.SfChart.XForms
 {
     using System.Collections;
@@ -24,9 +24,19 @@ namespace Syncfusion.SfChart.XForms
         public ChartSeriesCollection Series { get => (ChartSeriesCollection)GetValue(SeriesProperty); set => SetValue(SeriesProperty, value); }
         public ChartBehaviorCollection ChartBehaviors { get => (ChartBehaviorCollection)GetValue(ChartBehaviorsProperty); set => SetValue(ChartBehaviorsProperty, value); }
 
-        /// <summary>Nothing is drawn here, so nothing is written.</summary>
+        /// <summary>
+        /// As on Android: the image goes to the given path under the device's Pictures folder, the
+        /// chart's size in pixels. Nothing is drawn here, so it is blank.
+        /// </summary>
         public void SaveAsImage(string filename)
         {
+            var pictures = global::Android.OS.Environment.GetExternalStoragePublicDirectory(global::Android.OS.Environment.DirectoryPictures).Path;
+            var path = System.IO.Path.Combine(pictures, filename);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+            var density = global::Android.App.Application.Context.Resources.DisplayMetrics.Density;
+            using var image = global::Android.Graphics.Bitmap.CreateBitmap((int)(Width * density), (int)(Height * density), global::Android.Graphics.Bitmap.Config.Argb8888);
+            using var stream = System.IO.File.Create(path);
+            image.Compress(global::Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, stream);
         }
 
         protected override void OnBindingContextChanged()
