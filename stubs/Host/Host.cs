@@ -62,6 +62,7 @@ namespace IxdeTia.Host
                     "back" => Back(),
                     "answer" => Answer(argument),
                     "wait" => Wait(argument),
+                    "notify" => Notify(argument),
                     "quit" => Quit(),
                     "" => "",
                     _ => "unknown command: " + words[0]
@@ -394,6 +395,13 @@ namespace IxdeTia.Host
             var time = TimeSpan.FromSeconds(double.Parse(seconds, CultureInfo.InvariantCulture));
             Forms.Pump(time);
             return $"waited {time.TotalSeconds} s";
+        }
+
+        // A tap on a push notification with this body.
+        string Notify(string body)
+        {
+            Com.OneSignal.OneSignal.Current.OpenNotification(body);
+            return "opened the notification: " + body;
         }
 
         string Quit()

@@ -63,7 +63,7 @@ namespace IxdeTia.Droid.Tests
 
         /// <summary>
         /// What signing in and choosing the wall's layout leave in the app's database: a user who
-        /// agreed to the terms, a hold setup with two hold sets and one configuration, chosen for
+        /// agreed to the terms, the climber signed in, a hold setup with two hold sets and one configuration, chosen for
         /// the user's board, and a few holds.
         /// </summary>
         static void SignedInWithABoard(string folder)
@@ -72,6 +72,7 @@ namespace IxdeTia.Droid.Tests
             workunit.Initialize();
             App.Workunit = workunit;
             workunit.SettingsRepository.Insert(new Settings { HasLoggedIn = true, HasPerformedSetup = true, AgreeTerms = true, HasUpgraded = true, AccessToken = "token", BluetoothTimeout = 1 });
+            workunit.ClimberRepository.Insert(new Climber { UserId = "u2", Nickname = "Ann" });
             var setup = TestData.AddBoard(workunit);
             // One problem of the wall's, as the first sync stores it.
             workunit.ProblemRepository.SaveFromView(new ProblemView
