@@ -122,18 +122,15 @@ namespace IxdeTia.Droid.Tests
             using var server = StartServer("--MastersQualifiersLive true");
             try
             {
-                // One install takes the assessment with max BLACK MAGIC (the wizard's icon buttons by place, #N),
-                // open past the app's system-settings poll.
+                // One install takes the assessment with max BLACK MAGIC, open past the app's system-settings poll.
                 var install = AndroidHost.NewInstall();
-                var assessing = Task.Run(() => AndroidHost.RunHost(install, 120, SignInAsTheAdmin
-                    .Concat(new[] { "menu", "wait 1", "row list 2", "wait 3", "tap START A NEW ASSESSMENT", "wait 2", "pick #1 MALE" })
-                    .Concat(Enumerable.Repeat("tap #25", 17))
-                    .Concat(new[]
-                    {
-                        "type #2 180", "type #3 70", "type #4 182", "pick #2 Bouldering", "pick #3 3 days", "pick #4 7B+", "pick #5 7A", "tap #53", "wait 3",
-                        "row LstVwProblems 0", "wait 2", "tap #20", "wait 2", "pick pkrNumberOfTries 2nd try", "tap #29", "wait 2", "tap #24", "wait 2",
-                        "type #1 20", "tap #35", "wait 2", "show"
-                    }).ToArray()));
+                var assessing = Task.Run(() => AndroidHost.RunHost(install, 120, SignInAsTheAdmin.Concat(new[]
+                {
+                    "menu", "wait 1", "row list 2", "wait 3", "tap START A NEW ASSESSMENT", "wait 2", "pick #1 MALE", "type #1 30",
+                    "type #2 180", "type #3 70", "type #4 182", "pick #2 Bouldering", "pick #3 3 days", "pick #4 7B+", "pick #5 7A", "tap forward.png", "wait 3",
+                    "row LstVwProblems 0", "wait 2", "tap forward.png", "wait 2", "pick pkrNumberOfTries 2nd try", "tap forward.png", "wait 2", "tap forward.png", "wait 2",
+                    "type #1 20", "tap forward.png", "wait 2", "show"
+                }).ToArray()));
 
                 // Meanwhile, after that install's first sync, the admin on another install renames and regrades one
                 // problem, deletes another and adds a beta video to a third.
@@ -164,6 +161,9 @@ namespace IxdeTia.Droid.Tests
                 // What the BETA VIDEOS filter reads.
                 using var database = new SQLiteConnection(Path.Combine(install, "Documents", "moon.db"));
                 Assert.Equal(new[] { "YELLOW BRICK ROAD" }, database.QueryScalars<string>("select name from problem where hasbetavideo = 1"));
+                // The assessment resumes with the max problem's tries and the added weight.
+                Assert.Equal("2nd try", database.ExecuteScalar<string>("select numberoftries from assessmentproblem where assessmentproblemtype = 1"));
+                Assert.Equal("20", database.ExecuteScalar<string>("select addedweight from assessment"));
             }
             finally
             {
