@@ -188,19 +188,25 @@ namespace IxdeTia
                         "No suitable constructor found for page " + pageKey);
                 }
 
-                // If the built object is not a Page, page is null and that null is pushed.
-                var page = constructor.Invoke(parameters)
-                    as Page;
-
-                if (page is MoonContentPage moonPage)
-                {
-                    moonPage.Key = pageKey;
-                }
-
 #pragma warning disable 4014
-                // The push goes to App.Master.Detail, not to _navigation, and runs later on the
-                // main thread, so the new page is not on the stack when this method returns.
-                Device.BeginInvokeOnMainThread(async () => await App.Master.Detail.Navigation.PushAsync(page));
+                // The page is built and pushed on the main thread: built on a navigating task, its
+                // bindings post their updates to the main thread, which would apply them while the
+                // page is still being built. The push goes to App.Master.Detail, not to
+                // _navigation, and runs later, so the new page is not on the stack when this
+                // method returns.
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    // If the built object is not a Page, page is null and that null is pushed.
+                    var page = constructor.Invoke(parameters)
+                        as Page;
+
+                    if (page is MoonContentPage moonPage)
+                    {
+                        moonPage.Key = pageKey;
+                    }
+
+                    await App.Master.Detail.Navigation.PushAsync(page);
+                });
 #pragma warning restore 4014
             }
         }
