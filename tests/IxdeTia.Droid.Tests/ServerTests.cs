@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
+using IxdeTia.Shared;
 using SQLite;
 using Xunit;
 
@@ -48,6 +49,25 @@ namespace IxdeTia.Droid.Tests
             "tap APPLY", "wait 3", "tap APPLY SETUP", "wait 2", "answer accept", "wait 6", "show"
         };
 
+        /// <summary>A client of the web API signed in as the user, as on another device of theirs.</summary>
+        static HttpClient SignedIn(string user, string password)
+        {
+            var client = new HttpClient();
+            var token = client.PostAsync("http://localhost:5080/api/v1/token", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["grant_type"] = "password", ["username"] = user, ["password"] = password, ["client_id"] = "IxdeTia"
+            })).Result.Content.ReadAsStringAsync().Result;
+            client.DefaultRequestHeaders.Add("Authorization", "BEARER " + JsonDocument.Parse(token).RootElement.GetProperty("access_token").GetString());
+            return client;
+        }
+
+        static string Post(HttpClient client, string path, string body)
+        {
+            var response = client.PostAsync("http://localhost:5080/api/v1/" + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
+            Assert.True(response.IsSuccessStatusCode, path);
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
         [Fact]
         public void ANewUserSignsUpAndOnAnotherInstallSignsInAndTheFirstSyncFillsTheTables()
         {
@@ -70,22 +90,10 @@ namespace IxdeTia.Droid.Tests
                 Assert.Contains("FIRST LIGHT · 6B+ · SAMSET", signUp);
 
                 // Meanwhile the user logs an ascent and keeps a list (on another device).
-                using (var client = new HttpClient())
+                using (var client = SignedIn(user, "secret123"))
                 {
-                    var token = client.PostAsync("http://localhost:5080/api/v1/token", new FormUrlEncodedContent(new Dictionary<string, string>
-                    {
-                        ["grant_type"] = "password", ["username"] = user, ["password"] = "secret123", ["client_id"] = "IxdeTia"
-                    })).Result.Content.ReadAsStringAsync().Result;
-                    client.DefaultRequestHeaders.Add("Authorization", "BEARER " + JsonDocument.Parse(token).RootElement.GetProperty("access_token").GetString());
-                    foreach (var (path, body) in new[]
-                    {
-                        ("logbookentry/add", "{\"Problem\":{\"ApiId\":101},\"NumberOfTries\":\"Flashed\",\"DateClimbed\":\"2026-12-01T10:00:00\"}"),
-                        ("list/add", "{\"Name\":\"Projects\",\"HoldsetupId\":15,\"ConfigurationId\":1,\"Items\":[102,103]}")
-                    })
-                    {
-                        var response = client.PostAsync("http://localhost:5080/api/v1/" + path, new StringContent(body, Encoding.UTF8, "application/json")).Result;
-                        Assert.True(response.IsSuccessStatusCode, path);
-                    }
+                    Post(client, "logbookentry/add", "{\"Problem\":{\"ApiId\":101},\"NumberOfTries\":\"Flashed\",\"DateClimbed\":\"2026-12-01T10:00:00\"}");
+                    Post(client, "list/add", "{\"Name\":\"Projects\",\"HoldsetupId\":15,\"ConfigurationId\":1,\"Items\":[102,103]}");
                 }
 
                 var install = AndroidHost.NewInstall();
@@ -113,8 +121,10 @@ namespace IxdeTia.Droid.Tests
             }
         }
 
-        static readonly string[] SignInAsTheAdmin =
-            new[] { "tap LOG IN", "wait 1", "type TxtUsername wallmod", "type TxtPassword Wallmod123!", "tap SIGN IN", "wait 4" }.Concat(ChooseTheLayout).ToArray();
+        static string[] SignIn(string user, string password) =>
+            new[] { "tap LOG IN", "wait 1", $"type TxtUsername {user}", $"type TxtPassword {password}", "tap SIGN IN", "wait 4" }.Concat(ChooseTheLayout).ToArray();
+
+        static readonly string[] SignInAsTheAdmin = SignIn("wallmod", "Wallmod123!");
 
         [Fact]
         public void WithQualifiersLiveAnInstallAssessesThenGetsTheAdminsEditsAndBetaVideoAndStartsOnTheMastersSplash()
@@ -164,6 +174,76 @@ namespace IxdeTia.Droid.Tests
                 // The assessment resumes with the max problem's tries and the added weight.
                 Assert.Equal("2nd try", database.ExecuteScalar<string>("select numberoftries from assessmentproblem where assessmentproblemtype = 1"));
                 Assert.Equal("20", database.ExecuteScalar<string>("select addedweight from assessment"));
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        [Fact]
+        public void IncomingContactRequestsAreApprovedThenRemovedOrBlockedAndTheRemovalAndBlockAreKept()
+        {
+            using var server = StartServer();
+            try
+            {
+                using var anonymous = new HttpClient();
+                string SignUp(string user) => JsonDocument.Parse(Post(anonymous, "account/register",
+                    $"{{\"Username\":\"{user}\",\"Password\":\"secret123\",\"Nickname\":\"Nick_{user}\",\"Firstname\":\"Ann\",\"Lastname\":\"Smith\",\"AgreeTerms\":true}}"))
+                    .RootElement.GetProperty("Parameter").GetString();
+                var alice = SignUp("alice1");
+                var install = AndroidHost.NewInstall();
+                AndroidHost.RunHost(install, 60, SignIn("alice1", "secret123"));
+                // Then two climbers on their own devices send alice1 a contact request; her REFRESH brings them.
+                foreach (var user in new[] { "bobby1", "carol1" })
+                {
+                    SignUp(user);
+                    using var client = SignedIn(user, "secret123");
+                    Post(client, "contact/request", $"{{\"ContactId\":\"{alice}\"}}");
+                }
+
+                var contacts = AndroidHost.RunHost(install, 60, new[]
+                {
+                    "tap START CLIMBING!", "wait 1", "menu", "wait 1", "row list 7", "wait 2", "tap Refresh", "wait 2", "tap Pending", "wait 1",
+                    "row LstVwContacts 1 #1", "answer accept", "wait 2", "answer accept",
+                    "tap Setter", "wait 2", "hold LstVwContacts 1", "answer REMOVE", "wait 2",
+                    "tap Pending", "wait 2", "row LstVwContacts 1 #2", "answer accept", "wait 2"
+                });
+                Assert.Contains("alert: IxdeTia: Nick_bobby1 is now one of your contacts.", contacts);
+                Assert.Contains("alert: IxdeTia: Nick_carol1 is blocked.", contacts);
+                // What the next start lists: no bobby1 in CONTACTS, carol1 in BLOCKED.
+                using var database = new SQLiteConnection(Path.Combine(install, "Documents", "moon.db"));
+                Assert.Equal(new[] { $"Nick_carol1 {(int)ContactStatus.Blocked}" }, database.QueryScalars<string>("select nickname || ' ' || status from moonboarduser"));
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        [Fact]
+        public void TheProblemFilterAndSortStayAcrossTabsAndTheLogbookShowsOneDateUntilCleared()
+        {
+            using var server = StartServer();
+            try
+            {
+                // The admin's ascents on two dates, logged on another device.
+                using (var client = SignedIn("wallmod", "Wallmod123!"))
+                    foreach (var (problem, date) in new[] { (101, "2025-01-15"), (102, "2026-12-01") })
+                        Post(client, "logbookentry/add", $"{{\"Problem\":{{\"ApiId\":{problem}}},\"NumberOfTries\":\"Flashed\",\"DateClimbed\":\"{date}T10:00:00\"}}");
+
+                var shows = AndroidHost.RunHost(AndroidHost.NewInstall(), 90, SignInAsTheAdmin.Concat(new[]
+                {
+                    "tap FILTERS", "wait 1", "tap BENCHMARKS", "tap HARDEST", "wait 1", "tap PROBLEMS", "wait 2", "show", "tap FILTERS", "wait 1", "show",
+                    "menu", "wait 1", "row list 10", "wait 3", "tap Calendar", "wait 1", "row #3 1", "wait 2", "show", "tap ClearFilter", "wait 2", "show"
+                }).ToArray()).Split("> show").Skip(2).ToArray();
+                Assert.Contains("list LstVwProblems: 5 rows", shows[0]);
+                Assert.Contains("[0] BLACK MAGIC · 7B+", shows[0]);
+                Assert.Contains("FILTERED BY: Benchmark", shows[1]);
+                Assert.Contains("SORTED BY: Hardest", shows[1]);
+                Assert.Contains("list LstVwLogbook: 1 rows", shows[2]);
+                Assert.Contains("[0] 15 Jan 2025", shows[2]);
+                Assert.Contains("list LstVwLogbook: 2 rows", shows[3]);
             }
             finally
             {
