@@ -131,7 +131,7 @@ namespace IxdeTia.Host
         {
             var page = ShownPage();
             var output = new StringBuilder($"page {page.GetType().Name} \"{page.Title}\"");
-            int pickers = 0, entries = 0, dates = 0, sliders = 0;
+            int pickers = 0, entries = 0, dates = 0, sliders = 0, switches = 0;
             foreach (var element in Visible(page))
             {
                 var name = element.StyleId == null ? "" : " " + element.StyleId;
@@ -146,7 +146,7 @@ namespace IxdeTia.Host
                     DatePicker date => $"date #{++dates}{name} {date.Date:yyyy-MM-dd}",
                     UI.MoonRangeSlider slider => $"range slider #{++sliders}{name} {slider.LeftValue}..{slider.RightValue} of [{string.Join(", ", slider.Values ?? new List<string>())}]",
                     WebView web => $"web view{name} {(web.Source as UrlWebViewSource)?.Url}",
-                    Switch toggle => $"switch{name} {(toggle.IsToggled ? "on" : "off")}",
+                    Switch toggle => $"switch #{++switches}{name} {(toggle.IsToggled ? "on" : "off")}",
                     CheckBox box => $"checkbox{name} {(box.IsChecked ? "on" : "off")}",
                     ListView list => $"list{name}: {Rows(list).Count} rows" + string.Concat(Rows(list).Select((row, i) => $"\n    [{i}] {Describe(row)}")),
                     UI.MoonboardView board => $"board{name}: {OnHolds(board)}",
@@ -325,7 +325,7 @@ namespace IxdeTia.Host
 
         string Toggle(string name)
         {
-            var element = Find<VisualElement>(name);
+            var element = name.StartsWith("#") ? Find<Switch>(name) : Find<VisualElement>(name);
             switch (element)
             {
                 case Switch toggle:
