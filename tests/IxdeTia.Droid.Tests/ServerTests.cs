@@ -204,7 +204,7 @@ namespace IxdeTia.Droid.Tests
 
                 var contacts = AndroidHost.RunHost(install, 60, new[]
                 {
-                    "tap START CLIMBING!", "wait 1", "menu", "wait 1", "row list 7", "wait 2", "tap Refresh", "wait 2", "tap Pending", "wait 1",
+                    "tap START CLIMBING!", "wait 1", "menu", "wait 1", "row list 7", "wait 2", "tap Refresh", "wait 4", "tap Pending", "wait 2",
                     "row LstVwContacts 1 #1", "answer accept", "wait 2", "answer accept",
                     "tap Setter", "wait 2", "hold LstVwContacts 1", "answer REMOVE", "wait 2",
                     "tap Pending", "wait 2", "row LstVwContacts 1 #2", "answer accept", "wait 2"
@@ -234,7 +234,7 @@ namespace IxdeTia.Droid.Tests
 
                 var shows = AndroidHost.RunHost(AndroidHost.NewInstall(), 90, SignInAsTheAdmin.Concat(new[]
                 {
-                    "tap FILTERS", "wait 1", "tap BENCHMARKS", "tap HARDEST", "wait 1", "tap PROBLEMS", "wait 2", "show", "tap FILTERS", "wait 1", "show",
+                    "tap FILTERS", "wait 1", "tap BENCHMARKS", "tap HARDEST", "wait 2", "tap PROBLEMS", "wait 3", "show", "tap FILTERS", "wait 1", "show",
                     "menu", "wait 1", "row list 10", "wait 3", "tap Calendar", "wait 1", "row #3 1", "wait 2", "show", "tap ClearFilter", "wait 2", "show"
                 }).ToArray()).Split("> show").Skip(2).ToArray();
                 Assert.Contains("list LstVwProblems: 5 rows", shows[0]);
