@@ -296,16 +296,52 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    // The native web view is made; pages are not loaded (nothing is shown).
-    public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>
+    // The native web view loads the element's address (nothing is shown); its client tells the element,
+    // as Android's does: Navigating as the page starts, Navigated as it finishes (Failure after an error).
+    public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>, IWebViewDelegate
     {
         public WebViewRenderer(Context context) : base(context) { }
 
         protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
         {
             if (e.NewElement != null && Control == null)
+            {
                 SetNativeControl(new global::Android.Webkit.WebView(Context));
+                Control.SetWebViewClient(new Client(this));
+            }
             base.OnElementChanged(e);
+            e.NewElement?.Source?.Load(this);
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == WebView.SourceProperty.PropertyName)
+                Element.Source?.Load(this);
+        }
+
+        public void LoadUrl(string url) => Control.LoadUrl(url);
+
+        // The app gives its web views addresses only.
+        public void LoadHtml(string html, string baseUrl) { }
+
+        class Client : global::Android.Webkit.WebViewClient
+        {
+            readonly WebViewRenderer renderer;
+            WebNavigationResult result;
+
+            public Client(WebViewRenderer renderer) { this.renderer = renderer; }
+
+            public override void OnPageStarted(global::Android.Webkit.WebView view, string url, Bitmap favicon)
+            {
+                result = WebNavigationResult.Success;
+                renderer.Element?.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url));
+            }
+
+            public override void OnReceivedError(global::Android.Webkit.WebView view, global::Android.Webkit.ClientError errorCode, string description, string failingUrl) => result = WebNavigationResult.Failure;
+
+            public override void OnPageFinished(global::Android.Webkit.WebView view, string url) =>
+                renderer.Element?.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url, result));
         }
     }
 

@@ -1,9 +1,10 @@
 // Stand-in for Mono.Android's Android.Webkit namespace: a web view keeps its script interfaces and
-// client; no page is loaded or run.
+// fetches the page at an address for its client; nothing is drawn and no script is run.
 namespace Android.Webkit
 {
     using System;
     using System.Collections.Generic;
+    using System.Net.Http;
     using Android.Content;
     using Android.Views;
 
@@ -12,7 +13,37 @@ namespace Android.Webkit
 
     public class WebView : ViewGroup
     {
+        static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+
+        WebViewClient client;
+
         public WebView(Context context) : base(context) { }
+
+        public string Url { get; private set; }
+
+        public void SetWebViewClient(WebViewClient client) { this.client = client; }
+
+        // The page is fetched with an HTTP GET: the client hears it start, then finish, with an error
+        // first when nothing answers. A newer address replaces one still loading.
+        public async void LoadUrl(string url)
+        {
+            Url = url;
+            client?.OnPageStarted(this, url, null);
+            string error = null;
+            try
+            {
+                using (await Http.GetAsync(url)) { }
+            }
+            catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException || e is InvalidOperationException)
+            {
+                error = e.Message;
+            }
+            if (Url != url)
+                return;
+            if (error != null)
+                client?.OnReceivedError(this, ClientError.Connect, error, url);
+            client?.OnPageFinished(this, url);
+        }
 
         public Dictionary<string, Java.Lang.Object> JavascriptInterfaces { get; } = new Dictionary<string, Java.Lang.Object>();
 
@@ -34,8 +65,17 @@ namespace Android.Webkit
         void OnReceiveValue(Java.Lang.Object value);
     }
 
+    public enum ClientError
+    {
+        Connect = -6
+    }
+
     public class WebViewClient : Java.Lang.Object
     {
+        public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon) { }
+
         public virtual void OnPageFinished(WebView view, string url) { }
+
+        public virtual void OnReceivedError(WebView view, ClientError errorCode, string description, string failingUrl) { }
     }
 }

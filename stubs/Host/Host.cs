@@ -66,6 +66,7 @@ namespace IxdeTia.Host
                     "answer" => Answer(argument),
                     "wait" => Wait(argument),
                     "notify" => Notify(argument),
+                    "script" => Script(argument),
                     "quit" => Quit(),
                     "" => "",
                     _ => "unknown command: " + words[0]
@@ -543,6 +544,18 @@ namespace IxdeTia.Host
         {
             Com.OneSignal.OneSignal.Current.OpenNotification(body);
             return "opened the notification: " + body;
+        }
+
+        // The shown page's script calls the app: invokeAction of the web view's jsBridge, with this data.
+        string Script(string data)
+        {
+            var web = Native(Find<WebView>("#1")) as global::Android.Webkit.WebView;
+            if (web == null || !web.JavascriptInterfaces.TryGetValue("jsBridge", out var bridge))
+                return "no jsBridge on the shown web view";
+            var method = bridge.GetType().GetMethods().FirstOrDefault(it => it.GetCustomAttributes(typeof(Java.Interop.ExportAttribute), false).Cast<Java.Interop.ExportAttribute>().Any(export => export.Name == "invokeAction"))
+                ?? throw new InvalidOperationException("jsBridge has no invokeAction");
+            method.Invoke(bridge, new object[] { data });
+            return $"jsBridge.invokeAction(\"{data}\")";
         }
 
         string Quit()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace IxdeTia.Droid.Tests
 {
-    /// <summary>Jobs that rest on Android's part: pages appearing, shares, push notifications.</summary>
+    /// <summary>Jobs that rest on Android's part: pages appearing, web pages, shares, push notifications.</summary>
     public class PlatformTests
     {
         /// <summary>From the home page, the typed commands; what they and the app printed.</summary>
@@ -34,6 +34,18 @@ namespace IxdeTia.Droid.Tests
             var output = Commands("tap START CLIMBING!", "wait 1", "menu", "row list 12", "wait 1", "back", "wait 1", "show");
             Assert.Contains("row 12: RANKING", output);
             Assert.DoesNotContain("Loading rankings...", output.Substring(output.LastIndexOf("page ")));
+        }
+
+        [Fact]
+        public void RankingsLoseTheirOverlayOnceLoadedAndTheirPageOpensAUsersProfile()
+        {
+            // Nothing answers on the API host here: the page fails to load, and Navigated clears the overlay all the same.
+            var output = Commands("tap START CLIMBING!", "wait 1", "menu", "row list 12", "wait 2", "show", "script", "show", "script u1", "wait 1", "show");
+            var shows = output.Split("page ").Skip(1).ToArray();
+            Assert.Contains("web view wbvBrowser http://localhost:5080/ranking/", shows[0]);
+            Assert.DoesNotContain("Please wait...", shows[0]);
+            Assert.StartsWith("Browser", shows[1]);
+            Assert.StartsWith("UserProfile", shows[2]);
         }
 
         [Fact]
