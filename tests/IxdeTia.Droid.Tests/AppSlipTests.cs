@@ -5,7 +5,7 @@ using Xunit;
 
 namespace IxdeTia.Droid.Tests
 {
-    /// <summary>Jobs of the started app that once gave a wrong result (issue 15).</summary>
+    /// <summary>Jobs of the started app that once gave a wrong result (issues 15 and 19).</summary>
     public class AppSlipTests
     {
         static INavigation Navigation => ((FlyoutPage)Application.Current.MainPage).Detail.Navigation;
@@ -32,6 +32,23 @@ namespace IxdeTia.Droid.Tests
                 return timers.ListSetText.ToString();
             });
             Assert.Equal("You have selected the list Projects which has been split into 2 sets", text);
+        }
+
+        [Fact]
+        public void ATimerSplitIntoSetsNeedsARestBetweenThemAndOneSetDoesNot()
+        {
+            var timers = AndroidHost.Run(() => App.Locator.Timers);
+            bool ValidAfterSplit(int sets, int setRestSeconds) => AndroidHost.Run(() =>
+            {
+                var list = new MyListView(Enumerable.Range(1, 2).Select(it => new ProblemView { ApiId = it })) { Name = "Pair" };
+                timers.Timer = new MoonTimerView { Name = "Twice", List = list, SetRestTime = System.TimeSpan.FromSeconds(setRestSeconds) };
+                timers.Sets = sets;
+                timers.SplitListIntoSetsCommand.Execute(null);
+                return timers.Timer.IsValid();
+            });
+            Assert.False(ValidAfterSplit(2, 0));
+            Assert.True(ValidAfterSplit(2, 30));
+            Assert.True(ValidAfterSplit(1, 0));
         }
     }
 }

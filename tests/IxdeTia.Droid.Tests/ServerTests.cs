@@ -182,6 +182,40 @@ namespace IxdeTia.Droid.Tests
         }
 
         [Fact]
+        public void AnotherUserSigningInOnTheInstallGetsNoneOfTheLastUsersProjectsAndTheirOwnerGetsThemBack()
+        {
+            using var server = StartServer();
+            try
+            {
+                // The admin's project, set on another device.
+                using (var client = SignedIn("wallmod", "Wallmod123!"))
+                    Post(client, "myproblem/add", "{\"Name\":\"SECRET\",\"Grade\":\"6B+\",\"Method\":\"Feet follow hands\",\"MoonBoardConfigurationId\":1,\"Holdsetup\":{\"ApiId\":15},"
+                        + "\"Moves\":[{\"Description\":\"A5\",\"IsStart\":true},{\"Description\":\"B9\"},{\"Description\":\"F18\",\"IsEnd\":true}]}");
+                string[] MyProblemsThenLogOut() => new[] { "tap MY PROBLEMS", "wait 2", "show", "menu", "wait 1", "row list 4", "wait 3", "show", "menu", "wait 1", "row list 29", "answer Yes", "wait 3" };
+                // The install has its layout already: signing in goes straight to the board.
+                string[] SignInAgain(string user, string password) => SignIn(user, password).Take(6).ToArray();
+
+                var install = AndroidHost.NewInstall();
+                var shows = AndroidHost.RunHost(install, 120, SignInAsTheAdmin.Concat(MyProblemsThenLogOut()).Concat(SignInAgain("setter", "Setter123!")).Concat(MyProblemsThenLogOut())
+                    .ToArray()).Split("> show").Skip(2).ToArray();
+                Assert.Contains("SECRET", shows[0]);
+                Assert.Contains("page ProblemManager", shows[1]);
+                Assert.Contains("SECRET", shows[1]);
+                Assert.Contains("list LstVwMyProblems: 0 rows", shows[2]);
+                Assert.Contains("list LstVwProblems: 0 rows", shows[3]);
+                using (var database = new SQLiteConnection(Path.Combine(install, "Documents", "moon.db")))
+                    Assert.Equal(0, database.ExecuteScalar<int>("select count(*) from myproblem"));
+
+                var again = AndroidHost.RunHost(install, 60, SignInAgain("wallmod", "Wallmod123!").Concat(MyProblemsThenLogOut()).ToArray());
+                Assert.Contains("[0] SECRET", again);
+            }
+            finally
+            {
+                server.Kill();
+            }
+        }
+
+        [Fact]
         public void IncomingContactRequestsAreApprovedThenRemovedOrBlockedAndTheRemovalAndBlockAreKept()
         {
             using var server = StartServer();

@@ -219,6 +219,7 @@ namespace IxdeTia.ViewModels
 							App.Workunit.MyListRepository.DeleteAll();
 							App.Workunit.ShareItemRepository.DeleteAll();
 							App.Workunit.LogbookRepository.DeleteAll();
+							App.Workunit.MyProblemRepository.DeleteAll();
 
 							//reset the find stamps
 							App.Settings.MyListLastInserted = null;
@@ -256,6 +257,9 @@ namespace IxdeTia.ViewModels
                                     User = null;
                                     ShowAuthOption = false;
 
+                                    // Another user's screens drop the last one's problems, now that this one's are synced.
+                                    if (App.Settings.LastKnownId != App.Climber.UserId)
+                                        App.ResetAllProblemObjectsToDefaults();
                                     // LastKnownId is stored on every sign-in and sign-up, so
                                     // the wipe check above sees the next user who signs in.
                                     App.Settings.LastKnownId = App.Climber.UserId;

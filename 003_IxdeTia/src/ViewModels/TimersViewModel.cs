@@ -347,6 +347,8 @@ namespace IxdeTia.ViewModels
                         sets.Add(mounsetList);
                     }
 
+                    // The timer holds its sets as it does when read from the database, so saving checks the set rest.
+                    Timer.Sets = sets.Select(it => new TimerSetView(it) { Name = it.Name }).ToList();
                     CreateSplitElements(sets);
                 }
             }
