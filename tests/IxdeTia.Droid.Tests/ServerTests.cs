@@ -121,8 +121,11 @@ namespace IxdeTia.Droid.Tests
             }
         }
 
-        static string[] SignIn(string user, string password) =>
-            new[] { "tap LOG IN", "wait 1", $"type TxtUsername {user}", $"type TxtPassword {password}", "tap SIGN IN", "wait 4" }.Concat(ChooseTheLayout).ToArray();
+        /// <summary>Signing in on an install that has its layout already: straight to the board.</summary>
+        static string[] SignInAgain(string user, string password) =>
+            new[] { "tap LOG IN", "wait 1", $"type TxtUsername {user}", $"type TxtPassword {password}", "tap SIGN IN", "wait 4" };
+
+        static string[] SignIn(string user, string password) => SignInAgain(user, password).Concat(ChooseTheLayout).ToArray();
 
         static readonly string[] SignInAsTheAdmin = SignIn("wallmod", "Wallmod123!");
 
@@ -192,8 +195,6 @@ namespace IxdeTia.Droid.Tests
                     Post(client, "myproblem/add", "{\"Name\":\"SECRET\",\"Grade\":\"6B+\",\"Method\":\"Feet follow hands\",\"MoonBoardConfigurationId\":1,\"Holdsetup\":{\"ApiId\":15},"
                         + "\"Moves\":[{\"Description\":\"A5\",\"IsStart\":true},{\"Description\":\"B9\"},{\"Description\":\"F18\",\"IsEnd\":true}]}");
                 string[] MyProblemsThenLogOut() => new[] { "tap MY PROBLEMS", "wait 2", "show", "menu", "wait 1", "row list 4", "wait 3", "show", "menu", "wait 1", "row list 29", "answer Yes", "wait 3" };
-                // The install has its layout already: signing in goes straight to the board.
-                string[] SignInAgain(string user, string password) => SignIn(user, password).Take(6).ToArray();
 
                 var install = AndroidHost.NewInstall();
                 var shows = AndroidHost.RunHost(install, 120, SignInAsTheAdmin.Concat(MyProblemsThenLogOut()).Concat(SignInAgain("setter", "Setter123!")).Concat(MyProblemsThenLogOut())
