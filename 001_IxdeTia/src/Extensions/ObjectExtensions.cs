@@ -64,7 +64,9 @@ namespace IxdeTia.Extensions
 		public static bool IsNotEqualTo(this object value, object otherValue)
 		{
 			// When value is null and otherValue is not, the comparison runs from otherValue; when
-			// both are null, the call below throws.
+			// both are null, they count as equal.
+			if (value.IsNull() && otherValue.IsNull())
+				return false;
 			if (value.IsNull() && otherValue.IsNotNull())
 				return !otherValue.Equals(value);
 
