@@ -7,8 +7,8 @@ namespace IxdeTia.Shared.Extensions
     public static class ObservableCollectionExtensions
     {
         /// <summary>
-        /// Sorts in place with Move calls so bound views see moves instead of a reset. IndexOf
-        /// finds the first equal item, so duplicates still end in sorted order.
+        /// Sorts in place with Move calls so bound views see moves instead of a reset. Each
+        /// search starts past the placed items, so duplicates still end in sorted order.
         /// </summary>
         public static void Sort<T>(this ObservableCollection<T> collection, Comparison<T> comparison)
         {
@@ -17,7 +17,9 @@ namespace IxdeTia.Shared.Extensions
 
             for(int i = 0; i < sortableList.Count; i++)
             {
-                collection.Move(collection.IndexOf(sortableList[i]), i);
+                int j = i;
+                while (!EqualityComparer<T>.Default.Equals(collection[j], sortableList[i])) j++;
+                collection.Move(j, i);
             }
         }
     }
