@@ -331,7 +331,7 @@ namespace IxdeTia
                 // above.
                 FoundDevice = false;
                 IsConnected = false;
-                Services.Clear();
+                Services?.Clear();
 
                 // Unregistering throws if the receiver was not registered; the exception is
                 // ignored.
@@ -449,13 +449,14 @@ namespace IxdeTia
             {
                 int state = intent.GetIntExtra("android.bluetooth.adapter.extra.STATE", int.MinValue);
 
-                if (state == Bluetooth.STATE_ON && bluetooth.FoundDevice)
+                if (state == Bluetooth.STATE_ON)
                 {
                     bluetooth.Connect();
                 }
                 else if (state == Bluetooth.STATE_TURNING_OFF)
                 {
                     bluetooth.Disconnect();
+                    bluetooth.Connect();
                 }
             }
         }
