@@ -95,8 +95,8 @@ namespace IxdeTia.Drawing
 
         /// <summary>
         /// Starts at size 30 and grows by one until the measured width or height no longer fits.
-        /// The final size is the first one that fails, so it is one step too large for the measured
-        /// text. If size 30 already fails, that size is kept.
+        /// The final size is the last one that fits the measured text. If size 30 already fails,
+        /// that size is kept.
         /// </summary>
         void AdjustToSize()
         {
@@ -117,6 +117,8 @@ namespace IxdeTia.Drawing
                     }
                     else
                     {
+                        if (size > 30)
+                            mPaint.TextSize = size - 1;
                         done = true;
                     }
                 }
