@@ -33,9 +33,8 @@ namespace IxdeTia.Drawing
 
                 var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext) as LayerDrawable;
                 var gradientDrawable = layerDrawable.FindDrawableByLayerId(Resource.Id.background_shape) as GradientDrawable;
-                // Color is a struct, so this check always passes and a Default colour is passed
-                // straight to the fill.
-                if (Element.IsNotNull() && Element.BackgroundColor.IsNotNull())
+                // A Default colour falls back to light orange for the fill.
+                if (Element.IsNotNull() && Element.BackgroundColor != Xamarin.Forms.Color.Default)
                 {
                     gradientDrawable.SetColor((int)Element.BackgroundColor.ToAndroid());
                 }
