@@ -131,7 +131,7 @@ namespace IxdeTia.Drawing
 
         /// <summary>
         /// Walks only the rows Android currently has on screen; child index 0 is the first visible
-        /// position, not item 0. With a null dataView the loop matches nothing and redraws no cell.
+        /// position, not item 0. With a null dataView every visible cell is redrawn from its own problem.
         /// </summary>
         void RefreshCells(ProblemView dataView = null)
         {
@@ -149,9 +149,9 @@ namespace IxdeTia.Drawing
                     var currentCell = ((LinearLayout)childView).GetChild<ProblemViewCell>();
                     // Matching is by ApiId, so an updated copy of a problem refreshes the cell
                     // that shows the older instance.
-                    if (dataView.IsNotNull() && dataView.ApiId == currentCell.Problem.ApiId) // selected problem has been updated, check if it's in list
+                    if (dataView.IsNull() || dataView.ApiId == currentCell.Problem.ApiId) // selected problem has been updated, check if it's in list
                     {
-                        MoonViewCellRenderer.ProcessProblemViewDetails(dataView, currentCell);
+                        MoonViewCellRenderer.ProcessProblemViewDetails(dataView ?? currentCell.Problem, currentCell);
                     }
                 }
             }
