@@ -38,9 +38,8 @@ namespace IxdeTia.Drawing
 
                 var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext) as LayerDrawable;
                 var gradientDrawable = layerDrawable.FindDrawableByLayerId(Resource.Id.background_shape) as GradientDrawable;
-                // This check never fails for a Color struct, so the element colour is always used
-                // for the fill, even Default.
-                if (Element.IsNotNull() && Element.BackgroundColor.IsNotNull())
+                // A Default background colour falls back to the orange fill.
+                if (Element.IsNotNull() && Element.BackgroundColor != Xamarin.Forms.Color.Default)
                 {
                     gradientDrawable.SetColor((int)Element.BackgroundColor.ToAndroid());
                 }
