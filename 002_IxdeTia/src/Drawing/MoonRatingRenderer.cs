@@ -117,7 +117,7 @@ namespace IxdeTia.Drawing
                     {
                         moonRatingView.Rating = rating;
                     }
-                    else
+                    else if (moonRatingView.Rating > 0)
                     {
                         // Tapping the current rating lowers it by one, which lets a single star be
                         // cleared.
@@ -133,9 +133,9 @@ namespace IxdeTia.Drawing
 
         private static int GetRatingFromPoint(Xamarin.Forms.Point point, int size)
         {
-            // X / 10 * 10 gives back X, so this is ceil(X) / size rounded by ToInt32. The star gap
-            // is not included. Example: X 130 and size 48 give 2.7, which rounds to 3.
-            return (Math.Ceiling(point.X / 10 * 10) / size).ToInt32();
+            // Each star spans size pixels followed by a 5 pixel gap, so the 1-based star index is
+            // floor(X / (size + 5)) + 1. Example: X 130 and size 48 give 2.45, which becomes 3.
+            return (int)Math.Floor(point.X / (size + 5)) + 1;
         }
     }
 }
