@@ -31,9 +31,9 @@ namespace IxdeTia.Drawing
 
                 var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext) as LayerDrawable;
                 var gradientDrawable = layerDrawable.FindDrawableByLayerId(Resource.Id.background_shape) as GradientDrawable;
-                // A Color struct is never null here, so the fill uses the element colour even when
-                // it is Default.
-                if (Element.IsNotNull() && Element.BackgroundColor.IsNotNull())
+                // A Color struct is never null here, so Default is compared against to pick the
+                // light orange fill.
+                if (Element.IsNotNull() && Element.BackgroundColor != Xamarin.Forms.Color.Default)
                 {
                     gradientDrawable.SetColor((int)Element.BackgroundColor.ToAndroid());
                 }
