@@ -57,9 +57,9 @@ namespace IxdeTia.Drawing
 
             Control.SetSelectAllOnFocus(moonTextBox.SelectAllOnFocus);
 
-            var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext) as LayerDrawable;
+            var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext).Mutate() as LayerDrawable;
             var gradientDrawable = layerDrawable.FindDrawableByLayerId(Resource.Id.background_shape) as GradientDrawable;
-            if(Element.IsNotNull() && Element.BackgroundColor.IsNotNull())
+            if(Element.IsNotNull() && !Element.BackgroundColor.IsDefault)
             {
                 gradientDrawable.SetColor((int)Element.BackgroundColor.ToAndroid());
             }
