@@ -68,6 +68,8 @@ namespace Android.OS
             }
         }
 
+        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(ExternalStorageRoot);
+
         public static Java.IO.File GetExternalStoragePublicDirectory(string type) =>
             new Java.IO.File(System.IO.Path.Combine(ExternalStorageRoot, type));
     }

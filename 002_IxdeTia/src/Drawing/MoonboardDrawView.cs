@@ -445,7 +445,7 @@ namespace IxdeTia.Drawing
                 var screenshot = Bitmap.CreateBitmap(LoadBitmapFromView(v1), 0, statusBarHeight, displayMetrics.WidthPixels, displayMetrics.HeightPixels - statusBarHeight - MainActivity.GetAdjustedValueFromDensityDpi(40));
 
                 // Each share overwrites the same file, moonboard.jpg.
-                using (var folder = new File(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MoonBoard"))
+                using (var folder = new File((int)Build.VERSION.SdkInt >= 24 ? Environment.GetFolderPath(Environment.SpecialFolder.Personal) : Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "MoonBoard"))
                 {
                     var path = folder.Path;
 
