@@ -151,6 +151,11 @@ namespace IxdeTia
 
         private bool CertHandler(object sender, X509Certificate c, X509Chain chain, SslPolicyErrors error)
         {
+            if (error != SslPolicyErrors.None)
+            {
+                return false;
+            }
+
             return App.CompletedHttpsHandshake(c.Subject);
         }
         //Handles the removal of a device token from the server, used on device changes and logout.
