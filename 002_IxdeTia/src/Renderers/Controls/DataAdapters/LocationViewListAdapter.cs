@@ -70,6 +70,14 @@ namespace IxdeTia.Renderers.Controls.DataAdapters
 
             lastView?.Dispose();
             exListView.ChildClick -= ExListView_ChildClick;
+            if (Datasource != null)
+            {
+                Datasource.CollectionChanged -= Datasource_CollectionChanged;
+                foreach (var group in Datasource)
+                {
+                    group.CollectionChanged -= List_CollectionChanged;
+                }
+            }
         }
 
         void Datasource_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
