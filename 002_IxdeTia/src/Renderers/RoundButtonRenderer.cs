@@ -91,7 +91,7 @@ namespace IxdeTia.Renderers
                 Control.Focusable = false;
                 Control.LayoutParameters.Width = size.ToInt32();
 
-                var shape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape) as GradientDrawable;
+                var shape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape).Mutate() as GradientDrawable;
                 shape.SetColor(Element.BackgroundColor.ToAndroid());
 
                 // A border colour is used only when a width is also set; otherwise the stroke
