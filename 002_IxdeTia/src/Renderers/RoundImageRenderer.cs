@@ -39,7 +39,7 @@ namespace IxdeTia.Renderers
             base.OnElementPropertyChanged(sender, e);
             if (e.PropertyName == VisualElement.BackgroundColorProperty.PropertyName)
             {
-                var btnShape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape) as GradientDrawable;
+                var btnShape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape)?.Mutate() as GradientDrawable;
                 btnShape.SetColor(Element.BackgroundColor.ToAndroid());
                 Control.Background = btnShape;
 
@@ -65,7 +65,7 @@ namespace IxdeTia.Renderers
 
                 Control.LayoutParameters.Width = size.ToInt32();
 
-                var shape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape) as GradientDrawable;
+                var shape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape)?.Mutate() as GradientDrawable;
                 shape.SetColor(Element.BackgroundColor.ToAndroid());
 
                 // The element's border colour is used only when a width is also set; otherwise the
