@@ -127,10 +127,14 @@ namespace IxdeTia.Renderers
                 else
                 {
                     // The last circle gets the finish colour unless CurrentStep is Steps - 1; in
-                    // that case it keeps the colour left over from the previous step.
+                    // that case it uses the plain step colour.
                     if (moonStepIndicator.CurrentStep != (moonStepIndicator.Steps - 1))
                     {
                         drawColorPaint.Color = finishColor;
+                    }
+                    else
+                    {
+                        drawColorPaint.Color = stepColor;
                     }
                     canvas.DrawCircle(rect.CenterX(), rect.CenterY(), stepSize / 2, drawColorPaint);
                     canvas.DrawText(strPrint, rect.CenterX(), rect.CenterY() + textYCoord, stepTextPaint);
