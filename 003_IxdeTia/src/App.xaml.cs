@@ -367,7 +367,7 @@ namespace IxdeTia
 								var holdset = new DataViews.HoldsetView
 								{
 									Id = hs.Id,
-									ApiId = it.ApiId,
+									ApiId = hs.ApiId,
 									Description = hs.Description,
 									Color = hs.Color
 								};
@@ -674,7 +674,12 @@ namespace IxdeTia
 				{
 					Task.Factory.StartNew(async () =>
 					{
-						await Locator.API.PollApiAsync();
+						try
+						{
+							await Locator.API.PollApiAsync();
+						}
+						catch (Exception)
+						{ }
 						PollRestApi();
 					});
 				}
