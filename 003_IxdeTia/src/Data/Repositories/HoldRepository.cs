@@ -37,7 +37,7 @@ namespace IxdeTia.Data.Repositories
         /// </summary>
         public HoldSet GetHoldset(int Id)
         {
-            return Context.FindWithQuery<HoldSet>("select * from holdset hs " +
+            return Context.FindWithQuery<HoldSet>("select hs.* from holdset hs " +
             "inner join hold h on hs.id = h.holdsetid " +
             "where hs.id = ?", Id);
         }
