@@ -38,17 +38,16 @@ namespace IxdeTia.Data.Repositories
 
 
         /// <summary>
-        /// Link rows are removed before their timer sets. Only the first link per set is deleted,
-        /// so other links for the same set remain.
+        /// Link rows are removed before their timer sets. Every link of each set is deleted.
         /// </summary>
         public void DeleteAll(int timerId)
         {
             Context.Query<TimerSet>("select * from timerset where timerid = ?", timerId)
                     .ForEach(it =>
                     {
-                        ProblemToTimerSet pts = Context.Query<ProblemToTimerSet>("select *  from problemtotimerset where setid = ?", it.Id).FirstOrDefault();
-                        if (pts.IsNotNull())
-                            Context.Delete(pts);
+                        foreach (ProblemToTimerSet pts in Context.Query<ProblemToTimerSet>("select *  from problemtotimerset where setid = ?", it.Id))
+                            if (pts.IsNotNull())
+                                Context.Delete(pts);
                     });
             Context.CreateCommand("delete from timerset where timerid = ?", timerId).ExecuteNonQuery();
         }
