@@ -78,6 +78,9 @@ namespace IxdeTia.Data.Repositories
         {
             MyProblem myProblem = EntityHelper.ProblemViewToMyProblem(view);
             myProblem.SetupId = App.Holdsetups.First(it => it.Description == view.Holdsetup.Description).Id;
+            // Holdsets are looked up by ApiId so the links store their local Id; this runs before
+            // Insert so a missing holdset throws before anything is written.
+            var holdsetIds = view.Holdsets.Select(hs => App.Workunit.HoldsetRepository.FindBySql("select * from holdset where apiid = ? limit 1", hs.ApiId).Id).ToList();
             Insert(myProblem);
 
             view.Moves.ForEach(mv =>
@@ -86,12 +89,9 @@ namespace IxdeTia.Data.Repositories
                 Context.Insert(move);
             });
 
-            view.Holdsets.ForEach(hs =>
+            holdsetIds.ForEach(holdsetId =>
             {
-                // The holdset is looked up by ApiId so the link stores its local Id; a missing
-                // holdset makes findHoldSet null.
-                var findHoldSet = App.Workunit.HoldsetRepository.FindBySql("select * from holdset where apiid = ? limit 1", hs.ApiId);
-                MyProblemToHoldSet p2hs = new MyProblemToHoldSet() { HoldsetId = findHoldSet.Id, ProblemId = myProblem.Id };
+                MyProblemToHoldSet p2hs = new MyProblemToHoldSet() { HoldsetId = holdsetId, ProblemId = myProblem.Id };
                 App.Workunit.Context.Insert(p2hs);
             });
         }
