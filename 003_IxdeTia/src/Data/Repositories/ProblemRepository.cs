@@ -91,6 +91,8 @@ namespace IxdeTia.Data.Repositories
         public void UpdateFromView(ProblemView view)
         {
             Entities.Problem problem = Find(view.ApiId);
+            if (problem == null)
+                return;
             problem.Name = view.Name;
             problem.Grade = view.Grade;
             problem.Method = view.Method;
