@@ -427,7 +427,7 @@ namespace IxdeTia.Data
             else
             {
                 // Handling old stuff
-                var assessmentOnlyGrade = GradeRepository.FindBySql("select * from grade where Description = '9C' limit 1");
+                var assessmentOnlyGrade = GradeRepository.FindBySql("select * from grade where Description = '9B+' limit 1");
                 // IsNull is this app's extension method; here it marks that no row was found.
                 if (assessmentOnlyGrade.IsNull())
                     ReCreateGrades();
