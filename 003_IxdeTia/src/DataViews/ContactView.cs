@@ -78,6 +78,7 @@ namespace IxdeTia.DataViews
             entity.Firstname = Firstname;
             entity.Lastname = Lastname;
             entity.Nickname = Nickname;
+            entity.Status = Status;
 
             if (entity.Id > 0)
             {
