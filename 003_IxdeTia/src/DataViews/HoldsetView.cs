@@ -80,8 +80,8 @@ namespace IxdeTia.DataViews
                 {
                     all = new List<HoldsetView>();
                 }
-                // The list is never cleared, so each read appends every repository row again; two
-                // reads of three rows give six items.
+                // The list is cleared on each read and refilled from the repository rows.
+                all.Clear();
                 App.Workunit.HoldsetRepository.GetAll().ForEach(hs =>
                 {
                     HoldsetView item = new HoldsetView
