@@ -133,7 +133,7 @@ namespace IxdeTia.DataViews
             entity.SelectedList = this.SelectedList;
             // Stored as the comma-separated form that FromEntity and GetState split back into
             // ints.
-            entity.ExcludedHoldsets = string.Join(",", this.ExcludedHoldsets);
+            entity.ExcludedHoldsets = string.Join(",", this.ExcludedHoldsets ?? new List<int>());
 
 			// An existing row is updated in place; otherwise it is inserted and the generated Id
 			// is copied back so later calls update that row.
