@@ -62,7 +62,7 @@ namespace IxdeTia.Helpers
         {
             // A property with no registered actions is skipped; a null property name is not looked
             // up here.
-            if (!_actions.TryGetValue(propertyChangedEventArgs.PropertyName, out var list)) return;
+            if (propertyChangedEventArgs.PropertyName == null || !_actions.TryGetValue(propertyChangedEventArgs.PropertyName, out var list)) return;
 
             foreach (var action in list)
             {
