@@ -168,7 +168,15 @@ namespace IxdeTia.Moonboard
 
 			if (moonboard.Locations.IsNotNull())
 			{
-				moonboard.ResetBoard();
+				moonboard.isChangingProblem = true;
+				try
+				{
+					moonboard.ResetBoard();
+				}
+				finally
+				{
+					moonboard.isChangingProblem = false;
+				}
 			}
 
 			// MyList is compared by reference, not by content.
@@ -319,10 +327,11 @@ namespace IxdeTia.Moonboard
 				selections.ForEach(l =>
 				{
 					l.Led.SwitchedOn = false;
-					// Start holds get their start colour back, since CreateProblem may have
-					// recoloured them.
-					if (l.Type == MoveType.Start)
+					// Start holds get their start type and colour back, since CreateProblem may
+					// have made them problem holds.
+					if (l.IsStart)
 					{
+						l.Type = MoveType.Start;
 						l.Led.Color = StartColor;
 					}
 				});
@@ -385,6 +394,7 @@ namespace IxdeTia.Moonboard
 		public Color ProblemColor { get; set; }
 		public Color EndColor { get; set; }
 		IEnumerable<Location> currentProblemLocations;
+		bool isChangingProblem;
 
 		public int TotalMoves => Locations.Count(it => it.Led.SwitchedOn);
 
@@ -490,8 +500,8 @@ namespace IxdeTia.Moonboard
 				location.X = x;
 				location.Y = y;
 
-				// A full pass attaches the LED handlers again each time it runs, so repeated
-				// LoadSetup calls stack subscriptions; position-only passes do not.
+				// A full pass attaches the LED handlers, detaching any earlier ones first;
+				// position-only passes leave them alone.
 				if (!onlyPosition)
 				{
 					location.Type = GetLocationType(locationIndex);
@@ -500,6 +510,9 @@ namespace IxdeTia.Moonboard
 						location.IsStart = true;
 					}
 
+					location.Led.PixelDidSwitchOn -= Led_PixelDidSwitchOn;
+					location.Led.PixelDidSwitchOff -= Led_PixelDidSwitchOff;
+					location.Led.PixelDidChangeColor -= Led_PixelDidChangeColor;
 					location.Led.PixelDidSwitchOn += Led_PixelDidSwitchOn;
 					location.Led.PixelDidSwitchOff += Led_PixelDidSwitchOff;
 					location.Led.PixelDidChangeColor += Led_PixelDidChangeColor;
@@ -542,7 +555,7 @@ namespace IxdeTia.Moonboard
 
 		void Led_PixelDidSwitchOff(object sender, EventArgs e)
 		{
-			if (NewProblem.IsNotNull() && Mode == SystemMode.Add)
+			if (NewProblem.IsNotNull() && Mode == SystemMode.Add && !isChangingProblem)
 			{
 				var pixel = (RGBPixel)sender;
 				var move = NewProblem.Moves.FirstOrDefault(it => it.Description == pixel.PixelLocation.Name);
