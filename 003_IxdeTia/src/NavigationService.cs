@@ -85,15 +85,24 @@ namespace IxdeTia
         /// IsNavigating stops a second back press from popping again while one is already in
         /// progress.
         /// </summary>
-        public void GoBack()
+        public async void GoBack()
         {
             if (!IsNavigating)
             {
                 RaiseBeforeNavigateBack();
-                // PopAsync is not awaited, so the after-event can fire before the pop has
-                // finished.
-                _navigation.PopAsync();
+                // The after-event fires while the pop may still run, as the Timer page expects,
+                // and IsNavigating stays set until the pop has finished.
+                var popping = _navigation.PopAsync();
                 RaiseAfterNavigateBack();
+                IsNavigating = true;
+                try
+                {
+                    await popping;
+                }
+                finally
+                {
+                    IsNavigating = false;
+                }
             }
         }
 
