@@ -72,7 +72,7 @@ namespace IxdeTia.Pages
 
                 layout.Children.Add(layoutText);
 
-                return layout;
+                return new ViewCell { View = layout };
             });
         }
         #endregion
