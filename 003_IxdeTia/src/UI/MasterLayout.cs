@@ -330,6 +330,10 @@ namespace IxdeTia.UI
             if (newValue.IsNotNull())
             {
                 var content = newValue as View;
+                if (oldValue is View oldContent)
+                {
+                    header.Children.Remove(oldContent);
+                }
                 var spanCount = header.ShowHeader == true ? 2 : 1;
                 if (header.SpansFullHeight)
                 {
@@ -685,10 +689,9 @@ namespace IxdeTia.UI
                 subTitlelabel.HorizontalOptions = LayoutOptions.Center;
                 subTitlelabel.LineBreakMode = LineBreakMode.TailTruncation;
                 subTitlelabel.Style = (Style)Application.Current.Resources["Moon.UI.Master.SubTitle"];
-                // The subtitle and small titles start hidden whatever their text. They become
-                // visible only through their change callbacks, so values set before the header is
-                // built stay hidden until changed again.
-                subTitlelabel.IsVisible = false;
+                // The subtitle and small titles are visible only when their text is not null,
+                // matching their change callbacks.
+                subTitlelabel.IsVisible = SubTitle.IsNotNull();
 
                 smallTitlelabel.Text = SmallTitle;
                 smallTitlelabel.VerticalOptions = LayoutOptions.Center;
@@ -696,7 +699,7 @@ namespace IxdeTia.UI
                 smallTitlelabel.HorizontalOptions = LayoutOptions.Center;
                 smallTitlelabel.LineBreakMode = LineBreakMode.TailTruncation;
                 smallTitlelabel.Style = (Style)Application.Current.Resources["Moon.UI.Master.SmallTitle"];
-                smallTitlelabel.IsVisible = false;
+                smallTitlelabel.IsVisible = SmallTitle.IsNotNull();
 
                 smallTitlelabelTwo.Text = SmallTitleTwo;
                 smallTitlelabelTwo.VerticalOptions = LayoutOptions.Center;
@@ -705,7 +708,7 @@ namespace IxdeTia.UI
                 smallTitlelabelTwo.LineBreakMode = LineBreakMode.TailTruncation;
                 // Shares the first small title's style rather than looking up a style of its own.
                 smallTitlelabelTwo.Style = smallTitlelabel.Style;
-                smallTitlelabelTwo.IsVisible = false;
+                smallTitlelabelTwo.IsVisible = SmallTitleTwo.IsNotNull();
 
                 titleStackLayout.Children.Add(titlelabel);
                 var titleWrapperLayout = new StackLayout
