@@ -49,13 +49,16 @@ namespace IxdeTia.UI
 
         static void MinValueChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            // Changing MinValue also resets Value to the new minimum, which overwrites the current
-            // value and does not merely clamp it.
+            // Changing MinValue raises Value to the new minimum only when the current value is
+            // below it; an in-range value is kept.
             var increment = bindable as MoonIncrementTextbox;
-            (bindable as MoonIncrementTextbox).Value = newValue.IsNull() ? 0 : newValue.ToInt32();
-            // Text is written directly from the new minimum, ahead of the Value handler's own text
-            // update.
-            increment.txtBox.Text = newValue.IsNull() ? "0" : newValue.ToString().IsEmpty() ? "0" : newValue.ToString();
+            var minValue = newValue.IsNull() ? 0 : newValue.ToInt32();
+            if (increment.Value < minValue)
+            {
+                increment.Value = minValue;
+            }
+            // Text is written from the resulting Value.
+            increment.txtBox.Text = increment.Value.ToString();
         }
 
 
