@@ -156,7 +156,6 @@ namespace IxdeTia.UI
 
             grdProgress.Children.Add(LblProgressLabel);
             grdProgress.Children.Add(activityIndicator);
-            grdProgress.Children.Add(LblProgressLabel);
 
             grdWrapper.Children.Add(grdProgress);
 
