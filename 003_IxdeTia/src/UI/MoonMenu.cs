@@ -112,12 +112,17 @@ namespace IxdeTia.UI
         public MoonMenu ParentMenu { get; set; }
 
         /// <summary>
-        /// Needs ParentMenu set, which happens only once the item is added to a MoonMenu; changing
-        /// IsCollapsed before that dereferences null.
+        /// Needs ParentMenu set, which happens only once the item is added to a MoonMenu; a value
+        /// set before that is applied when the item is added.
         /// </summary>
         public static new void OnIsCollapsedChanged(BindableObject bo, object oldValue, object newValue)
         {
             MoonMenuItem item = bo as MoonMenuItem;
+
+            if (item.ParentMenu.IsNull())
+            {
+                return;
+            }
 
             if (item.IsCollapsed)
             {
@@ -452,6 +457,7 @@ namespace IxdeTia.UI
             this.grdLayout.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
             this.grdLayout.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Auto) });
             this.Children.Add(this.grdLayout);
+            this.Children.Add(this.rootStackLayout);
         }
 
         protected override void OnSizeAllocated(double width, double height)
@@ -475,9 +481,8 @@ namespace IxdeTia.UI
         {
             if (this.grdLayout.Children.Contains(it))
             {
-                // Hides by zeroing the width of the last column, which is the column of the most
-                // recently added item, not necessarily the one passed in.
-                this.grdLayout.ColumnDefinitions[this.grdLayout.ColumnDefinitions.Count - 1].Width = 0;
+                // Hides by zeroing the width of the column the item sits in.
+                this.grdLayout.ColumnDefinitions[Grid.GetColumn(it)].Width = 0;
             }
         }
 
@@ -487,8 +492,11 @@ namespace IxdeTia.UI
         /// <param name="it">MenuItemIcon to show</param>
         public void ShowItem(MoonMenuItem it)
         {
-            // Restores the last column to star width, whichever item sits there.
-            this.grdLayout.ColumnDefinitions[this.grdLayout.ColumnDefinitions.Count - 1].Width = GridLength.Star;
+            // Restores the item's column to star width.
+            if (this.grdLayout.Children.Contains(it))
+            {
+                this.grdLayout.ColumnDefinitions[Grid.GetColumn(it)].Width = GridLength.Star;
+            }
         }
 
         /// <summary>
