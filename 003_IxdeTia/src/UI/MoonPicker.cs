@@ -42,7 +42,7 @@ namespace IxdeTia.UI
 
         public IList ItemsSource
         {
-            get => (IList)GetValue(ItemsSourceProperty);
+            get => GetValue(ItemsSourceProperty) as IList ?? (GetValue(ItemsSourceProperty) as IEnumerable)?.Cast<object>().ToList();
             set => SetValue(ItemsSourceProperty, value);
         }
 
@@ -78,8 +78,8 @@ namespace IxdeTia.UI
                         // Values are compared as strings, and the first equal entry wins. For
                         // example, Id 5 and Id "5" match. If nothing matches, the previous index
                         // stays.
-                        if (bindProperty.GetValue(newValue).IsNotNull() &&
-                            itemProperty.GetValue(picker.ItemsSource[i]).ToString() == bindProperty.GetValue(newValue).ToString())
+                        if (bindProperty.IsNotNull() && itemProperty.IsNotNull() && bindProperty.GetValue(newValue).IsNotNull() &&
+                            itemProperty.GetValue(picker.ItemsSource[i])?.ToString() == bindProperty.GetValue(newValue).ToString())
 						{
                             picker.SelectedIndex = i;
 							break;
@@ -111,7 +111,7 @@ namespace IxdeTia.UI
                     var bindedProperty = item.GetType().GetRuntimeProperties().FirstOrDefault(it => string.Equals(it.Name, BindTo, StringComparison.OrdinalIgnoreCase));
                     if (bindedProperty.IsNotNull())
                     {
-                        this.Items.Add(bindedProperty.GetValue(item).ToString());
+                        this.Items.Add(bindedProperty.GetValue(item)?.ToString() ?? string.Empty);
                     }
                 }
             }
