@@ -99,12 +99,14 @@ namespace IxdeTia.UI
 
 		/// <summary>
 		/// Each change to true builds a new button and appends it below the spinner. The button is
-		/// stored in CancelButton so callers can attach handlers to it. A change to false adds
-		/// nothing.
+		/// stored in CancelButton so callers can attach handlers to it. Any previous button is
+		/// removed first, so a change to false leaves no button.
 		/// </summary>
 		public static void OnShowCancelChanged(BindableObject bo, object oldValue, object newValue)
 		{
 			var view = (MoonProgressView)bo;
+			if (view.CancelButton != null)
+				view.layout.Children.Remove(view.CancelButton);
 			if (newValue.ToBool())
 			{
                 view.CancelButton = new MoonButton
