@@ -36,7 +36,8 @@ namespace IxdeTia.UI
 			propertyChanged: OnShouldShowPanelChanged);
 
 		public static readonly BindableProperty ForViewIdProperty =
-			BindableProperty.Create(nameof(ForViewId), typeof(string), typeof(MoonSlidePanel), null);
+			BindableProperty.Create(nameof(ForViewId), typeof(string), typeof(MoonSlidePanel), null,
+				propertyChanged: (bo, oldValue, newValue) => OnForViewIdChanged(bo, (string) oldValue, (string) newValue));
 
 
 		public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation),
