@@ -128,13 +128,19 @@ namespace IxdeTia.UI
                 .ForEach(it =>
                 {
                     it.IsSelected = false;
-                    it.Content.IsVisible = false;
+                    if (it.Content.IsNotNull())
+                    {
+                        it.Content.IsVisible = false;
+                    }
                 });
 
             // The early return above means IsSelected was false here, so this always sets it to
             // true.
             item.TabItem.IsSelected = !item.TabItem.IsSelected;
-            item.TabItem.Content.IsVisible = item.TabItem.IsSelected;
+            if (item.TabItem.Content.IsNotNull())
+            {
+                item.TabItem.Content.IsVisible = item.TabItem.IsSelected;
+            }
 
             // Runs only when the selection actually changed. It receives the header, not the
             // MoonTabItem.
