@@ -320,20 +320,25 @@ namespace IxdeTia.UI
         }
 
         /// <summary>
-        /// Calling this twice with invalid set overwrites oldBackgroundColor with the red from the
-        /// first call, after which the original colour cannot be restored.
+        /// Calling this twice with invalid set keeps the colour captured on the first call, so the
+        /// original colour can still be restored.
         /// </summary>
         private void PerformValidation(bool invalid = true)
         {
+            bool wasInvalid = inValid;
             inValid = invalid;
             if (invalid)
             {
-                oldBackgroundColor = BackgroundColor;
+                if (!wasInvalid)
+                {
+                    oldBackgroundColor = BackgroundColor;
+                }
                 BackgroundColor = Color.Red;
+                IsValid = !invalid;
             }
             else
             {
-                IsValid = invalid;
+                IsValid = !invalid;
                 ResetBackgroundColor();
             }
         }
