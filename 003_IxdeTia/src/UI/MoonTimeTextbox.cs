@@ -64,12 +64,12 @@ namespace IxdeTia.UI
 
         /// <summary>
         /// Reads txtMinutes and txtSeconds, so it must not run before Initialize has created them;
-        /// Time.Minutes drops whole hours here, unlike CreateTime.
+        /// whole hours are folded back into minutes, as in CreateTime.
         /// </summary>
         private static void TimeValueChanged(BindableObject bindable, object oldValue, object newValue)
         {
             MoonTimeTextbox moonTimeTextBox = bindable as MoonTimeTextbox;
-            moonTimeTextBox.txtMinutes.Text = moonTimeTextBox.Time.Minutes.ToString(DefaultTimeElementValue);
+            moonTimeTextBox.txtMinutes.Text = (moonTimeTextBox.Time.Hours * 60 + moonTimeTextBox.Time.Minutes).ToString(DefaultTimeElementValue);
             moonTimeTextBox.txtSeconds.Text = moonTimeTextBox.Time.Seconds.ToString(DefaultTimeElementValue);
 
             moonTimeTextBox.MinutesValue = moonTimeTextBox.txtMinutes.Text;
@@ -245,16 +245,14 @@ namespace IxdeTia.UI
                 return;
             }
 
+            var borrowMinute = seconds == 0 && decreaseByOne;
             seconds = incrementByOne ? seconds + 1 : decreaseByOne ? seconds.ToZeroIfLess() : seconds;
-            if (seconds == 0 && decreaseByOne)
+            if (borrowMinute)
             {
                 minutes = minutes.ToZeroIfLess();
 
-                // Sets 59 seconds only when the reduced minute count is exactly 1.
-                if (minutes == 1)
-                {
-                    seconds = 59;
-                }
+                // One minute is taken and shown as 59 seconds.
+                seconds = 59;
             }
 
             Time = ConvertValuesToTimeSpan(minutes, seconds);
