@@ -40,6 +40,8 @@ namespace IxdeTia.Validation
             Errors?.Clear();
             if (!result.IsValid)
                 Errors = result.Errors;
+            else
+                OnPropertyChanged(nameof(Errors));
 
             return result;
         }
