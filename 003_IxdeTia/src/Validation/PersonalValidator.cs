@@ -55,8 +55,8 @@ namespace IxdeTia.Validation
         }
 
         /// <summary>
-        /// Errors is updated only when validation fails. A passing run leaves the previous Errors
-        /// list untouched.
+        /// Errors is updated on every run. A passing run sets it to the empty failure list of the
+        /// result.
         /// </summary>
         public async Task<ValidationResult> ValidateAsync(MoonBoardAssessmentView instance, CancellationToken cancellation = new CancellationToken())
         {
@@ -67,6 +67,10 @@ namespace IxdeTia.Validation
                 // Clears the old list before the new one is assigned. Anything else holding that
                 // list also sees it emptied.
                 Errors?.Clear();
+                Errors = results.Errors;
+            }
+            else
+            {
                 Errors = results.Errors;
             }
 
