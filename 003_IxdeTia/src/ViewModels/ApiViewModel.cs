@@ -1060,9 +1060,9 @@ namespace IxdeTia.ViewModels
                 {
                     int count = 1;
 
-                    // The database write is queued on the main thread, so the lines after it run
-                    // without waiting for it to finish.
-                    Device.BeginInvokeOnMainThread
+                    // The database write runs on the main thread, and the lines after it wait for
+                    // it to finish.
+                    await Device.InvokeOnMainThreadAsync
                     (
                         () =>
                         {
@@ -1079,7 +1079,7 @@ namespace IxdeTia.ViewModels
                             }));
 
                         }
-                    );
+                    ).ConfigureAwait(false);
 
                     var shareView = shareItemViews.OrderByDescending(it => it.DateInserted).FirstOrDefault();
 
