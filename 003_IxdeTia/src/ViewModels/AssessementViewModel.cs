@@ -1419,6 +1419,8 @@ namespace IxdeTia.ViewModels
                     entity.TrainingDays = Assessment.TrainingDays;
                     entity.HardestRedpoint = Assessment.HardestRedpoint;
                     entity.HardestBoulder = Assessment.HardestBoulder;
+                    entity.HardestMoonBoardProblem = Assessment.HardestMoonBoardProblem;
+                    entity.HardestMoonBoardProblemDate = Assessment.HardestMoonBoardProblemDate;
 
                     if (Assessment.Id > 0)
                     {
