@@ -82,6 +82,7 @@ namespace IxdeTia.ViewModels
 		private VirtualizingObservableCollection<ProblemView> myProblems;
 		private ICommand removeMyProblemCommand;
 		private ICommand loadDirectoryCommand;
+		private static BaseViewModel bluetoothOwner;
 
 		protected BaseViewModel(INavigationService navigationService)
 		{
@@ -1460,6 +1461,7 @@ namespace IxdeTia.ViewModels
                                               }
 
 											  ShowBluetoothProgress = true;
+                                              bluetoothOwner = this;
                                               App.BluetoothSystem.Connect();
                                           }
                                       });
@@ -1495,6 +1497,7 @@ namespace IxdeTia.ViewModels
             // whatever the user answers.
             App.BluetoothSystem.DidFailToConnect += (object sender, ConnectionState e) =>
 			{
+				if (bluetoothOwner != this) return;
 				ShowConfirmation(BluetoothLE.GetMessageForState(e) + ". Try again?", 
 								 connect => {
 
@@ -1520,7 +1523,7 @@ namespace IxdeTia.ViewModels
                         break;
                 }
 
-                ShowMessage(message);
+                if (bluetoothOwner == this) ShowMessage(message);
 
 				ShowBluetoothProgress = false;
 
@@ -1568,7 +1571,7 @@ namespace IxdeTia.ViewModels
 			ShowBluetoothProgress = false;
 			BluetoothConnected = true;
 
-			SendMoves();
+			if (bluetoothOwner == this) SendMoves();
 		}
 
 		/// <summary>
@@ -1583,7 +1586,7 @@ namespace IxdeTia.ViewModels
 			{
                 BluetoothConnected = false;
 
-				ShowMessage(BluetoothLE.GetMessageForState(e) ?? "");
+				if (bluetoothOwner == this) ShowMessage(BluetoothLE.GetMessageForState(e) ?? "");
 			}
 		}
 
