@@ -363,7 +363,7 @@ namespace IxdeTia.ViewModels
                             if (App.IsConnected)
                             {
                                 IsUpdating = true;
-                                ApiResponse response = await RestApi.Instance.BlockContactAsync(new AddContactView { ContactId = view.UserId }).ConfigureAwait(false);
+                                ApiResponse response = await RestApi.Instance.BlockContactAsync(new AddContactView { ContactId = view.UserId }).ConfigureAwait(true);
                                 if (response != null && response.Status == ApiStatus.Ok)
                                 {
                                     switch (GetGroupType(view))
@@ -385,20 +385,20 @@ namespace IxdeTia.ViewModels
                                     var blocked = ContactView.ToMoonBoardUserView(view, ContactStatus.Blocked);
                                     blocked.ActionByMoonId = App.Climber.UserId;
                                     UpdateMoonBoardUserDB(blocked, ContactStatus.Blocked);
-                                    // When the server returns a timestamp, it becomes the new
-                                    // update mark and a refresh fetches whatever else changed. If
-                                    // the timestamp cannot be parsed, TryParse sets the mark to
-                                    // DateTime.MinValue.
+                                    // When the server returns a timestamp, a refresh first
+                                    // fetches whatever else changed, and the timestamp then
+                                    // becomes the new update mark. If the timestamp cannot be
+                                    // parsed, TryParse sets the mark to DateTime.MinValue.
                                     if (response.Parameter.IsNotNull())
                                     {
-                                        DateTime.TryParse(response.Parameter.ToString(), out DateTime parsedDate);
-                                        App.Settings.ContactListLastUpdated = parsedDate;
-                                        App.Settings.Update();
-
                                         await DeviceHelper.Execute(async () =>
                                         {
                                             await RefreshContactsListAsync().ConfigureAwait(false);
                                         });
+
+                                        DateTime.TryParse(response.Parameter.ToString(), out DateTime parsedDate);
+                                        App.Settings.ContactListLastUpdated = parsedDate;
+                                        App.Settings.Update();
                                     }
                                     
                                     UpdateNoUserLabels();
@@ -1094,10 +1094,7 @@ namespace IxdeTia.ViewModels
                         viewsToProcess.ForEach(it =>
                         {
                             ContactView view = ContactView.FromMoonBoardUserView(it);
-                            // The group is captured before the database is written and before the
-                            // main-thread callback runs, so the branches below act on where the
-                            // contact sat when this batch arrived.
-                            var eGroup = GetGroupType(view);
+
                             // Only items whose status differs from the stored row, or that have no
                             // stored row yet, touch the database or the lists. An unchanged
                             // status, even with a changed name, is skipped here.
@@ -1107,6 +1104,10 @@ namespace IxdeTia.ViewModels
 
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
+                                    // The group is looked up on the main thread before this
+                                    // callback changes the lists, so the branches below act on
+                                    // where the contact sits at that point.
+                                    var eGroup = GetGroupType(view);
                                     // A blocked contact is only taken out of the pending or
                                     // approved lists and is never added to the blocked list. The
                                     // approved list is checked only when nothing was removed from
