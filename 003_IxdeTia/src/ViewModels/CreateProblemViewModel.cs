@@ -229,7 +229,7 @@ namespace IxdeTia.ViewModels {
             if (movesGrouped.Count() > 0) {
                 int countMoves = startMoves.Count + endMoves.Count;
                 foreach (var id in movesGrouped.SelectMany(it => it).Select(it => it.Problem_Id).Distinct()) {
-                    var count = App.Workunit.MoveRepository.Get<Move>(it => it.Problem_Id == id);
+                    var count = App.Workunit.BaseRepository<MyProblemMove>().Get<Move>(it => it.Problem_Id == id);
                     var countStartMoves = count.Count(it => startMoves.Contains(it.Description) && it.IsStart);
                     var countEndMoves = count.Count(it => endMoves.Contains(it.Description) && it.IsEnd);
                     if (countStartMoves + countEndMoves == countMoves && count.Count() == Moves.Count) {
