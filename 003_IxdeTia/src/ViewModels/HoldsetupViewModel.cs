@@ -185,7 +185,7 @@ namespace IxdeTia.ViewModels
                        ProgressMessage = "Refreshing hold setups...";
                        ShowProgress = true;
                        //Pull server and update holdsets and configurations
-                       var isupdated = await App.Locator.API.CallGetHoldsetsAsync().ConfigureAwait(false);
+                       var isupdated = await App.Locator.API.CallGetHoldsetsAsync();
                        if (isupdated)
                        {
                            // Data from the server may no longer match the local selection, so
