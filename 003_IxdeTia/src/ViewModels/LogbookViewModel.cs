@@ -1033,8 +1033,8 @@ namespace IxdeTia.ViewModels
             // are listed.
             string filter = LogbookDatasource.Instance.FilterBy == Shared.Filter.Benchmark ? " and p.isbenchmark = 1" : string.Empty;
             var list = App.Workunit.LogbookRepository.GetWithRawSqlAsEnumerable(@"select lbe.* from logbookentry lbe inner join problem p on lbe.problemid = p.apiid where dateclimbed = ?" + filter, selectedLogbookSummaryView.DateClimbed);
-            // The Select is lazy, so the code inside runs each time LogbookEntries is enumerated.
-            // The BelongsToList null check keeps repeat enumerations from adding the same entry to
+            // The Select is materialised once, so repeat enumerations of LogbookEntries reuse the
+            // same entries. The BelongsToList null check keeps the same entry from being added to
             // the summary twice.
             LogbookEntries = list.Select(it =>
             {
@@ -1046,7 +1046,7 @@ namespace IxdeTia.ViewModels
                 }
 
                 return entry;
-            });
+            }).ToList();
         }
 
         public ICommand ProblemSelectedCommand => problemSelectedCommand ?? (problemSelectedCommand = new RelayCommand<LogbookEntryView>(async entry =>
@@ -1229,7 +1229,7 @@ namespace IxdeTia.ViewModels
         {
             if (App.IsLoaded<MoonboardViewModel>())
             {
-                App.Locator.Moonboard.CurrentProblemList.Clear();
+                Device.BeginInvokeOnMainThread(() => App.Locator.Moonboard.CurrentProblemList.Clear());
             }
 
             // Rebuilding and clearing the bound collections is posted to the UI thread, because
