@@ -497,6 +497,7 @@ namespace IxdeTia.ViewModels
                             App.Locator.Moonboard.AssignProblemToCurrent(problem, null);
 
                             App.Locator.Moonboard.CloseAllPanels();
+                            ShowMasterProgress = false;
                             NavigateBack();
                         }
                         else
@@ -720,7 +721,7 @@ namespace IxdeTia.ViewModels
 
                                     if (App.IsConnected)
                                     {
-                                        await App.Locator.API.PushMyListsAsync().ConfigureAwait(false);
+                                        await App.Locator.API.PushMyListsAsync();
                                     }
 
                                     if (App.IsLoaded<MoonboardViewModel>())
