@@ -65,7 +65,7 @@ namespace IxdeTia.ViewModels
 
                             if (App.IsLoaded<ProblemManagerViewModel>())
                             {
-                                App.Locator.ProblemManager.MyProblems.Clear();
+                                Device.BeginInvokeOnMainThread(() => App.Locator.ProblemManager.MyProblems.Clear());
                             }
 
                         }
@@ -302,12 +302,15 @@ namespace IxdeTia.ViewModels
                                         // through BeginInvokeOnMainThread.
                                         await App.Locator.API.GetProblemsAsync(true).ConfigureAwait(false);
 
-                                        if (App.IsLoaded<MoonboardViewModel>())
+                                        Device.BeginInvokeOnMainThread(() =>
                                         {
-                                            App.Locator.Moonboard.CurrentProblemList.Clear();
-                                        }
+                                            if (App.IsLoaded<MoonboardViewModel>())
+                                            {
+                                                App.Locator.Moonboard.CurrentProblemList.Clear();
+                                            }
 
-                                        ShowMessage(TextResources.MessageResetProblemCacheComplete);
+                                            ShowMessage(TextResources.MessageResetProblemCacheComplete);
+                                        });
                                     }
                                     else
                                     {
