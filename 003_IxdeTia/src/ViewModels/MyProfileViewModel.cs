@@ -38,6 +38,7 @@ namespace IxdeTia.ViewModels
                 if(myProfileForMoonBoardMasters != value)
                 {
                     myProfileForMoonBoardMasters = value;
+                    MyProfileValidator = null;
                     RaisePropertyChanged(nameof(MyProfileForMoonBoardMasters));
                 }
             }
@@ -61,8 +62,8 @@ namespace IxdeTia.ViewModels
             get
             {
                 // The validator is built lazily with the competitor flag as it stands at first
-                // use. A later change to MyProfileForMoonBoardMasters does not rebuild it unless
-                // the setter assigns a new validator.
+                // use. A later change to MyProfileForMoonBoardMasters clears it, so it is rebuilt
+                // on next use.
                 if (myProfileValidator.IsNull())
                 {
                     myProfileValidator = new MyProfileValidator(this.MyProfileForMoonBoardMasters);
@@ -224,9 +225,9 @@ namespace IxdeTia.ViewModels
                         {
                             RaisePropertyChanged(nameof(Countries));
 
-                            // ConfigureAwait(false) means the assignments that follow may run off
-                            // the UI thread.
-                            var result = await RestApi.Instance.GetMyProfileAsync().ConfigureAwait(false);
+                            // The await resumes on the calling context, so the assignments that
+                            // follow run on the UI thread.
+                            var result = await RestApi.Instance.GetMyProfileAsync();
 
                             MyProfile = result;
 
