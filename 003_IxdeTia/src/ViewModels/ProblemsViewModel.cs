@@ -1421,15 +1421,15 @@ namespace IxdeTia.ViewModels
                             break;
                     }
                     
-                    // Navigation checks the current My List before ProblemList, which is the
-                    // reverse of the bounds order above.
-                    if (!SwipeThroughAllProblems && App.Locator.MyLists.CurrentList.IsNotNullAndHasItems() && shouldNavigate)
-                    {
-                        AssignAndLightUp(App.Locator.MyLists.CurrentList[ProblemIndex], App.Locator.MyLists.CurrentList);
-                    }
-                    else if (!SwipeThroughAllProblems && ProblemList.IsNotNullAndHasItems() && shouldNavigate)
+                    // Navigation checks ProblemList before the current My List, the same order
+                    // as the bounds above.
+                    if (!SwipeThroughAllProblems && ProblemList.IsNotNullAndHasItems() && shouldNavigate)
                     {
                         DisplayProblem(ProblemList[ProblemIndex], true);
+                    }
+                    else if (!SwipeThroughAllProblems && App.Locator.MyLists.CurrentList.IsNotNullAndHasItems() && shouldNavigate)
+                    {
+                        AssignAndLightUp(App.Locator.MyLists.CurrentList[ProblemIndex], App.Locator.MyLists.CurrentList);
                     }
                     else if (shouldNavigate)
                     {
