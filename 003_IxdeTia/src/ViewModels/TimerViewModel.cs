@@ -49,6 +49,7 @@ namespace IxdeTia.ViewModels
         private int currentProblemIndex;
         private double totalTime;
         private int activeTimerRepeatInteration;
+        private int timerGeneration;
 
         private ICommand moonbuttonCommand;
 
@@ -393,14 +394,14 @@ namespace IxdeTia.ViewModels
 
                 if (startTimer)
                 {
-                    ActiveTimerCommandButtonText = PauseTimerButtonText;
-
                     // ActiveTimerSets is 0 after ResetTimer. When the timer is started again after
                     // a completed workout, the interval list is rebuilt before counting.
                     if (ActiveTimerSets == 0)
                     {
                         ActivateTimer();
                     }
+
+                    ActiveTimerCommandButtonText = PauseTimerButtonText;
 
                     if (!IsAssessmentTimer)
                     {
@@ -422,7 +423,8 @@ namespace IxdeTia.ViewModels
 
         private void StartTimer()
         {
-            Func<bool> callback = CheckSetsAndStartWorkTimer;
+            var generation = ++timerGeneration;
+            Func<bool> callback = () => generation == timerGeneration && CheckSetsAndStartWorkTimer();
 
             BeepOrSpeak();
             Device.StartTimer(TimeSpan.FromSeconds(1), callback);
@@ -586,7 +588,7 @@ namespace IxdeTia.ViewModels
                     ActiveTimerDurationTextColor = Xamarin.Forms.Color.FromHex("#C60000");
                     Speak($"Rest for {duration.TimeValueToElementText()}");
                     // A set rest marks one set as finished. The next set's first problem is
-                    // loaded, and MoveToNextProblem then moves past it at once.
+                    // loaded and shown.
                     ActiveTimerSets--;
                     ActiveTimerDurationText = "REST";
                     currentSetIndex++;
@@ -596,7 +598,7 @@ namespace IxdeTia.ViewModels
                         currentProblemIndex = 0;
                         ActiveTimerReps = Timer.Sets[currentSetIndex].Count;
                         ActiveTimerProblem = Timer.Sets[currentSetIndex][currentProblemIndex];
-                        MoveToNextProblem();
+                        DisplayProblem(ActiveTimerProblem, true);
                     }
                     else if (activeTimerRepeatInteration < Timer.Repeats)
                     {
@@ -609,7 +611,7 @@ namespace IxdeTia.ViewModels
                         ActiveTimerSets = Timer.Sets.Count;
 
                         ActiveTimerProblem = Timer.Sets[currentSetIndex][currentProblemIndex];
-                        MoveToNextProblem();
+                        DisplayProblem(ActiveTimerProblem, true);
                     }
                     break;
                 default:
@@ -618,8 +620,9 @@ namespace IxdeTia.ViewModels
         }
 
         /// <summary>
-        /// Goes to the next problem in the current set and wraps to index 0 after the last one, so
-        /// the index never runs past the end of the set.
+        /// Goes to the next problem in the current set. After the last one it moves to the first
+        /// problem of the next set, wrapping to the first set, so the index never runs past the end
+        /// of a set.
         /// </summary>
         private void MoveToNextProblem()
         {
@@ -628,6 +631,8 @@ namespace IxdeTia.ViewModels
             if (currentProblemIndex == Timer.Sets[currentSetIndex].Count)
             {
                 currentProblemIndex = 0;
+                currentSetIndex = (currentSetIndex + 1) % Timer.Sets.Count;
+                ActiveTimerReps = Timer.Sets[currentSetIndex].Count + 1;
             }
 
             ActiveTimerProblem = Timer.Sets[currentSetIndex][currentProblemIndex];
