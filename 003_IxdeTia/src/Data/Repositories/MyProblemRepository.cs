@@ -106,6 +106,7 @@ namespace IxdeTia.Data.Repositories
             MyProblem problem = Find(view.ApiId);
             if (problem.IsNotNull())
             {
+                var holdsetIds = view.Holdsets.Select(hs => App.Workunit.HoldsetRepository.FindBySql("select * from holdset where apiid = ? limit 1", hs.ApiId).Id).ToList();
                 DeleteMovesAndHoldsets(problem.Id);
                 problem.Name = view.Name;
                 problem.Grade = view.Grade;
@@ -117,10 +118,9 @@ namespace IxdeTia.Data.Repositories
                     Context.Insert(move);
                 });
 
-                view.Holdsets.ForEach(hs =>
+                holdsetIds.ForEach(holdsetId =>
                 {
-                    var findHoldSet = App.Workunit.HoldsetRepository.FindBySql("select * from holdset where apiid = ? limit 1", hs.ApiId);
-                    MyProblemToHoldSet p2hs = new MyProblemToHoldSet() { HoldsetId = findHoldSet.Id, ProblemId = problem.Id };
+                    MyProblemToHoldSet p2hs = new MyProblemToHoldSet() { HoldsetId = holdsetId, ProblemId = problem.Id };
                     App.Workunit.Context.Insert(p2hs);
                 });
             }

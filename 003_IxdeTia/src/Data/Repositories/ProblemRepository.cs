@@ -68,6 +68,9 @@ namespace IxdeTia.Data.Repositories
         {
             Entities.Problem problem = EntityHelper.ProblemViewToProblem(view);
             problem.SetupId = App.Holdsetups.First(it => it.Description == view.Holdsetup.Description).Id;
+            // Holdsets are looked up by ApiId so the links store their local Id; this runs before
+            // Insert so a missing holdset throws before anything is written.
+            var holdsetIds = view.Holdsets.Select(hs => App.Workunit.HoldsetRepository.FindBySql("select * from holdset where apiid = ? limit 1", hs.ApiId).Id).ToList();
             Insert(problem);
 
             view.Moves.ForEach(mv =>
@@ -76,10 +79,9 @@ namespace IxdeTia.Data.Repositories
                 Context.Insert(move);
             });
 
-            view.Holdsets.ForEach(hs =>
+            holdsetIds.ForEach(holdsetId =>
             {
-                var findHoldSet = App.Workunit.HoldsetRepository.FindBySql("select * from holdset where apiid = ? limit 1", hs.ApiId);
-                ProblemToHoldSet p2hs = new ProblemToHoldSet() { HoldsetId = findHoldSet.Id, ProblemId = problem.Id };
+                ProblemToHoldSet p2hs = new ProblemToHoldSet() { HoldsetId = holdsetId, ProblemId = problem.Id };
                 App.Workunit.Context.Insert(p2hs);
             });
         }
