@@ -31,7 +31,7 @@ namespace IxdeTia.Drawing
                 else
                     Control.SetBackgroundColor(datePicker.BackgroundColor.ToAndroid());
 
-                var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext) as LayerDrawable;
+                var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext).Mutate() as LayerDrawable;
                 var gradientDrawable = layerDrawable.FindDrawableByLayerId(Resource.Id.background_shape) as GradientDrawable;
                 // A Default colour falls back to light orange for the fill.
                 if (Element.IsNotNull() && Element.BackgroundColor != Xamarin.Forms.Color.Default)

@@ -36,7 +36,7 @@ namespace IxdeTia.Drawing
                 else
                     Control.SetBackgroundColor(picker.BackgroundColor.ToAndroid());
 
-                var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext) as LayerDrawable;
+                var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext).Mutate() as LayerDrawable;
                 var gradientDrawable = layerDrawable.FindDrawableByLayerId(Resource.Id.background_shape) as GradientDrawable;
                 // A Default background colour falls back to the orange fill.
                 if (Element.IsNotNull() && Element.BackgroundColor != Xamarin.Forms.Color.Default)

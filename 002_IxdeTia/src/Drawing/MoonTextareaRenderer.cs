@@ -29,7 +29,7 @@ namespace IxdeTia.Drawing
                 else
                     Control.SetBackgroundColor(AppSettings.MoonLightOrangeColor.ToAndroid());
 
-                var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext) as LayerDrawable;
+                var layerDrawable = ContextCompat.GetDrawable(Context, Resource.Drawable.rounded_edittext).Mutate() as LayerDrawable;
                 var gradientDrawable = layerDrawable.FindDrawableByLayerId(Resource.Id.background_shape) as GradientDrawable;
                 // A Color struct is never null here, so Default is compared against to pick the
                 // light orange fill.

@@ -913,7 +913,7 @@ namespace IxdeTia.Renderers
         {
             // The drawable is fetched through the application context on every bind, rather than
             // through the row's own context.
-            var backgroundDrawable = ContextCompat.GetDrawable(MainActivity.AppContext, Resource.Drawable.rankingBackground) as GradientDrawable;
+            var backgroundDrawable = ContextCompat.GetDrawable(MainActivity.AppContext, Resource.Drawable.rankingBackground).Mutate() as GradientDrawable;
 
             switch (view.GlobalRanking)
             {

@@ -59,7 +59,7 @@ namespace IxdeTia.Renderers
             {
                 // Background colour changes rebuild the shape, and this rebuilt shape has no
                 // stroke.
-                var btnShape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape) as GradientDrawable;
+                var btnShape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape).Mutate() as GradientDrawable;
                 btnShape.SetColor(Element.BackgroundColor.ToAndroid());
                 imageButton.Background = btnShape;
 

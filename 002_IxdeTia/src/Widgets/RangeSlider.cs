@@ -58,9 +58,9 @@ namespace IxdeTia.Widgets
             set
             {
                 backgroundColor = value;
-                // A fresh drawable is fetched on every set, so two buttons never share and
-                // recolour the same background.
-                var drawable = ContextCompat.GetDrawable(Context, Resource.Drawable.RangeSliderButton) as GradientDrawable;
+                // The fetched drawable is mutated, so two buttons never share and recolour the
+                // same background.
+                var drawable = ContextCompat.GetDrawable(Context, Resource.Drawable.RangeSliderButton).Mutate() as GradientDrawable;
                 drawable.SetColor(value);
                 Background = drawable;
             }
