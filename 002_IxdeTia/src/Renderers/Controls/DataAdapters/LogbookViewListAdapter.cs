@@ -56,6 +56,20 @@ namespace IxdeTia.Renderers.Controls.DataAdapters
             NotifyDataSetChanged();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (Datasource != null)
+            {
+                Datasource.CollectionChanged -= Datasource_CollectionChanged;
+                foreach (var day in Datasource)
+                {
+                    day.CollectionChanged -= CollectionChanged;
+                }
+            }
+        }
+
         public System.Collections.ObjectModel.ObservableCollection<LogbookSummaryView> Datasource { get; set; }
 
         public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)

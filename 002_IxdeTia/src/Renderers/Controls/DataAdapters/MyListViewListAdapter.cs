@@ -50,6 +50,20 @@ namespace IxdeTia.Renderers.Controls.DataAdapters
             NotifyDataSetChanged();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (Datasource != null)
+            {
+                Datasource.CollectionChanged -= Datasource_CollectionChanged;
+                foreach (var myList in Datasource)
+                {
+                    myList.CollectionChanged -= List_CollectionChanged;
+                }
+            }
+        }
+
         public ObservableCollection<MyListView> Datasource { get; set; }
 
         public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
