@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using IxdeTia.DataViews;
 using Xamarin.Forms;
@@ -32,6 +34,38 @@ namespace IxdeTia.Droid.Tests
                 return timers.ListSetText.ToString();
             });
             Assert.Equal("You have selected the list Projects which has been split into 2 sets", text);
+        }
+
+        [Fact]
+        public void ATimerShowsEachProblemOfEachSetInTurnWithOrWithoutASetRest()
+        {
+            int[] Shown(int setRestSeconds)
+            {
+                var shown = new List<int>();
+                AndroidHost.Run(() =>
+                {
+                    var timer = App.Locator.Timer;
+                    TimerSetView Set(params int[] ids) => new TimerSetView(ids.Select(it => new ProblemView { ApiId = it }));
+                    timer.TimerSettings = new MoonTimerSettingsView();
+                    timer.Timer = new MoonTimerView
+                    {
+                        ClimbTime = TimeSpan.FromSeconds(1), ProblemRestTime = TimeSpan.FromSeconds(1), SetRestTime = TimeSpan.FromSeconds(setRestSeconds),
+                        Sets = new List<TimerSetView> { Set(1, 2), Set(3, 4) }
+                    };
+                    timer.PropertyChanged += (sender, e) =>
+                    {
+                        var id = timer.ActiveTimerProblem?.ApiId;
+                        if (e.PropertyName == nameof(timer.ActiveTimerProblem) && id.HasValue && id != shown.LastOrDefault())
+                            shown.Add(id.Value);
+                    };
+                    timer.ResetTimerCommand.Execute(null);
+                    timer.StartTimerCommand.Execute(null);
+                });
+                AndroidHost.WaitFor(() => App.Locator.Timer.ActiveTimerDurationText == "WORKOUT COMPLETE", 20);
+                return AndroidHost.Run(() => shown.ToArray());
+            }
+            Assert.Equal(new[] { 1, 2, 3, 4 }, Shown(1));
+            Assert.Equal(new[] { 1, 2, 3, 4 }, Shown(0));
         }
 
         [Fact]

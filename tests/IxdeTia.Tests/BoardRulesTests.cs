@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using IxdeTia.DataViews;
+using IxdeTia.Moonboard;
 using Xunit;
 
 namespace IxdeTia.Tests
@@ -26,6 +27,22 @@ namespace IxdeTia.Tests
             // A1 is LED 0 and the columns snake up and down, 18 LEDs each; BaseViewModel.SendMoves
             // sends these joined by commas between "l#" and "#".
             Assert.Equal(new[] { "S4", "P99", "P18", "E197" }, App.MoonboardSystem.ProblemMovesTolist(problem));
+        }
+
+        [Fact]
+        public void AProblemTakenUpInAddModeKeepsTheHoldsItSharesWithTheLitOne()
+        {
+            _ = TestData.Workunit;
+            var board = new MoonboardSystem { Locations = new Locations(App.MyMoonboard.Locations), Mode = MoonboardSystem.SystemMode.Add };
+            board.SetBoardDimensions(650, 1000);
+            ProblemView Problem(params string[] holds) => new ProblemView { Name = "drawn", Moves = holds.Select(it => new MoveView { Description = it }).ToList() };
+
+            board.NewProblem = Problem("F9", "B18");
+            var next = Problem("F9", "K18");
+            board.NewProblem = next;
+
+            Assert.Equal(new[] { "F9", "K18" }, next.Moves.Select(it => it.Description));
+            Assert.Equal(2, board.TotalMoves);
         }
 
         [Fact]
