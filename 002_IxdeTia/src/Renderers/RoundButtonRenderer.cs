@@ -59,7 +59,7 @@ namespace IxdeTia.Renderers
             {
                 // Background colour changes rebuild the shape, and this rebuilt shape has no
                 // stroke.
-                var btnShape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape) as GradientDrawable;
+                var btnShape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape).Mutate() as GradientDrawable;
                 btnShape.SetColor(Element.BackgroundColor.ToAndroid());
                 imageButton.Background = btnShape;
 
@@ -91,7 +91,7 @@ namespace IxdeTia.Renderers
                 Control.Focusable = false;
                 Control.LayoutParameters.Width = size.ToInt32();
 
-                var shape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape) as GradientDrawable;
+                var shape = ContextCompat.GetDrawable(Context, Resource.Drawable.round_button_shape).Mutate() as GradientDrawable;
                 shape.SetColor(Element.BackgroundColor.ToAndroid());
 
                 // A border colour is used only when a width is also set; otherwise the stroke
