@@ -7,7 +7,7 @@ using Xunit;
 
 namespace IxdeTia.Droid.Tests
 {
-    /// <summary>Jobs of the started app that once gave a wrong result (issues 15 and 19).</summary>
+    /// <summary>Jobs of the started app that once gave a wrong result.</summary>
     public class AppSlipTests
     {
         static INavigation Navigation => ((FlyoutPage)Application.Current.MainPage).Detail.Navigation;
