@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms.Platform.Android's renderers: renderer bases that follow their element
-// and hold a native control, the built-in renderers 002 derives from, the export attributes, and
+// and hold a native control, the built-in renderers the Android head derives from, the export attributes, and
 // the colour and image helpers (headless: nothing is drawn).
 namespace Xamarin.Forms
 {

@@ -1,4 +1,4 @@
-// Stand-in for the Android Support libraries (Android.Support.V4/V7/Design) that 002 calls.
+// Stand-in for the Android Support libraries (Android.Support.V4/V7/Design) that the Android head calls.
 namespace Android.Support.V4.App
 {
     using Android.Content.PM;

@@ -7,7 +7,7 @@ using System.Text.Json.Serialization;
 
 public static partial class Accounts
 {
-    // ContactStatus numbers (001 Shared/Enum.cs).
+    // ContactStatus numbers (IxdeTia/src/Shared/Enum.cs).
     const int Pending = 0, Approved = 1, Blocked = 2, RequestSent = 3, Deletion = 4;
 
     /// <summary>

@@ -3,7 +3,7 @@
 // and the inserted/updated/deleted ticks the app sends; add, update, publish, remove), my problems,
 // logbook entries (add, list since a date, remove; a problem's repeat count and rating follow), lists,
 // assessment problems and saving an assessment. Data in memory for the run, seeded from seed.json.
-// Answers use the app's payload property names (003 DataViews, 001 IxdeTia.Shared views).
+// Answers use the app's payload property names (IxdeTia.DataViews and IxdeTia.Shared views).
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;

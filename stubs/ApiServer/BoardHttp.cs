@@ -56,7 +56,7 @@ public class ListIn
 
 public static partial class Board
 {
-    // ApiStatus (001 Shared/Enum.cs): 1 = Ok, 2 = Error.
+    // ApiStatus (IxdeTia/src/Shared/Enum.cs): 1 = Ok, 2 = Error.
     static object Response(int status, string message, object parameter = null, int? apiId = null) =>
         new { Parameter = parameter, Message = message, Status = status, ApiId = apiId };
 

@@ -46,7 +46,7 @@ public static partial class Board
                 .Select(id => setup?.Holdsets.FirstOrDefault(hs => hs.Id == id))
                 .Where(hs => hs != null)
                 .Select(hs => new { Id = hs.Id, ApiId = hs.Id, hs.Description, hs.Color }),
-            // MoveType (001 Shared/Enum.cs): 1 = Start, 2 = Problem, 3 = End.
+            // MoveType (IxdeTia/src/Shared/Enum.cs): 1 = Start, 2 = Problem, 3 = End.
             Moves = p.Moves.Select(m => new { m.Description, m.IsStart, m.IsEnd, MoveType = m.IsStart ? 1 : m.IsEnd ? 3 : 2 }),
         };
     }

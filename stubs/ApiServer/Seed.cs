@@ -7,7 +7,7 @@ using System.Text.Json;
 public class SeedCountry
 {
     public int Id { get; set; }
-    // The app's two country views read Id (003) or ApiId (001); both carry the same number.
+    // The app's two country views read Id (IxdeTia.DataViews) or ApiId (IxdeTia.Shared); both carry the same number.
     public int ApiId => Id;
     public string Description { get; set; }
 }
@@ -74,7 +74,7 @@ public class SeedData
 
 public static class Seed
 {
-    // Direction and HoldType numbers as in 001_IxdeTia/src/Shared/Enum.cs.
+    // Direction and HoldType numbers as in IxdeTia/src/Shared/Enum.cs.
     static readonly string[] Directions = { "N", "NE", "SE", "S", "SW", "W", "NW", "E", "Center" };
     static readonly string[] HoldTypes = { "Unknown", "Crimp", "Sloper", "Pocket", "Jug", "Incut", "Edge", "Pinch", "Volume" };
 

@@ -32,7 +32,7 @@ namespace IxdeTia.Host
 
         public bool Finished { get; private set; }
 
-        // As Android starts the launcher activity (002 has no Application class). Call on the main thread.
+        // As Android starts the launcher activity (the Android head has no Application class). Call on the main thread.
         public void Start()
         {
             Activity = new MainActivity();
