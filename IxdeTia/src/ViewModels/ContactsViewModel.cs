@@ -363,7 +363,7 @@ namespace IxdeTia.ViewModels
                             if (App.IsConnected)
                             {
                                 IsUpdating = true;
-                                ApiResponse response = await RestApi.Instance.BlockContactAsync(new AddContactView { ContactId = view.UserId }).ConfigureAwait(true);
+                                ApiResponse response = await RestApi.Instance.BlockContactAsync(new AddContactView { ContactId = view.UserId });
                                 if (response != null && response.Status == ApiStatus.Ok)
                                 {
                                     switch (GetGroupType(view))

@@ -70,7 +70,7 @@ namespace IxdeTia.Renderers.Controls.DataAdapters
 
             lastView?.Dispose();
             exListView.ChildClick -= ExListView_ChildClick;
-            if (Datasource != null)
+            if (Datasource.IsNotNull())
             {
                 Datasource.CollectionChanged -= Datasource_CollectionChanged;
                 foreach (var group in Datasource)

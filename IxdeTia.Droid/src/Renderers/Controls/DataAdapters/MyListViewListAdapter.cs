@@ -54,7 +54,7 @@ namespace IxdeTia.Renderers.Controls.DataAdapters
         {
             base.Dispose(disposing);
 
-            if (Datasource != null)
+            if (Datasource.IsNotNull())
             {
                 Datasource.CollectionChanged -= Datasource_CollectionChanged;
                 foreach (var myList in Datasource)
