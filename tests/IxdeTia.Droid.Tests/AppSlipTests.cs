@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GalaSoft.MvvmLight.Ioc;
 using IxdeTia.DataViews;
 using Xamarin.Forms;
 using Xunit;
@@ -44,6 +45,8 @@ namespace IxdeTia.Droid.Tests
                 var shown = new List<int>();
                 AndroidHost.Run(() =>
                 {
+                    // A fresh timer, as the Timer page leaves one when it closes (the assessment's is another).
+                    SimpleIoc.Default.Unregister<ViewModels.TimerViewModel>(App.Locator.Timer);
                     var timer = App.Locator.Timer;
                     TimerSetView Set(params int[] ids) => new TimerSetView(ids.Select(it => new ProblemView { ApiId = it }));
                     timer.TimerSettings = new MoonTimerSettingsView();
