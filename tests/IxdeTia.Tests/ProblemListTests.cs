@@ -33,6 +33,16 @@ namespace IxdeTia.Tests
             source.SortBy = Sort.Easiest;
             list.Clear();
             Assert.Equal(new[] { "LIST TEST EASY", "LIST TEST OTHER", "LIST TEST HARD" }, list.Select(p => p.Name));
+
+            // A stored grade range comes back though the range shown is the full one, as after the filters' reset.
+            source.LowGrade = 1;
+            source.HighGrade = 3;
+            source.SaveFilterState();
+            source.LowGrade = 0;
+            source.HighGrade = GradeView.All.Count - 1;
+            source.LoadFilterState();
+            Assert.Equal((1, 3), (source.LowGrade, source.HighGrade));
+            source.ResetFilters();
         }
     }
 }

@@ -599,13 +599,6 @@ namespace IxdeTia.DataSources
         /// </summary>
         private void FilterGrades(string gradeFrom = null, string gradeTo = null)
         {
-            // A full range means no grade filter, so the list is left null, which
-            // FiltersAreDefault relies on.
-            if (lowGrade == 0 && (GradeView.All.Count - 1) == highGrade)
-            {
-                this.gradesForQuery = null;
-                return;
-            }
             if (gradeFrom.IsNotEmpty() && gradeTo.IsNotEmpty())
             {
                 lowGrade = GradeView.All.IndexOf(gradeFrom);
@@ -623,6 +616,13 @@ namespace IxdeTia.DataSources
             {
               gradeFrom = GradeView.All.ElementAt(lowGrade);
                 gradeTo = GradeView.All.ElementAt(highGrade);
+            }
+            // A full range (given or current) means no grade filter, so the list is left null, which
+            // FiltersAreDefault relies on.
+            if (lowGrade == 0 && (GradeView.All.Count - 1) == highGrade)
+            {
+                this.gradesForQuery = null;
+                return;
             }
             // With V grades, the slice runs from the first VGrade equal to gradeFrom through the
             // one equal to gradeTo; otherwise the indices slice directly, e.g. low 2, high 4 takes

@@ -1504,7 +1504,7 @@ namespace IxdeTia.ViewModels
 
         public async Task FilterByGradeAsync()
         {
-            await DeviceHelper.Execute(() => { CurrentProblemList.Clear(); ShouldResetToStart = true; });
+            await DeviceHelper.Execute(() => { DataSource.SaveFilterState(); CurrentProblemList.Clear(); ShouldResetToStart = true; });
         }
 
         /// <summary>
