@@ -46,5 +46,15 @@ namespace IxdeTia.Tests
             Assert.True(readBack.Moves.Single(m => m.Description == "K18").IsEnd);
             Assert.Single(workunit.HoldsetRepository.GetHoldsetsForProblem(stored.Id));
         }
+
+        [Fact]
+        public void ATimerSoundChosenWhileSilentIsStoredWithoutTheSilence()
+        {
+            _ = TestData.Workunit;
+            new MoonTimerSettingsView { NoSounds = true, EnableVoice = true };
+            Assert.False(new MoonTimerSettingsView().NoSounds);
+            new MoonTimerSettingsView { NoSounds = true, EnableBeeps = true };
+            Assert.False(new MoonTimerSettingsView().NoSounds);
+        }
     }
 }

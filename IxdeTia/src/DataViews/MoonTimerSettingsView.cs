@@ -79,14 +79,14 @@ namespace IxdeTia.DataViews
                     EnableBeeps = false;
                 enableVoice = value;
                 SetPropertyChanged("EnableVoice");
-                Update();
                 // Choosing a sound mode ends silence; the field is set directly to skip the
-                // NoSounds setter's reset of both modes.
+                // NoSounds setter's reset of both modes, and the row is saved after it.
                 if (value && NoSounds)
                 {
                     noSounds = false;
                     SetPropertyChanged("NoSounds");
                 }
+                Update();
             }
         }
         public bool EnableBeeps
@@ -101,12 +101,12 @@ namespace IxdeTia.DataViews
                     EnableVoice = false;
                 enableBeeps = value;
                 SetPropertyChanged("EnableBeeps");
-                Update();
                 if (value && NoSounds)
                 {
                     noSounds = false;
                     SetPropertyChanged("NoSounds");
                 }
+                Update();
             }
         }
         public MoonTimerSettingsView()
