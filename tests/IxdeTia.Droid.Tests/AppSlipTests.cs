@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight.Ioc;
+using IxdeTia.Data.Entities;
 using IxdeTia.DataViews;
+using IxdeTia.Shared;
 using Xamarin.Forms;
 using Xunit;
 
@@ -35,6 +37,47 @@ namespace IxdeTia.Droid.Tests
                 return timers.ListSetText.ToString();
             });
             Assert.Equal("You have selected the list Projects which has been split into 2 sets", text);
+        }
+
+        [Fact]
+        public void ATimerOpenedToEditAfterOneOnAnotherListKeepsItsSets()
+        {
+            var timers = AndroidHost.Run(() => App.Locator.Timers);
+            int SetsShown(string listName) => AndroidHost.Run(() =>
+            {
+                App.Workunit.MyListRepository.Insert(new MyList { Name = listName, HoldsetupId = App.MyMoonboard.Holdsetup.ApiId, ConfigurationId = 1 });
+                var problems = Enumerable.Range(1, 2).Select(it => new ProblemView { ApiId = it }).ToList();
+                var sets = new List<TimerSetView> { new TimerSetView(problems.Take(1)) { Name = "Set 1" }, new TimerSetView(problems.Skip(1)) { Name = "Set 2" } };
+                timers.EditTimerCommand.Execute(new MoonTimerView { Name = listName, List = new MyListView(problems) { Name = listName }, Sets = sets });
+                return timers.ListSets.Count;
+            });
+            Assert.Equal(2, SetsShown("EDIT ONE"));
+            Assert.Equal(2, SetsShown("EDIT TWO"));
+        }
+
+        [Fact]
+        public void ASharedListImportedOrMergedLeavesTheInboxThoughItsSenderSharedMore()
+        {
+            var messaging = AndroidHost.Run(() => App.Locator.Messaging);
+            int[] Inbox() => messaging.ShareItemViews.SelectMany(it => it).Select(it => it.ApiId).OrderBy(it => it).ToArray();
+            var imported = AndroidHost.Run(() =>
+            {
+                App.Workunit.Context.Insert(new MoonBoardUser { UserId = "u7", Firstname = "Bea", Lastname = "Jones", Status = ContactStatus.Approved });
+                App.Workunit.MyListRepository.Insert(new MyList { Name = "CRIMPS", HoldsetupId = App.MyMoonboard.Holdsetup.ApiId, ConfigurationId = App.MyMoonboard.MoonBoardConfigurationId });
+                foreach (var (apiId, name) in new[] { (801, "SLOPERS"), (802, "CRIMPS"), (803, "PINCHES") })
+                    App.Workunit.ShareItemRepository.Insert(new ShareItem { ApiId = apiId, Name = name, FromId = "u7", Items = "101" });
+                messaging.RefreshShareItemsFromDb();
+                messaging.AddShareItemCommand.Execute(messaging.ShareItemViews.SelectMany(it => it).Single(it => it.ApiId == 801));
+                return Inbox();
+            });
+            Assert.Equal(new[] { 802, 803 }, imported);
+
+            // CRIMPS is a list already: the user merges the share into it.
+            AndroidHost.Run(() => messaging.AddShareItemCommand.Execute(messaging.ShareItemViews.SelectMany(it => it).Single(it => it.ApiId == 802)));
+            AndroidHost.Run(() => messaging.MergeListCommand.Execute(null));
+            // The import's message is answered too, then the merge's question.
+            AndroidHost.WaitFor(() => AndroidHost.Host.Execute("answer Yes").StartsWith("answered") && Inbox().Length < 2);
+            Assert.Equal(new[] { 803 }, AndroidHost.Run(Inbox));
         }
 
         [Fact]

@@ -77,10 +77,11 @@ namespace IxdeTia.ViewModels
                         }
                     });
 
-                    RemoveShareItemFromGroup(SharedItemView);
-                    // The share is removed from the screen and from the database, and the lists
-                    // are then reloaded so the merged list shows its new count.
+                    // The share is removed from the database before the screen, whose group
+                    // reload must no longer find it, and the lists are then reloaded so the merged
+                    // list shows its new count.
                     App.Workunit.ShareItemRepository.Delete(item.Id);
+                    RemoveShareItemFromGroup(SharedItemView);
                     App.Locator.MyLists.RefreshMyListsFromDb();
 
                     ShowMessage($"The list `{SharedItemView.Name}` has been merged with your `{SharedItemView.Name}` list.");
@@ -161,7 +162,7 @@ namespace IxdeTia.ViewModels
 
         /// <summary>
         /// Imports a share as a new list, links every problem that exists locally, and then removes
-        /// the share from the screen and the database.
+        /// the share from the database and the screen.
         /// </summary>
         void AddShareItem(ShareItem item, SharedItemViewWithContact sharedItem)
         {
@@ -183,9 +184,9 @@ namespace IxdeTia.ViewModels
 
             ShowMessage($"The list `{item.Name}` has been added to your lists.");
 
-            RemoveShareItemFromGroup(sharedItem);
-
             App.Workunit.ShareItemRepository.Delete(item);
+
+            RemoveShareItemFromGroup(sharedItem);
             App.Locator.MyLists.RefreshMyListsFromDb();
         }
 

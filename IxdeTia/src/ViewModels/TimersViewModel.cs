@@ -290,16 +290,16 @@ namespace IxdeTia.ViewModels
         }));
 
         /// <summary>
-        /// Rebuilds the split display from the timer's stored sets before SelectedList is set.
-        /// Setting it to the same name then skips the reset, so the sets are kept.
+        /// Sets SelectedList before the split display is rebuilt from the timer's stored sets, so
+        /// the reset for a list other than the last one chosen cannot clear them.
         /// </summary>
         public ICommand EditTimerCommand => editTimerCommand ?? (editTimerCommand = new RelayCommand<MoonTimerView>(async view =>
         {
             if (view.IsNotNull())
             {
                 Timer = view;
-                CreateSplitElements(Timer.Sets.Select(it => new MyListView(it) { Name = it.Name, HoldsetupId = App.MyMoonboard.Holdsetup.Id }).ToList());
                 SelectedList = Timer.List.Name;
+                CreateSplitElements(Timer.Sets.Select(it => new MyListView(it) { Name = it.Name, HoldsetupId = App.MyMoonboard.Holdsetup.Id }).ToList());
                 TimerButtonText = DefaultUpdateButtonText;
                 await NavigateToAsync("CreateTimer");
             }
