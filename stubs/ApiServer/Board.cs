@@ -235,7 +235,7 @@ public static partial class Board
     /// <summary>Degrees for a Direction number, as the app's LocationView.GetRotation.</summary>
     static int Rotation(int direction) => direction switch
     {
-        0 => 45,    // N
+        1 => 45,    // NE
         7 => 90,    // E
         2 => 135,   // SE
         3 => 180,   // S

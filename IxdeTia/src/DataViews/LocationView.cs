@@ -30,15 +30,15 @@ namespace IxdeTia.DataViews
             }
         }
         /// <summary>
-        /// Maps a direction to degrees in 45-degree steps: Up is 45, Right 90, up to UpLeft at 315.
-        /// Any other value, including unlisted members, yields 0.
+        /// Maps a direction to degrees in 45-degree steps: Up is 0, UpRight 45, Right 90, up to UpLeft
+        /// at 315. Any other value, including Up and Center, yields 0.
         /// </summary>
         public static int GetRotation(Direction direction)
         {
             int result = 0;
             switch (direction)
             {
-                case Direction.N:
+                case Direction.NE:
                     result = 45;
                     break;
                 case Direction.E:
@@ -69,16 +69,16 @@ namespace IxdeTia.DataViews
         {
             get
             {
+                // Filled on the first read and cached afterwards.
                 if (all.IsNull())
                 {
                     all = new List<LocationView>();
+                    App.Workunit.LocationRepository.GetAll().ForEach(it =>
+                    {
+                        var loc = FromEntity(it);
+                        all.Add(loc);
+                    });
                 }
-                // The cached list is never cleared, so each read adds every location again.
-                App.Workunit.LocationRepository.GetAll().ForEach(it =>
-                {
-                    var loc = FromEntity(it);
-                    all.Add(loc);
-                });
                 return all;
             }
         }
