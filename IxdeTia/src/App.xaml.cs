@@ -708,9 +708,12 @@ namespace IxdeTia
 		{
 			try
 			{
-				// Compares only the last nine characters of value with the host; a value shorter
-				// than nine characters makes Substring throw, and the catch returns false.
-				return TextResources.MoonApiHost.Contains(value.Substring(value.Length - 9));
+				// The certificate subject's common name must be the API's host name, or a wildcard
+				// (*.example.com) for one label in front of its domain; a subject without one throws,
+				// and the catch returns false.
+				var host = new Uri(TextResources.MoonApiHost).Host;
+				var name = value.Split(',').Select(it => it.Trim()).First(it => it.StartsWith("CN=", StringComparison.OrdinalIgnoreCase)).Substring(3);
+				return name.StartsWith("*.") ? host.IndexOf('.') > 0 && host.Substring(host.IndexOf('.') + 1).Equals(name.Substring(2), StringComparison.OrdinalIgnoreCase) : host.Equals(name, StringComparison.OrdinalIgnoreCase);
 			}
 			catch
 			{
