@@ -17,8 +17,8 @@ using ImageButton = Android.Widget.ImageButton;
 namespace IxdeTia.Widgets
 {
     /// <summary>
-    /// One draggable knob of the range slider. Move positions are reported as raw screen X, and the
-    /// knob size is shared by every instance.
+    /// One draggable knob of the range slider. Move positions are reported as X in the slider, and
+    /// the knob size is shared by every instance.
     /// </summary>
     public class RangeSliderButton : ImageButton
     {
@@ -81,10 +81,10 @@ namespace IxdeTia.Widgets
             // If the user is sliding the button, for each touch event it will send the location of the slider to where it is
             else if (e.Action == MotionEventActions.Move)
             {
-                // RawX is in screen coordinates, not relative to the slider, so the handler has to
-                // map it onto the bar.
+                // The touch's X in this knob plus the knob's X gives the X in the slider, which the
+                // handler maps onto the bar.
                 if (SliderButtonMoved.IsNotNull())
-                    SliderButtonMoved(this, e.RawX);
+                    SliderButtonMoved(this, GetX() + e.GetX());
             }
             else if (e.Action == MotionEventActions.Up)
             {
@@ -218,8 +218,8 @@ namespace IxdeTia.Widgets
         }
 
         /// <summary>
-        /// Starts at -1, before any position is known. Internally it holds a pixel X; the public
-        /// getter turns it back into a step index.
+        /// Starts at -1, before any position is known. It holds a step index, also after a drag,
+        /// which the public getter clamps to MinValue..MaxValue.
         /// </summary>
         double leftValue = -1;
         public double LeftValue
@@ -250,15 +250,14 @@ namespace IxdeTia.Widgets
         private double GetRealValue(double value, bool leftValue = false)
         {
 
-            // Values equal to a bound are returned unchanged and are not treated as pixels.
+            // Values equal to a bound are returned unchanged.
             if(value == MaxValue  || value == MinValue)
             {
                 return value;
             }
 
-            // Divides a pixel X by the segment width. For example, X 150 with width 30 gives step
-            // 5, which is then clamped to [MinValue, MaxValue].
-            var tempValue = System.Math.Round(value / segmentWidth);
+            // Rounds the step index, which is then clamped to [MinValue, MaxValue].
+            var tempValue = System.Math.Round(value);
 
             if (tempValue <= MinValue)
                 return MinValue;
@@ -341,6 +340,7 @@ namespace IxdeTia.Widgets
                 valueDidChange = false;
                 ValueChanged?.Invoke(this, System.EventArgs.Empty);
             }
+            IsBeingDragged = false;
         }
 
         #endregion
@@ -394,10 +394,12 @@ namespace IxdeTia.Widgets
 
                 UpdateActiveSliderBounds();
 
+                // The X is stored as its step, counted from the bar's left end: X 155 with the bar
+                // at 5 and width 30 gives step 5.
                 if (buttonType == RangeSliderButtonType.Left)
-                    leftValue = normalizedX;
+                    leftValue = System.Math.Round((normalizedX - DefaultLeftPosition) / segmentWidth);
                 else
-                    rightValue = normalizedX;
+                    rightValue = System.Math.Round((normalizedX - DefaultLeftPosition) / segmentWidth);
 
             }
 
