@@ -391,9 +391,11 @@ namespace IxdeTia.Renderers
             {
                 using (var pendingDeleteLayout = cell.FindViewById<LinearLayout>(Resource.Id.pendingDeleteLayout))
                 {
-                    // Only RequestSent (the user's own request, which only the other user can
-                    // approve), Deletion and Denied change visibility here. An Approved contact
-                    // keeps whatever visibility the layout or an earlier binding of this view left.
+                    // Both layouts show and the denied label is hidden unless RequestSent (the
+                    // user's own request, which only the other user can approve), Deletion or
+                    // Denied changes that, so a view that showed another contact is set again.
+                    approvalLayer.Visibility = pendingDeleteLayout.Visibility = ViewStates.Visible;
+                    cell.FindViewById<TextView>(Resource.Id.denied).Visibility = ViewStates.Gone;
                     if (moonViewCell.MoonBoardContact.Status == ContactStatus.RequestSent)
                     {
                         approvalLayer.Visibility = ViewStates.Gone;
