@@ -713,7 +713,9 @@ namespace IxdeTia
 				// and the catch returns false.
 				var host = new Uri(TextResources.MoonApiHost).Host;
 				var name = value.Split(',').Select(it => it.Trim()).First(it => it.StartsWith("CN=", StringComparison.OrdinalIgnoreCase)).Substring(3);
-				return name.StartsWith("*.") ? host.IndexOf('.') > 0 && host.Substring(host.IndexOf('.') + 1).Equals(name.Substring(2), StringComparison.OrdinalIgnoreCase) : host.Equals(name, StringComparison.OrdinalIgnoreCase);
+				var dot = host.IndexOf('.');
+				var wildcard = dot > 0 ? "*" + host.Substring(dot) : null;
+				return name.Equals(host, StringComparison.OrdinalIgnoreCase) || name.Equals(wildcard, StringComparison.OrdinalIgnoreCase);
 			}
 			catch
 			{

@@ -396,10 +396,11 @@ namespace IxdeTia.Widgets
 
                 // The X is stored as its step, counted from the bar's left end: X 155 with the bar
                 // at 5 and width 30 gives step 5.
+                var step = System.Math.Round((normalizedX - DefaultLeftPosition) / segmentWidth);
                 if (buttonType == RangeSliderButtonType.Left)
-                    leftValue = System.Math.Round((normalizedX - DefaultLeftPosition) / segmentWidth);
+                    leftValue = step;
                 else
-                    rightValue = System.Math.Round((normalizedX - DefaultLeftPosition) / segmentWidth);
+                    rightValue = step;
 
             }
 
