@@ -59,7 +59,8 @@ namespace IxdeTia.Droid.Tests
         public void ASharedListImportedOrMergedLeavesTheInboxThoughItsSenderSharedMore()
         {
             var messaging = AndroidHost.Run(() => App.Locator.Messaging);
-            int[] Inbox() => messaging.ShareItemViews.SelectMany(it => it).Select(it => it.ApiId).OrderBy(it => it).ToArray();
+            IEnumerable<SharedItemViewWithContact> Shares() => messaging.ShareItemViews.SelectMany(it => it);
+            int[] Inbox() => Shares().Select(it => it.ApiId).OrderBy(it => it).ToArray();
             var imported = AndroidHost.Run(() =>
             {
                 App.Workunit.Context.Insert(new MoonBoardUser { UserId = "u7", Firstname = "Bea", Lastname = "Jones", Status = ContactStatus.Approved });
@@ -67,13 +68,13 @@ namespace IxdeTia.Droid.Tests
                 foreach (var (apiId, name) in new[] { (801, "SLOPERS"), (802, "CRIMPS"), (803, "PINCHES") })
                     App.Workunit.ShareItemRepository.Insert(new ShareItem { ApiId = apiId, Name = name, FromId = "u7", Items = "101" });
                 messaging.RefreshShareItemsFromDb();
-                messaging.AddShareItemCommand.Execute(messaging.ShareItemViews.SelectMany(it => it).Single(it => it.ApiId == 801));
+                messaging.AddShareItemCommand.Execute(Shares().Single(it => it.ApiId == 801));
                 return Inbox();
             });
             Assert.Equal(new[] { 802, 803 }, imported);
 
             // CRIMPS is a list already: the user merges the share into it.
-            AndroidHost.Run(() => messaging.AddShareItemCommand.Execute(messaging.ShareItemViews.SelectMany(it => it).Single(it => it.ApiId == 802)));
+            AndroidHost.Run(() => messaging.AddShareItemCommand.Execute(Shares().Single(it => it.ApiId == 802)));
             AndroidHost.Run(() => messaging.MergeListCommand.Execute(null));
             // The import's message is answered too, then the merge's question.
             AndroidHost.WaitFor(() => AndroidHost.Host.Execute("answer Yes").StartsWith("answered") && Inbox().Length < 2);
